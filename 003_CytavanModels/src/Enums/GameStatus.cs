@@ -1,0 +1,11 @@
+namespace Cytavan.Models.Enums;
+
+/// <summary>
+/// Values are implicit, so Available is 0 and the default.
+/// </summary>
+public enum GameStatus
+{
+    Available,
+    Requested,
+    Retired
+}

@@ -1,0 +1,36 @@
+using Microsoft.AspNetCore.Components.Rendering;
+using MudBlazor;
+
+namespace Cytavan.Client.Data.Components;
+
+public class ClientSearchBarInput<T> : MudTextField<T>
+{
+	protected override void OnParametersSet()
+	{
+		base.OnParametersSet();
+
+		// Set after the base call, so these values always override whatever the caller passes for
+		// the same parameters.
+		Variant = Variant.Outlined;
+		Immediate = true;
+		Margin = Margin.Dense;
+		Adornment = Adornment.Start;
+		IconSize = Size.Large;
+		AdornmentIcon = "client";
+	}
+
+	private async Task AdornmentLinkClicked()
+	{
+		await OnAdornmentClick.InvokeAsync();
+	}
+
+	protected override void BuildRenderTree(RenderTreeBuilder __builder)
+	{
+		__builder.OpenElement(0, "div");
+		__builder.AddAttribute(1, "class", $"client-search-bar-input {Class}");
+		__builder.AddAttribute(2, "b-ru4d2oyhwz");
+		base.BuildRenderTree(__builder);
+		__builder.AddMarkupContent(3, "<div class=\"client-search-icon\" b-ru4d2oyhwz></div>");
+		__builder.CloseElement();
+	}
+}

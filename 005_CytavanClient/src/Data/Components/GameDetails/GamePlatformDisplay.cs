@@ -1,0 +1,31 @@
+namespace Cytavan.Client.Data.Components.GameDetails;
+
+/// <summary>
+/// Provides display helpers for game platforms.
+/// </summary>
+internal static class GamePlatformDisplay
+{
+    /// <summary>
+    /// Returns the display name for a platform.
+    /// </summary>
+    /// <param name="game">The game details model.</param>
+    /// <param name="platform">The platform to get the display name for.</param>
+    /// <param name="localizer">The localizer used for localized platform labels.</param>
+    /// <returns>
+    /// The displayed platform name.
+    /// </returns>
+    internal static string GetName(GameDetailsModel game, GamePlatformDto platform, IStringLocalizer localizer)
+    {
+        // Only Xbox One gets the label, and only when the game also lists Game Pass for Consoles;
+        // it is prepended with no separator.
+        if (platform.Id == (long)GamePlatforms.XboxOne)
+        {
+            if (game.Platforms.Any(p => p.Id == (long)GamePlatforms.GamePassForConsoles))
+            {
+                return localizer["game_pass_additional_platform_text"] + platform.Name;
+            }
+        }
+
+        return platform.Name;
+    }
+}

@@ -1,0 +1,12 @@
+namespace Cytavan.Client
+{
+    public class _Imports
+    {
+        /// <summary>
+        /// The body is empty, so calling this has no effect.
+        /// </summary>
+        protected void Execute()
+        {
+        }
+    }
+}
