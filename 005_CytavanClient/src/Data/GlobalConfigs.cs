@@ -4,10 +4,10 @@ namespace Cytavan.Client.Data;
 
 internal static class GlobalConfigs
 {
-    public static readonly string BaseApiUri = "https://api.example/";
+    public static readonly string BaseApiUri = Environment.GetEnvironmentVariable("CYTAVAN_API_URI") ?? "https://api.example/";
     public static readonly int MatomoSiteId = 4;
     public static readonly int MatomoHardwareSiteId = 9;
-    public static readonly string AutoUpdaterUri = "https://updates.example/auto-updater/appcast.xml";
+    public static readonly string AutoUpdaterUri = Environment.GetEnvironmentVariable("CYTAVAN_UPDATER_URI") ?? "https://updates.example/auto-updater/appcast.xml";
 
     /// <summary>
     /// Static initializers run in textual order, so BaseApiUri must stay declared above. Its
