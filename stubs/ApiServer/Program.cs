@@ -2,6 +2,8 @@
 using MessagePack;
 using System.Net;
 using System.Text.Json;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.SignalR;
 using Cytavan.ApiServer;
@@ -26,15 +28,22 @@ namespace Cytavan.ApiServer
         private static IResult Authorized(HttpContext ctx, ApiStore store, Func<Account, IResult> action) =>
             Caller(ctx, store) is { } account ? action(account) : Results.Unauthorized();
 
-        private static UserDto View(HttpContext ctx, Account account)
+        /// <summary>The caller's action; its value is the JSON answer (none for null), an IResult is answered as is.</summary>
+        internal static IResult Auth(HttpContext ctx, ApiStore store, Func<Account, object?> action) =>
+            Authorized(ctx, store, a => action(a) switch { IResult r => r, null => Results.Ok(), var value => Results.Ok(value) });
+
+        internal static IResult Auth(HttpContext ctx, ApiStore store, Action<Account> action) => Auth(ctx, store, a => { action(a); return null; });
+
+        private static UserDto View(HttpContext ctx, ApiStore store, Account account)
         {
-            account.User.UserProfileDownloadLink = account.Profile == null ? null
+            var user = store.View(account);
+            user.UserProfileDownloadLink = account.Profile == null ? null
                 : $"{ctx.Request.Scheme}://{ctx.Request.Host}/{ApiRoutes.UserProfileDownload.Replace("{id}", account.ProfileKey)}";
-            return account.User;
+            return user;
         }
 
         /// <summary>MessagePack when the caller accepts it, JSON otherwise.</summary>
-        private static IResult Negotiate<T>(HttpContext ctx, T value) =>
+        internal static IResult Negotiate<T>(HttpContext ctx, T value) =>
             ctx.Request.Headers.Accept.ToString().Contains("application/x-msgpack")
                 ? Results.Bytes(MessagePackSerializer.Serialize(value), "application/x-msgpack")
                 : Results.Ok(value);
@@ -50,7 +59,15 @@ namespace Cytavan.ApiServer
             builder.Services.AddSignalR().AddMessagePackProtocol();
             var app = builder.Build();
             var log = app.Logger;
+            var hub = app.Services.GetRequiredService<IHubContext<NotificationHub>>();
+            app.Services.GetRequiredService<ApiStore>().Pushed += (userId, method) => _ = hub.Clients.Group(NotificationHub.Group(userId)).SendAsync(method);
             app.UseStaticFiles();
+            app.Use(async (ctx, next) =>
+            {
+                ctx.RequestServices.GetRequiredService<ApiStore>().BaseUri = $"{ctx.Request.Scheme}://{ctx.Request.Host}/";
+                try { await next(); }
+                catch (Refusal r) { await Results.Problem(r.Message, title: r.Title ?? ReasonPhrases.GetReasonPhrase(r.Status), statusCode: r.Status).ExecuteAsync(ctx); }
+            });
 
             app.MapMethods(ApiRoutes.Status, ["GET", "HEAD"], (HttpContext ctx, ApiStore store, bool? includeIdentifiers) =>
             {
@@ -70,8 +87,6 @@ namespace Cytavan.ApiServer
                 HttpMethods.IsHead(ctx.Request.Method) ? Results.Ok() : Results.Ok(store.SyncData.Countries));
             app.MapGet(ApiRoutes.Genders, (ApiStore store) => store.SyncData.Genders);
             app.MapGet(ApiRoutes.Languages, (ApiStore store) => store.SyncData.Languages);
-            app.MapGet(ApiRoutes.SyncData, (HttpContext ctx, ApiStore store) => Negotiate(ctx, store.SyncData));
-            app.MapGet(ApiRoutes.Banners, (HttpContext ctx, ApiStore store) => Authorized(ctx, store, _ => Results.Ok(store.Banners)));
 
             app.MapPut(ApiRoutes.UserProfile, (HttpContext ctx, ApiStore store, [FromBody] string base64) =>
                 Authorized(ctx, store, a =>
@@ -93,7 +108,7 @@ namespace Cytavan.ApiServer
                 if (account == null)
                     return Results.Json(new[] { ApiStore.Error(string.IsNullOrEmpty(login.ExternalToken) ? AccountError.InvalidPassword : AccountError.ExternalLoginFailed) }, statusCode: 401);
                 ctx.Response.Headers.WWWAuthenticate = $"Bearer {token}";
-                return Results.Ok(View(ctx, account));
+                return Results.Ok(View(ctx, store, account));
             });
 
             // Stand-in for the external sign-in providers: a form asks which e-mail the provider would answer with,
@@ -143,10 +158,19 @@ namespace Cytavan.ApiServer
                 return Results.Ok();
             }));
 
-            app.MapGet(ApiRoutes.User, (HttpContext ctx, ApiStore store) => Authorized(ctx, store, a => Results.Ok(View(ctx, a))));
-            app.MapPut(ApiRoutes.User, (HttpContext ctx, ApiStore store, UserEditDto dto) => Authorized(ctx, store, a =>
-                store.Edit(a, dto) is { Count: > 0 } errors ? Results.BadRequest(errors) : Results.Ok(View(ctx, a))));
+            app.MapGet(ApiRoutes.User, (HttpContext ctx, ApiStore store) => Authorized(ctx, store, a => Results.Ok(View(ctx, store, a))));
+            // UserEditDto plus what the password and avatar forms add: password, old_password, avatar_file_data (base64; empty removes).
+            app.MapPut(ApiRoutes.User, (HttpContext ctx, ApiStore store, JsonObject body) => Authorized(ctx, store, a =>
+            {
+                string? Text(string name) => body[name]?.GetValue<string>();
+                return store.Edit(a, body.Deserialize<UserEditDto>(JsonSerializerOptions.Web)!, Text("password"), Text("old_password"), Text("avatar_file_data"))
+                    is { Count: > 0 } errors ? Results.BadRequest(errors) : Results.Ok(View(ctx, store, a));
+            }));
 
+            app.MapGames();
+            app.MapCommunity();
+            app.MapAccountArea();
+            app.MapBilling();
             app.MapHub<NotificationHub>("/hubs/cytavan/notifications");
             return app;
         }
@@ -168,5 +192,9 @@ namespace Cytavan.ApiServer
             await Groups.AddToGroupAsync(Context.ConnectionId, Group(account.User.Id));
             await base.OnConnectedAsync();
         }
+
+        /// <summary>The caller's notifications, newest first.</summary>
+        public List<Notification> GetNotifications() =>
+            ApiEndpoints.Caller(Context.GetHttpContext()!, store) is { } account ? store.Notifications(account) : [];
     }
 }

@@ -16,6 +16,7 @@ internal static class ApiRoutes
     public const string UserProfileDownload = "api/v1/sync/user-profile/{id}";
     public const string GameStatistics = "api/v1/statistics/games";
     public const string GuideDetails = "api/v1/game/guides/{id}";
+    public const string GameVersionCheats = "api/v1/game/versions/{id}/cheats";
     public const string Survey = "api/v1/surveys/{id}";
 
     public const string User = "api/v1/user";
@@ -35,6 +36,19 @@ internal static class ApiRoutes
     public const string UserAchievementsNotified = "api/v1/user/achievements/notified";
     public const string UserAchievementSelect = "api/v1/user/achievements/{id}/select";
     public const string UserAchievementUnlock = "api/v1/user/achievements/unlock";
+    public const string UserNotifications = "api/v1/user/notifications";
+    public const string UserAvatar = "api/v1/user/avatars/{id}";
+    public const string InvoiceFile = "api/v1/invoices/{id}";
+
+    public const string PaymentPricing = "api/v1/payment/pricing";
+    public const string PaymentPrepare = "api/v1/payment/prepare";
+    public const string PaymentUpdate = "api/v1/payment/update";
+    public const string PaymentSetup = "api/v1/payment/setup";
+    public const string PaymentVerify = "api/v1/payment/verify";
+    public const string SkinPricing = "api/v1/payment/skins";
+    public const string SkinPaymentPrepare = "api/v1/payment/skins/{id}/prepare";
+    public const string SkinPaymentUpdate = "api/v1/payment/skins/update";
+    public const string SkinPaymentSetup = "api/v1/payment/skins/setup";
 
     public const string Forum = "api/v1/forum";
     public const string ForumCategory = "api/v1/forum/categories/{id}";
@@ -56,4 +70,5 @@ internal static class ApiRoutes
     public const string Tickets = "api/v1/tickets";
     public const string Ticket = "api/v1/tickets/{id}";
     public const string TicketAnswers = "api/v1/tickets/{id}/answers";
+    public const string TicketAttachment = "api/v1/tickets/attachments/{id}";
 }
