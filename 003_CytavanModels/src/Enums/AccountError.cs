@@ -24,5 +24,16 @@ public enum AccountError
     ExternalLoginFailed = 15,
     NoMoreNameChangesAvailable = 16,
     UsernameEmpty = 17,
-    FailedToSubscribe = 18
+    FailedToSubscribe = 18,
+    UsernameAlreadyExists = UsernameTaken,
+    EmailAlreadyExists = EmailTaken,
+    UserAlreadyExists = CytavanAccountExists,
+    WrongPassword = InvalidOldPassword,
+    ExternalLoginFailure = ExternalLoginFailed,
+    InvalidCountry = InvalidCountryId,
+    HwidAlreadyUsed = 19,
+    HPAlreadyUsed = 20,
+    NoInvite = 21,
+    InviteUsedUp = 22,
+    AgeCheckFailed = 23
 }

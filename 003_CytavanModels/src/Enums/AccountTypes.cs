@@ -7,5 +7,6 @@ public enum AccountTypes
 {
 	Free =0,
 	Premium =1,
-	Team =2
+	Team =2,
+	EliteMember = Premium
 }

@@ -6,5 +6,7 @@ namespace Cytavan.Models.Enums;
 public enum AuthorizationErrors
 {
     BannedFromForum,
-    BannedFromPostGameRequest
+    BannedFromPostGameRequest,
+    IsBanned = BannedFromForum,
+    IsTimeouted
 }

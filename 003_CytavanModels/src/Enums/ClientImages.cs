@@ -7,9 +7,9 @@ public enum ClientImages : long
 {
     LoginPageImage = 1,
     ForgotPasswordPageImage = 2,
-    RegisterPageStepOneImage = 3,
-    RegisterPageStepTwoImage = 4,
-    RegisterPageStepThreeImage = 5,
-    RegisterPageStepFourImage = 6,
+    RegisterEmail = 3,
+    RegisterPassword = 4,
+    RegisterUsername = 5,
+    RegisterCaptcha = 6,
     ForgotPasswordSuccessPageImage = 7
 }

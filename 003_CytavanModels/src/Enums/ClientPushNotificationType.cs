@@ -8,5 +8,7 @@ public enum ClientPushNotificationType
     FreeTrialBoosterAvailable = 1,
     PurchaseCompletedSuccessfully = 2,
     BannerUpdated = 3,
-    ClientUpdateAvailable = 4
+    ClientUpdateAvailable = 4,
+    ReloadClientUser = 5,
+    ReloadClientCheats = 6
 }

@@ -8,5 +8,9 @@ public enum GameRequestErrors
     GameAlreadyRequested,
     GameAlreadyIncluded,
     FreeUserCannotRequestGames,
-    MissingLink
+    MissingLink,
+    NotFound,
+    NotRequestCreator,
+    NotEnoughPoints,
+    AlreadyVotedOnRequest
 }

@@ -9,5 +9,9 @@ public enum GameRequestStates : byte
     InProgress = 2,
     TeamChoice = 3,
     NotPossible = 4,
-    Completed = 5
+    Completed = 5,
+    Undecided = Requested,
+    NotPlayed = InProgress,
+    Gave = NotPossible,
+    AdminAbandoned = 6
 }

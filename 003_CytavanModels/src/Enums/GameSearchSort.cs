@@ -8,5 +8,8 @@ public enum GameSearchSort
 {
     Alphabetical,
     TopGames,
-    LatestGames
+    LatestGames,
+    Name = Alphabetical,
+    FeaturedGames = TopGames,
+    LatestUpdate = LatestGames
 }

@@ -7,5 +7,8 @@ public enum GameStatus
 {
     Available,
     Requested,
-    Retired
+    Retired,
+    Live = Available,
+    Undecided = Requested,
+    Support = Requested
 }

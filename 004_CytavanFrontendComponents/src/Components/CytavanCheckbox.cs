@@ -24,7 +24,7 @@ namespace Cytavan.FrontendComponents.Components
             base.Label = null;
 
             // Unchecked boxes always use Tertiary, whatever the caller passes.
-            base.UnCheckedColor = Color.Tertiary;
+            base.UncheckedColor = Color.Tertiary;
 
             base.UncheckedIcon =
 "<g><rect fill=\"none\" height=\"24\" width=\"24\"/></g><g><g><rect height=\"18\" width=\"18\" x=\"3\" y=\"3\"/></g></g>";

@@ -72,11 +72,11 @@ namespace Cytavan.FrontendComponents.Components
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            builder.OpenComponent<MudChipSet>(0);
+            builder.OpenComponent<MudChipSet<object>>(0);
             // Copied into a fresh array on each render. A null Selected is passed on as null.
             builder.AddComponentParameter(1, "SelectedValues", (ICollection<object>?)Selected?.Select(m => (object)m!).ToArray());
-            builder.AddComponentParameter(2, "SelectedValuesChanged", EventCallback.Factory.Create<ICollection<object>>(this, new Func<ICollection<object>, Task>(OnSelectionChanged)));
-            builder.AddComponentParameter(3, "MultiSelection", MultiSelection);
+            builder.AddComponentParameter(2, "SelectedValuesChanged", EventCallback.Factory.Create<IReadOnlyCollection<object>>(this, new Func<IReadOnlyCollection<object>, Task>(OnSelectionChanged)));
+            builder.AddComponentParameter(3, "SelectionMode", MultiSelection ? SelectionMode.MultiSelection : SelectionMode.ToggleSelection);
             builder.AddComponentParameter(4, "Class", Class);
             builder.AddAttribute(5, "ChildContent", (RenderFragment)(content =>
             {

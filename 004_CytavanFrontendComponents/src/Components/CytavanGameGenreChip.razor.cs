@@ -29,7 +29,7 @@ public class CytavanGameGenreChip : ComponentBase
         // Must match the scope attribute of this component's isolated stylesheet, or its scoped
         // rules stop applying.
         builder.AddAttribute(1, "b-oj9rxp2pha");
-        builder.OpenComponent<MudChip>(2);
+        builder.OpenComponent<MudChip<object>>(2);
         builder.AddComponentParameter(3, "Class", "py-5 game-genre-chip");
         builder.AddComponentParameter(4, "Href", Href);
         builder.AddAttribute(5, "ChildContent", (RenderFragment)(chipBuilder =>

@@ -8,7 +8,7 @@ namespace Cytavan.FrontendComponents.Components;
 /// <summary>
 /// A password input component that supports toggling the visibility of the password text.
 /// </summary>
-public class CytavanPasswordInput : CytavanInput<string>
+public partial class CytavanPasswordInput : CytavanInput<string>
 {
     /// <summary>
     /// Indicates whether the password input should be displayed without an adornment.

@@ -60,6 +60,50 @@ public partial class CytavanRichTextEditor : MudComponentBase, IAsyncDisposable
     [Parameter] 
     public EventCallback<string> HtmlContentChanged { get; set; }
 
+    /// <summary>
+    /// The HTML content for callers that bind it as Value/ValueChanged; it is raised on every change
+    /// whatever ContentType is.
+    /// </summary>
+    [Parameter]
+    public string? Value { get; set; }
+
+    [Parameter]
+    public EventCallback<string> ValueChanged { get; set; }
+
+    [Parameter]
+    public string? InitialHtmlString { get; set; }
+
+    [Parameter]
+    public bool ReadOnly { get; set; }
+
+    [Parameter]
+    public RenderFragment? ChildContent { get; set; }
+
+    [Parameter]
+    public bool IsChildContentVisible { get; set; }
+
+    /// <summary>
+    /// Attachments are offered only when enabled, writable and someone listens to FilesChanged.
+    /// </summary>
+    [Parameter]
+    public bool FileAttachmentEnabled { get; set; } = true;
+
+    [Parameter]
+    public EventCallback<IReadOnlyList<IBrowserFile>> FilesChanged { get; set; }
+
+    [Parameter]
+    public long MaxFileSize { get; set; } = long.MaxValue;
+
+    [Parameter]
+    public int MaximumFileCount { get; set; } = int.MaxValue;
+
+    /// <summary>
+    /// True while the picked attachments break MaximumFileCount or MaxFileSize.
+    /// </summary>
+    public bool HasError { get; private set; }
+
+    private IReadOnlyList<IBrowserFile> _attachments = [];
+    private DotNetObjectReference<CytavanRichTextEditor>? _dotNetRef;
     private ElementReference _editorReference;
     private MudFileUpload<IReadOnlyList<IBrowserFile>> _mudFileUploadReference;
     private List<IBrowserFile> _images = [];
@@ -75,7 +119,8 @@ public partial class CytavanRichTextEditor : MudComponentBase, IAsyncDisposable
         if (!firstRender)
             return;
     
-        await QuillService.CreateQuillAsync(_editorReference, Placeholder ?? CytavanLocalizer["Login_UserName"].Value, DisableToolBar, "snow", ParseLinks);
+        _dotNetRef = DotNetObjectReference.Create(this);
+        await QuillService.CreateQuillAsync(_editorReference, Placeholder ?? CytavanLocalizer["Login_UserName"].Value, DisableToolBar || ReadOnly, "snow", ParseLinks, _dotNetRef);
 
         // Only the representation chosen by ContentType is pushed into the editor, and only when
         // it is non-null. The JS call returns the other representation, which is stored without
@@ -84,6 +129,9 @@ public partial class CytavanRichTextEditor : MudComponentBase, IAsyncDisposable
         {
             case ContentVerbosityType.Delta when Content != null: 
                 HtmlContent = await QuillService.LoadContentAsync(_editorReference, Content);
+                break;
+            case ContentVerbosityType.Delta when (Value ?? InitialHtmlString) != null:
+                Content = await QuillService.SetHtmlAsync(_editorReference, HtmlContent = Value ?? InitialHtmlString);
                 break;
             case ContentVerbosityType.Html when HtmlContent != null:
                 Content = await QuillService.SetHtmlAsync(_editorReference, HtmlContent);
@@ -107,6 +155,22 @@ public partial class CytavanRichTextEditor : MudComponentBase, IAsyncDisposable
                 break;
         }
     }
+    /// <summary>
+    /// Replaces the editor's HTML without raising ValueChanged; the caller keeps its own copy.
+    /// </summary>
+    public async Task SetContentAsync(string html)
+    {
+        Value = html;
+        Content = await QuillService.SetHtmlAsync(_editorReference, html);
+    }
+
+    private async Task OnAttachmentsChanged(InputFileChangeEventArgs args)
+    {
+        _attachments = args.GetMultipleFiles(int.MaxValue);
+        HasError = _attachments.Count > MaximumFileCount || _attachments.Any(f => f.Size > MaxFileSize);
+        await FilesChanged.InvokeAsync(_attachments);
+    }
+
     /// <summary>
     /// Works on a copy of UploadedImages. The parameter and its callback change only after every
     /// file in the batch has gone through.
@@ -217,6 +281,7 @@ public partial class CytavanRichTextEditor : MudComponentBase, IAsyncDisposable
 
     public async ValueTask DisposeAsync()
     {
+        _dotNetRef?.Dispose();
         GC.SuppressFinalize(this);
     }
 
@@ -238,6 +303,9 @@ public partial class CytavanRichTextEditor : MudComponentBase, IAsyncDisposable
     [JSInvokable]
     public async Task CallbackOnHtmlContentTextChange(string quillContent)
     {
+        if (ValueChanged.HasDelegate)
+            await ValueChanged.InvokeAsync(Value = quillContent);
+
         if (ContentType != ContentVerbosityType.Html)
             return;
         

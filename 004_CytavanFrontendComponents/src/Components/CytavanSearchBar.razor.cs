@@ -62,7 +62,7 @@ namespace Cytavan.FrontendComponents.Components
             await OnGameSelected.InvokeAsync(game);
 
             // Cleared only after the callback, leaving the box empty for the next search.
-            _autocomplete?.Clear();
+            _autocomplete?.ClearAsync();
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Cytavan.FrontendComponents.Components
         private async Task UnfocusSearchBar()
         {
             await _focusElement.FocusAsync();
-            _autocomplete?.Clear();
+            _autocomplete?.ClearAsync();
         }
 
         private async Task OnKeyDown(KeyboardEventArgs key)
@@ -85,7 +85,7 @@ namespace Cytavan.FrontendComponents.Components
                 await OnEnterPress.InvokeAsync(_searchValue);
 
                 _searchValue = null;
-                _autocomplete?.Clear();
+                _autocomplete?.ClearAsync();
             }
         }
     }

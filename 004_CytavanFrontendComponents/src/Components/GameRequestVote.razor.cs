@@ -34,7 +34,7 @@ public partial class GameRequestVote : ComponentBase
     private bool _voted => _requestVotesCount == GameRequestConstants.SingleVoteAmount;
     private bool _doubleVoted => _requestVotesCount == GameRequestConstants.DoubleVoteAmount;
     private bool _isVoteBtnAvailable => _requestVotesCount == 0 && User?.GameRequestPoints > 0;
-    private bool _isDoubleVoteBtnAvailable => User?.AccountType == AccountTypes.Pro &&
+    private bool _isDoubleVoteBtnAvailable => User?.AccountType == AccountTypes.Premium &&
                                               _requestVotesCount == 0 && User?.GameRequestPoints > 1;
 
     private bool _isRemoveVoteBtnAvailable => _requestVotesCount != 0 &&
@@ -49,8 +49,8 @@ public partial class GameRequestVote : ComponentBase
     {
         get
         {
-            if (User is null || User.AccountType == AccountTypes.Basic ||
-                GameRequest.RequestState is not (GameRequestStates.Completed or GameRequestStates.Rated) && _requestVotesCount == 0 ||
+            if (User is null || User.AccountType == AccountTypes.Free ||
+                GameRequest.RequestState is not (GameRequestStates.Completed or GameRequestStates.Requested) && _requestVotesCount == 0 ||
                 User.GameRequestPoints is not > 0 && _requestVotesCount == 0) return true;
 
             return GameRequest.VotingStartDate >= DateTime.UtcNow && _requestVotesCount == 0;

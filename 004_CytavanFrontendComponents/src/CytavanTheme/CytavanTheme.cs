@@ -12,7 +12,7 @@ public static class CytavanTheme
 
     public static readonly MudTheme StandardClientTheme = new()
     {
-        Palette = new Palette
+        PaletteLight = new PaletteLight
         {
             Primary = "#78E037",
             Secondary = "#41B2F8",
@@ -117,7 +117,7 @@ public static class CytavanTheme
     
     public static readonly MudTheme Theme = new()
     {
-        Palette = new Palette
+        PaletteLight = new PaletteLight
         {
             Primary = "#78E037",
             Secondary = "#41B2F8",

@@ -26,7 +26,7 @@ namespace Cytavan.FrontendComponents.Helpers
             TicketStates.All => _localization[$"ticket_states_all"],
             TicketStates.Open => _localization[$"support_ticket_state_open_lbl_text"],
             TicketStates.Pending => _localization[$"support_ticket_state_pending_lbl_text"],
-            TicketStates.InProgress => _localization[$"support_ticket_state_processing_lbl_text"],
+            TicketStates.Processing => _localization[$"support_ticket_state_processing_lbl_text"],
             TicketStates.Closed => _localization[$"support_ticket_state_closed_lbl_text"],
             _ => throw new NotImplementedException()
         };

@@ -8,10 +8,10 @@ namespace Cytavan.FrontendComponents.Helpers
         private static readonly Dictionary<TicketTypes, string> _ticketIconByType =
             new()
             {
-                [TicketTypes.GameIssue] = "game-icon",
-                [TicketTypes.PaymentIssue] = "payment-icon",
-                [TicketTypes.WebsiteIssue] = "website-icon",
-                [TicketTypes.ClientIssue] = "client-icon",
+                [TicketTypes.Game] = "game-icon",
+                [TicketTypes.Payment] = "payment-icon",
+                [TicketTypes.Website] = "website-icon",
+                [TicketTypes.Client] = "client-icon",
             };
 
         /// <summary>

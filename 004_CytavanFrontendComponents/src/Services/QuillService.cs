@@ -15,11 +15,11 @@ public class QuillService(IJSRuntime jsRuntime)
     /// editor passes DisableToolBar as isReadonly.
     /// </summary>
     public async Task CreateQuillAsync(Microsoft.AspNetCore.Components.ElementReference element, string placeholder,
-        bool isReadonly = false, string theme = "snow", bool parseLinks = false)
+        bool isReadonly = false, string theme = "snow", bool parseLinks = false, object? dotNetRef = null)
     {
         await jsRuntime.InvokeVoidAsync(
             "QuillFunctions.createQuill",
-            element, placeholder, isReadonly, theme, parseLinks
+            element, placeholder, isReadonly, theme, parseLinks, dotNetRef
         );
     }
 

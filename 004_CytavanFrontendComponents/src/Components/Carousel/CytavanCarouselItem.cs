@@ -7,5 +7,5 @@ public partial class CytavanCarouselItem: MudCarouselItem
     /// <summary>
     /// Comes after Style in the markup, so this display setting overrides one given there.
     /// </summary>
-    private string VisibilityStyle =>  IsVisible ? "" : "display: none;";
+    private string VisibilityStyle =>  Visible ? "" : "display: none;";
 }

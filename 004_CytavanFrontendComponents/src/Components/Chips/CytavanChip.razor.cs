@@ -8,7 +8,7 @@ namespace Cytavan.FrontendComponents.Components.Chips
 {
     public partial class CytavanChip : ComponentBase
     {
-        private MudChip _mudChip;
+        private MudChip<object> _mudChip;
         [Parameter] public string ChipStyles { get; set; }
         [Parameter] public string Text { get; set; }
         [Parameter] public object Value { get; set; }
@@ -24,9 +24,9 @@ namespace Cytavan.FrontendComponents.Components.Chips
             // Code names the physical key, so the keypad Enter has to be matched separately.
             if (e.Code == "Enter" || e.Code == "NumpadEnter")
             {
-                _mudChip.IsSelected = !_mudChip.IsSelected;
+                _mudChip.Selected = !_mudChip.Selected;
                 // Listeners receive the selection state after the toggle.
-                await OnSelected.InvokeAsync(_mudChip.IsSelected);
+                await OnSelected.InvokeAsync(_mudChip.Selected);
                 // Re-render so the chip shows the changed selection.
                 StateHasChanged();
             }

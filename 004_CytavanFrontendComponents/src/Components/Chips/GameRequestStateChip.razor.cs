@@ -28,7 +28,7 @@ public class GameRequestStateChip : ComponentBase
         // Makes the wrapper reachable by keyboard focus.
         builder.AddAttribute(2, "tabindex", "0");
         builder.AddAttribute(3, "b-psh8xjy50n");
-        builder.OpenComponent<MudChip>(4);
+        builder.OpenComponent<MudChip<object>>(4);
         builder.AddComponentParameter(5, "Disabled", Disabled);
         // The whole model is the chip's Value, so selection in an enclosing chip set matches on
         // the model.

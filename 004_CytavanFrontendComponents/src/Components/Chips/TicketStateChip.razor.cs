@@ -30,7 +30,7 @@ public class TicketStateChip : ComponentBase
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", "ticket-chip-wrapper");
         builder.AddAttribute(2, "b-6r7bkcmjid");
-        builder.OpenComponent<MudChip>(3);
+        builder.OpenComponent<MudChip<object>>(3);
         builder.AddComponentParameter(4, "Value", Model);
         builder.AddComponentParameter(5, "Style", ChipStyles);
         builder.AddComponentParameter(6, "Class", "mud-chip-status-filter");

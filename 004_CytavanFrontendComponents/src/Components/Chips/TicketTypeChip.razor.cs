@@ -25,7 +25,7 @@ public class TicketTypeChip : ComponentBase
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        builder.OpenComponent<MudChip>(0);
+        builder.OpenComponent<MudChip<object>>(0);
         builder.AddComponentParameter(1, "Value", TicketType);
         builder.AddComponentParameter(2, "Style", ChipStyles);
         builder.AddComponentParameter(3, "Class", ChipClass);

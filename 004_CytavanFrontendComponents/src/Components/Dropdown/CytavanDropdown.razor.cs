@@ -4,7 +4,7 @@ using MudBlazor;
 namespace Cytavan.FrontendComponents.Components.Dropdown;
 
 /// <include file='../../Documentation/CytavanDropdown.xml' path='doc/members/member[@name="T:CytavanDropdown`1"]/*' />
-public class CytavanDropdown<T> : MudSelect<T>
+public partial class CytavanDropdown<T> : MudSelect<T>
 {
     /// <include file='../../Documentation/CytavanDropdown.xml' path='doc/members/member[@name="P:CytavanDropdown`1.DisableVariant"]/*' />
     [Parameter]

@@ -3,7 +3,7 @@ using MudBlazor;
 namespace Cytavan.FrontendComponents.Components.Dropdown;
 
 /// <include file='../../Documentation/CytavanDropdownItem.xml' path='doc/members/member[@name="T:CytavanDropdownItem`1"]/*' />
-public class CytavanDropdownItem<T> : MudSelectItem<T>
+public partial class CytavanDropdownItem<T> : MudSelectItem<T>
 {
     private const string DropdownItemClass
         = " cytavan-dropdown-item cytavan-dropdown-item-underline";

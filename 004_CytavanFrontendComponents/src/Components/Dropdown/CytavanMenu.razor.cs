@@ -3,7 +3,7 @@ using MudBlazor;
 namespace Cytavan.FrontendComponents.Components.Dropdown;
 
 /// <include file='../../Documentation/CytavanMenu.xml' path='doc/members/member[@name="T:CytavanMenu"]/*' />
-public class CytavanMenu : MudMenu
+public partial class CytavanMenu : MudMenu
 {
     private const string MenuClass
         = "cytavan-menu";

@@ -3,7 +3,7 @@ using MudBlazor;
 namespace Cytavan.FrontendComponents.Components.Dropdown;
 
 /// <include file='../../Documentation/CytavanMenuItem.xml' path='doc/members/member[@name="T:CytavanMenuItem"]/*' />
-public class CytavanMenuItem : MudMenuItem
+public partial class CytavanMenuItem : MudMenuItem
 {
     private const string MenuItemClass
         = "list-item-dark cytavan-dropdown-item cytavan-dropdown-item-underline";

@@ -58,7 +58,12 @@ public partial class CytavanFilterItem : ComponentBase
     /// <summary>
     /// The instance of the rendered component.
     /// </summary>
-    private MudChip _chip { get; set; } = new();
+    private MudChip<object> _chip { get; set; } = new();
+
+    /// <summary>
+    /// The chip's selection as its chip set reports it.
+    /// </summary>
+    private bool _selected;
 
     /// <summary>
     /// The tab index of the chip.

@@ -65,7 +65,7 @@ public partial class CytavanFilterTab<T> : ComponentBase
     /// MudChipSet reports its selection as objects. Each value is cast back to T, so a chip whose
     /// value is not a T throws here.
     /// </summary>
-    private async Task SelectedValuesChangedAsync(ICollection<object> values)
+    private async Task SelectedValuesChangedAsync(IReadOnlyCollection<object> values)
     {
         // Stored locally so the badge count and the summary of the first three picks show the new
         // selection before the parent passes it back.
@@ -83,7 +83,7 @@ public partial class CytavanFilterTab<T> : ComponentBase
         // toggle the panel. All other keys are ignored.
         if (args.Code == "Enter" || args.Code == "NumpadEnter")
         {
-            _panelRef!.ToggleExpansion();
+            _panelRef!.ToggleExpansionAsync();
         }
     }
 }

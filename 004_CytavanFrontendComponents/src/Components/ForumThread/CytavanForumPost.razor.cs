@@ -3,6 +3,7 @@ using Microsoft.Extensions.Localization;
 using Cytavan.Models.Forum;
 using System.Threading.Tasks;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using System;
 
 namespace Cytavan.FrontendComponents.Components.ForumThread;

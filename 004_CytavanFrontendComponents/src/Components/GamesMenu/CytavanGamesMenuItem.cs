@@ -8,7 +8,7 @@ namespace Cytavan.FrontendComponents.Components.GamesMenu;
 /// Repeated parameter sets would otherwise append the class again. The leading space in the
 /// constant keeps it apart from any classes already set.
 /// </summary>
-public class CytavanGamesMenuItem : MudListItem
+public class CytavanGamesMenuItem : MudListItem<object>
 {
     private const string GamesMenuItemClass = " cytavan-games-menu-item";
 
@@ -22,7 +22,7 @@ public class CytavanGamesMenuItem : MudListItem
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        builder.OpenComponent<MudListItem>(0);
+        builder.OpenComponent<MudListItem<object>>(0);
         builder.AddComponentParameter(1, "Class", Class);
         builder.AddComponentParameter(2, "tabindex", "-1");
         builder.AddComponentParameter(3, "ChildContent", (RenderFragment)(child => child.AddContent(4, ChildContent)));

@@ -143,7 +143,7 @@ public class CytavanGamesMenuTab : ComponentBase
 
         builder.CloseElement();
 
-        builder.OpenComponent<MudList>(31);
+        builder.OpenComponent<MudList<object>>(31);
         // While the menu is visible the hidden class is null, leaving only ListClass.
         builder.AddComponentParameter(32, "Class", _menuHiddenClass + " " + ListClass);
         builder.AddComponentParameter(33, "ChildContent", (RenderFragment)(list => list.AddContent(34, ChildContent)));

@@ -100,7 +100,7 @@ public class GameRequestInfoOverlay : ComponentBase
         builder.AddAttribute(14, "class", "game-request-info-overlay__content__game-info__stats");
         // Rejected requests show no vote count. The numbers 15 to 19 stay reserved whether or not
         // this block renders, so later elements keep stable sequence numbers.
-        if (GameRequest.RequestState != GameRequestStates.Rejected)
+        if (GameRequest.RequestState != GameRequestStates.NotPossible)
         {
             builder.OpenComponent<MudStack>(15);
             builder.AddComponentParameter(16, "Spacing", 6);
@@ -234,7 +234,7 @@ public class GameRequestInfoOverlay : ComponentBase
         // A rejected request with a reason shows the reason text instead of the state explanation.
         // The return stops both from rendering. If GameTitle is null, the description area stays
         // empty.
-        if (GameRequest.RequestReason.HasValue && GameRequest.RequestState == GameRequestStates.Rejected && GameRequest.GameTitle != null)
+        if (GameRequest.RequestReason.HasValue && GameRequest.RequestState == GameRequestStates.NotPossible && GameRequest.GameTitle != null)
         {
             builder.OpenComponent<CytavanPlainText>(0);
             builder.AddAttribute(1, "ChildContent", (RenderFragment)(content =>

@@ -2,8 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 using MudBlazor;
-using Cytavan.FrontendComponents.Components.Buttons;
-using Cytavan.FrontendComponents.Components.Texts;
 using Cytavan.Models.Payment;
 
 namespace Cytavan.FrontendComponents.Components.PricingTabs;

@@ -1,0 +1,16 @@
+using System.Text.RegularExpressions;
+
+namespace Cytavan.Models.Constants;
+
+/// <summary>Account rules shared by client and server.</summary>
+public static class AccountConstants
+{
+    public static readonly int MinUsernameLength = 3;
+    public static readonly int MaxUsernameLength = 20;
+
+    /// <summary>One @, no blanks, and a dot in the domain part.</summary>
+    public static readonly Regex EmailRegex = new(@"^[^@\s]+@[^@\s]+\.[^@\s]+$", RegexOptions.Compiled);
+
+    /// <summary>A user whose LastSeenClientPrivacyVersion is lower sees the privacy update notice.</summary>
+    public static readonly int LatestPrivacyVersionClient = 1;
+}

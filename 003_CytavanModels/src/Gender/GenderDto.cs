@@ -1,0 +1,8 @@
+namespace Cytavan.Models.Gender;
+
+/// <summary>A gender with its name in the requested language.</summary>
+public class GenderDto
+{
+    public long Id { get; set; }
+    public string Name { get; set; }
+}
