@@ -22,6 +22,7 @@ public static partial class MauiProgram
         AppContext.SetSwitch("BlazorWebView.AppHostAddressAlways0000", true);
     }
 
+#if WINDOWS
     private static void AppInstance_Activated(object sender, Microsoft.Windows.AppLifecycle.AppActivationArguments activationArgs)
     {
         // Handle activation in the existing CYTAVAN instance.
@@ -51,6 +52,7 @@ public static partial class MauiProgram
 
         MauiNavigatorService.SetUrl(uri.PathAndQuery);
     }
+#endif
 
     internal static void RequestQuitWithoutClosePrompt()
     {

@@ -17,4 +17,16 @@ public enum VoucherErrors
     VoucherFromGroupAlreadyRedeemedByUser = 9,
     CannotReserveItemVoucher = 10,
     MembershipCheaperThanDiscount = 11,
+    CodeNotFound = VoucherIsInvalid,
+    CodeNotApplicable = VoucherCannotBeRedeemedByUser,
+    GiftCardNotApplicable = VoucherCannotBeRedeemedForMembership,
+    CodeNotActive = VoucherIsInactive,
+    MaxCodeUsed = VoucherReachedMaximumUsages,
+    CodeAlreadyRedeemed = VoucherAlreadyRedeemedByUser,
+    GiftCardAlreadyRedeemed = VoucherFromGroupAlreadyRedeemedByUser,
+    DiscountNotAvailable = MembershipCheaperThanDiscount,
+    CodeExpired = 12,
+    EndDateReached = 13,
+    NoError = 14,
+    Default = 15
 }

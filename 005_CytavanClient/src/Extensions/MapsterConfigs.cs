@@ -14,7 +14,7 @@ public static class MapsterConfigs
     {
         // Applies to every mapping. It trims each string written to a destination, so a
         // whitespace-only value becomes empty, and null stays null because of the ?. operator.
-        TypeAdapterConfig.GlobalSettings.Default.AddDestinationTransform<string>(x => x?.Trim());
+        TypeAdapterConfig.GlobalSettings.Default.AddDestinationTransform((string x) => x != null ? x.Trim() : null);
 
         // The names differ, so Newsletter has to be mapped to SignUp explicitly.
         TypeAdapterConfig<UserDto, UserEditDto>.NewConfig()

@@ -6,7 +6,7 @@ namespace Cytavan.Client.Helpers;
 
 public static class ExceptionHelpers
 {
-    public static string GetExceptionMessage(Exception exception, string functionName)
+    public static string GetExceptionMessage(this Exception exception, string functionName)
     {
         string message = $"Exception thrown in {functionName} at {DateTime.UtcNow} UTC'.\n\n";
         message += $"Exception: {exception.Message.Replace("{", "{{").Replace("}", "}}")}\n";

@@ -150,7 +150,7 @@ public class AccountBasicInfoClientService : IAccountBasicInfoClientService
     /// Redeems a voucher and returns the reward.
     /// </summary>
     /// <returns>A VoucherRedemptionResultDto on success. Common error is "KeyNotFound"</returns>
-    public async Task<(VoucherRedemptionResultDto Result, string? Error)> RedeemVoucherAsync(string code)
+    public async Task<(VoucherRedemptionResultDto voucherRedemptionResult, string? errorMessage)> RedeemVoucherAsync(string code)
     {
         // Every failure comes back as an error string with an empty result object, never as an
         // exception.

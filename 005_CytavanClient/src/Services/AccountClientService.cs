@@ -9,7 +9,6 @@ using Cytavan.Client.Services.Interfaces;
 using Cytavan.Models.User;
 using System.Net.Http.Headers;
 using FluentValidation;
-using Microsoft.Maui.Devices.Sensors;
 using Cytavan.Client.Data.Objects;
 
 namespace Cytavan.Client.Services;
@@ -149,6 +148,8 @@ public class AccountClientService : IAccountClientService
     {
         await _apiUserClient.CancelSubscriptionAsync();
     }
+
+    public async Task DeleteUserAsync() => await _apiUserClient.DeleteUserAsync();
 
     /// <summary>
     /// General purpose method for updating and validating the user object.

@@ -13,7 +13,6 @@ using Cytavan.Client.Data.Constants;
 using Cytavan.Client.Data.Enums;
 using Cytavan.Client.Data.Matomo;
 using Cytavan.Client.Data.Objects;
-using Cytavan.Client.Data.Responses;
 using Cytavan.Client.Extensions;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Services.Authentication;

@@ -14,13 +14,9 @@ using Cytavan.Client.Extensions;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
-using Cytavan.FrontendComponents.Models;
 using Cytavan.Models;
 using Cytavan.Models.Enums;
-using Cytavan.Models.FilterModels;
 using Cytavan.Models.Game;
-using Cytavan.Models.Games;
-using Cytavan.Models.MainAppService;
 
 namespace Cytavan.Client.Services;
 

@@ -6,7 +6,6 @@ using Cytavan.Client.Data.Objects;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
-using Cytavan.Models.Identity;
 using Cytavan.Models.Statistics;
 using System.Text.Json.Nodes;
 
@@ -80,7 +79,7 @@ public class UserProfileStorageService :
         }
     }
 
-    public override async Task<UserProfile> LoadAsync(bool tryFetchingFromApi = true)
+    public override async Task<UserProfile> LoadAsync(bool includeFiles = true)
     {
         var profile = await base.LoadAsync();
         // A counter below 1 or a missing reset time resets the survey overlay state as well.

@@ -55,6 +55,8 @@ public class LoginLayout : LayoutComponentBase, IDisposable
         builder.AddMarkupContent(4, "\r\n");
         builder.OpenComponent<MudSnackbarProvider>(5);
         builder.CloseComponent();
+        builder.OpenComponent<MudPopoverProvider>(18);
+        builder.CloseComponent();
         builder.AddMarkupContent(6, "\r\n\r\n");
 
         builder.OpenComponent<MudLayout>(7);

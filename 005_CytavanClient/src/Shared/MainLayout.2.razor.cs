@@ -14,27 +14,16 @@ using Microsoft.JSInterop;
 using MudBlazor;
 using Cytavan.Client.Data.Objects;
 using Cytavan.Client.Data.Objects.Messages;
-using Cytavan.Client.Services.API;
 using Cytavan.Client.Services.Authentication;
-using Cytavan.Client.Services.Logging;
-using Cytavan.Client.Services.Notifications;
-using Cytavan.Client.Services.Storage;
 using Cytavan.FrontendComponents;
 using Cytavan.FrontendComponents.Components;
 using Cytavan.Models.Achievements;
 using Cytavan.Models.Banners;
 using Cytavan.Models.Enums;
 using Cytavan.Models.Notifications;
-using Cytavan.Models.Search;
 using Cytavan.Models.User;
-using CYTAVAN.Views;
-using Cytavan.FrontendComponents.Enums;
-using Cytavan.Client.Resources.Strings;
 using Microsoft.AspNetCore.Components.Web;
 using Cytavan.Client.Pages;
-using Cytavan.Client.Pages.Authentication;
-using Cytavan.Client.Pages.Channel;
-using Cytavan.Client.Pages.Feed;
 
 #if WINDOWS
 using Windows;
@@ -85,7 +74,7 @@ public partial class MainLayout : LayoutComponentBase, IAsyncDisposable
     /// When the Achievement overlay is open, this is the content div in the MudPopover.
     /// </summary>
     /// <param name="builder"></param>
-    private void RenderAchievementOverlay(RenderTreeBuilder builder)
+    private void AchievementUnlockedOverlayBody(RenderTreeBuilder builder)
     {
         // First we want to only show the ones that haven't been notified yet
         var newlyUnlockedAchievements = (CytavanClientAuthenticationStateProvider.CurrentUser?.UnlockedAchievements ?? []).Where(ua => !ua.HasBeenNotified).OrderByDescending(a => a.AchievementLevel).ThenByDescending(a => a.UnlockedDate).ToList();

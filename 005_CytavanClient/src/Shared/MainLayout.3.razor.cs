@@ -4,7 +4,6 @@ using MobileAppConnectivity;
 using Cytavan.Client.Data.Objects;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
-using Cytavan.Client.Services.Sync;
 using Cytavan.Models.Constants;
 
 namespace Cytavan.Client.Shared;
@@ -15,7 +14,7 @@ public partial class MainLayout : LayoutComponentBase, IAsyncDisposable
     /// Returns true at most once per profile: the seen flag is saved before returning true, so
     /// every later call returns false.
     /// </summary>
-    private async Task<bool> CheckIfUserNeedsToSign()
+    private async Task<bool> OverlayPreconditionSkinSurveyAsync()
     {
         var user = CytavanClientAuthenticationStateProvider.CurrentUser;
 

@@ -129,7 +129,7 @@ public partial class MainLayout : LayoutComponentBase, IAsyncDisposable
     /// This is read from the static AuthStateService on each access. It is false when no user is
     /// signed in.
     /// </summary>
-    private static bool _hasActiveMembership => AuthStateService.CurrentUser?.AccountType == AccountTypes.EliteMember;
+    private static bool _hasActiveMembership => CytavanClientAuthenticationStateProvider.CurrentUser?.AccountType == AccountTypes.EliteMember;
     
     private string _pricingMenuTooltipText => _localizer[_hasActiveMembership ? "client_mainmenu_tooltip_active_premium" : "client_mainmenu_tooltip_pricing"];
 

@@ -43,6 +43,8 @@ public partial class MainLayout : LayoutComponentBase, IAsyncDisposable
         builder.AddMarkupContent(4, "\r\n");
         builder.OpenComponent<MudSnackbarProvider>(5);
         builder.CloseComponent();
+        builder.OpenComponent<MudPopoverProvider>(944);
+        builder.CloseComponent();
         builder.AddMarkupContent(6, "\r\n\r\n");
 
         // Cascades this instance under the name "Layout". Descendants need a cascading parameter

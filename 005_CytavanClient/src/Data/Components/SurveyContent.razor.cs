@@ -15,6 +15,7 @@ using Cytavan.Client.Services.Authentication;
 using Cytavan.FrontendComponents.Components;
 using Cytavan.Models;
 using Cytavan.Models.Constants;
+using SurveyConstants = Cytavan.Models.Constants.SurveyConstants;
 using Cytavan.Models.Vouchers;
 using System.Net.Http;
 using System.Threading.Tasks;

@@ -7,4 +7,6 @@ public enum ItemUpdateStatus
 {
     New,
     Update,
+    NewItem = New,
+    ItemUpdated = Update
 }

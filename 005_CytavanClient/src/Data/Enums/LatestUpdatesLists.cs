@@ -11,4 +11,5 @@ public enum LatestUpdatesLists
 
     /// <summary>Games that have released since the user hasn't logged in.</summary>
     NewGames,
+    Favorites = YourGames
 }

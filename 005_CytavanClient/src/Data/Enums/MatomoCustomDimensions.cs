@@ -8,5 +8,6 @@ public enum MatomoCustomDimensions
     Skin = 1,
     Language = 2,
     SidebarState = 3,
-    AccountStatus = 4
+    AccountStatus = 4,
+    SubscriptionType = AccountStatus
 }

@@ -12,4 +12,5 @@ public enum SurveyStatus
     Finished,
     Submitted,
     NotFound,
+    Unpublished = NotFound
 }

@@ -16,8 +16,6 @@ namespace Cytavan.Client.Data.Objects
 
         public string? Line2 { get; set; }
 
-        public GameType Type { get; set; }
-
         public string? LogoContentType { get; set; }
 
         public string? LogoBase64Content { get; set; }
@@ -34,5 +32,25 @@ namespace Cytavan.Client.Data.Objects
         public GameStatus GameStatus { get; set; }
 
         public int ViewCount { get; set; }
+
+        public string? CoverUri { get; set; }
+
+        public int CheatCount { get; set; }
+
+        public bool IsInstalled { get; set; }
+
+        public DateTime? Updated { get; set; }
+
+        public List<long> PlatformIds { get; set; } = [];
+
+        public DateTime? GamePassStartDate { get; set; }
+
+        public DateTime? GamePassEndDate { get; set; }
+
+        public GameRequestStates? RequestStatus { get; set; }
+
+        public string? Version { get; set; }
+
+        public Cytavan.Client.Data.Enums.ItemUpdateStatus? UpdateStatus { get; set; }
     }
 }

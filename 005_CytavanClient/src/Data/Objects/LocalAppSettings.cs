@@ -1,7 +1,6 @@
 using MessagePack;
 using Cytavan.Client.Data.Constants;
 using Cytavan.Client.Data.Enums;
-using Cytavan.Client.Data.Enums.MessagePack;
 
 namespace Cytavan.Client.Data.Objects;
 

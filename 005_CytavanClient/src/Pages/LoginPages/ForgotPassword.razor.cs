@@ -50,7 +50,7 @@ public partial class ForgotPassword : ComponentBase
         await base.OnInitializedAsync();
 
         var language = ClientHelpers.MapLanguageCode(CultureInfo.CurrentUICulture.Name);
-        _forgotPasswordImageUri = await _imageClientService.GetImageUriAsync(MauiAsset.EnterEmail, language);
+        _forgotPasswordImageUri = await _imageClientService.GetImageUriAsync((long)Cytavan.Models.Enums.ClientImages.ForgotPasswordPageImage, language);
     }
 
     private bool AreInputsValid()

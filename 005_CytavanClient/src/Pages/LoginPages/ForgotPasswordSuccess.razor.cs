@@ -26,6 +26,6 @@ public partial class ForgotPasswordSuccess : ComponentBase
         var language = ClientHelpers.MapLanguageCode(CultureInfo.CurrentUICulture.Name);
         // Picks the sent-email image for the current UI culture; until this await completes, the
         // URI stays null.
-        _forgotImageUri = await _imageClientService.GetImageUriAsync(MauiAsset.EmailSent, language);
+        _forgotImageUri = await _imageClientService.GetImageUriAsync((long)Cytavan.Models.Enums.ClientImages.ForgotPasswordSuccessPageImage, language);
     }
 }

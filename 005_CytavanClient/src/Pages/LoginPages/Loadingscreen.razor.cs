@@ -302,7 +302,7 @@ public partial class Loadingscreen : IDisposable
                 // On a successful auto-login, the profile is downloaded, a sync runs if it is
                 // enabled, and the game list is broadcast. All of this happens before navigating
                 // to home.
-                if (loginResult == LoginResult.Success)
+                if (loginResult == Data.Enums.LoginResults.Success)
                 {
                     await _userProfileStorageService.DownloadUserProfileAsync(CytavanClientAuthenticationStateProvider.CurrentUser?.UserProfileDownloadLink);
                     // __________________________________________________________________________

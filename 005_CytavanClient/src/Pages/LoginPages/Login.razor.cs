@@ -116,7 +116,7 @@ namespace Cytavan.Client.Pages.LoginPages
             await base.OnInitializedAsync();
 
             // Only the normal games count is used from the returned tuple.
-            _gameCount = (await _gameClientService.GetGamesAndCheatsCountAsync()).normalGames;
+            _gameCount = (await _gameClientService.GetGamesAndCheatsCountAsync()).GamesCount;
             _freeGamesCount = await _gameClientService.GetFreeGamesCountAsnyc();
 
             double freeCheatCount = await _gameClientService.GetFreeCheatsCountAsync();
@@ -354,7 +354,7 @@ namespace Cytavan.Client.Pages.LoginPages
                 titleBuilder.AddContent(20, new MarkupString(_localizer["client_create_new_free_account_text"]))));
             builder.CloseComponent();
 
-            builder.OpenComponent<MudList>(22);
+            builder.OpenComponent<MudList<string>>(22);
             builder.AddComponentParameter(23, "Class", "info-panel");
             builder.AddAttribute(24, "ChildContent", (RenderFragment)(listBuilder =>
             {
@@ -598,6 +598,61 @@ namespace Cytavan.Client.Pages.LoginPages
             builder.AddComponentParameter(233, "DivClass", "mobile-full-width-btn");
             builder.AddComponentParameter(234, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseErrorOverlay));
             builder.CloseComponent();
+        }
+
+        private void RenderLinkAccountOverlayBody(RenderTreeBuilder builder)
+        {
+            builder.OpenElement(136, "div");
+            builder.AddAttribute(137, "class", "d-flex flex-column gap-4");
+            builder.AddAttribute(138, CssScope);
+
+            builder.OpenComponent<CytavanPlainText>(139);
+            builder.AddComponentParameter(140, "Typo", Typo.h3);
+            builder.AddAttribute(141, "ChildContent", (RenderFragment)RenderLinkAccountOverlayTitle);
+            builder.CloseComponent();
+
+            // The provider's name, e.g. "Google", is put into the explanation.
+            builder.OpenComponent<CytavanPlainText>(145);
+            builder.AddAttribute(146, "ChildContent", (RenderFragment)(textBuilder =>
+                textBuilder.AddContent(147, new MarkupString(_localizer["link_account_overlay_text", CapitalizeFirstLetter(_model.Scheme)]))));
+            builder.CloseComponent();
+
+            builder.OpenComponent<CytavanInput<string>>(149);
+            builder.AddComponentParameter(150, "InputLabel", (string)_localizer["login_input_username_lbl_text"]);
+            builder.AddComponentParameter(151, "Value", _model.LoginName);
+            builder.AddComponentParameter(152, "Disabled", true);
+            builder.CloseComponent();
+
+            builder.OpenComponent<CytavanInput<string>>(156);
+            builder.AddComponentParameter(157, "CytavanInputType", (InputType?)InputType.Password);
+            builder.AddComponentParameter(158, "InputLabel", (string)_localizer["login_input_password_lbl_text"]);
+            builder.AddComponentParameter(159, "Immediate", true);
+            builder.AddComponentParameter(160, "Value", _model.Password);
+            builder.AddComponentParameter(161, "ValueChanged", EventCallback.Factory.Create<string>(this, OnLinkAccountPasswordChanged));
+            builder.CloseComponent();
+
+            if (!string.IsNullOrEmpty(_errorMessage))
+            {
+                builder.OpenComponent<CytavanPlainText>(164);
+                builder.AddComponentParameter(165, "Class", "login-container__error-summary");
+                builder.AddAttribute(166, "ChildContent", (RenderFragment)RenderLinkAccountOverlayError);
+                builder.CloseComponent();
+            }
+
+            builder.OpenComponent<MudLink>(170);
+            builder.AddComponentParameter(171, "Href", "/forgot-password");
+            builder.AddComponentParameter(172, "Typo", Typo.subtitle2);
+            builder.AddAttribute(173, "ChildContent", (RenderFragment)RenderLinkAccountOverlayForgotPasswordText);
+            builder.CloseComponent();
+
+            RenderLinkAccountOverlaySignInButton(builder);
+
+            builder.OpenComponent<CytavanPlainText>(202);
+            builder.AddComponentParameter(203, "Typo", Typo.caption);
+            builder.AddAttribute(204, "ChildContent", (RenderFragment)RenderLinkAccountOverlayLegalText);
+            builder.CloseComponent();
+
+            builder.CloseElement();
         }
 
         private void RenderLinkAccountOverlayTitle(RenderTreeBuilder builder)

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using MudBlazor;
@@ -414,13 +413,13 @@ public class Register : ComponentBase
         // stays true on success because the page is left with a full reload.
         var response = await _authenticationStateProvider.LoginExternalAsync(_model.HardwareProfileId, ExternalToken);
 
-        if (response == CytavanClientLoginResult.Success)
+        if (response == Data.Enums.LoginResults.Success)
         {
             // Download user profile after successful login
             await _userProfileStorageService.DownloadUserProfileAsync(CytavanClientAuthenticationStateProvider.CurrentUser?.UserProfileDownloadLink);
 
             // Load user with games and background data
-            var localDb = await _userProfileStorageService.LoadAsync(forceRefresh: true);
+            var localDb = await _userProfileStorageService.LoadAsync(includeFiles: true);
             if (localDb.AppSettings.AutoSync)
                 await _gameCrawler.ExecuteAsync();
             var games = await _gameClientService.GetGamesForSearchAsync(_localizer);
@@ -460,10 +459,10 @@ public class Register : ComponentBase
 
                 var result = await _authenticationStateProvider.LoginAsync(_model.HardwareProfileId, _model.Username, _model.Password);
 
-                if (result == CytavanClientLoginResult.Success)
+                if (result == Data.Enums.LoginResults.Success)
                 {
                     // Load user with games and background data
-                    var localDb = await _userProfileStorageService.LoadAsync(forceRefresh: true);
+                    var localDb = await _userProfileStorageService.LoadAsync(includeFiles: true);
                     if (localDb.AppSettings.AutoSync)
                         await _gameCrawler.ExecuteAsync();
                     var games = await _gameClientService.GetGamesForSearchAsync(_localizer);

@@ -168,7 +168,7 @@ public class CytavanClientAuthenticationStateProvider : AuthenticationStateProvi
     /// With a null argument the profile is fetched from the API and the visitor id is set before
     /// the stamp is compared.
     /// </summary>
-    public async Task UpdateCurrentUser(UserDto? newUser)
+    public async Task UpdateCurrentUser(UserDto? newUser = null)
     {
         if (newUser == null)
         {

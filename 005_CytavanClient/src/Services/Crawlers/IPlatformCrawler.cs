@@ -7,5 +7,5 @@ internal interface IPlatformCrawler
     /// <summary>
     /// Each tuple pairs a found path with the platform it was found under.
     /// </summary>
-    Task<List<(string path, GamePlatforms platform)>> ExecuteAsync();
+    Task<List<(string appId, GamePlatforms GamePlatform)>> ExecuteAsync();
 }

@@ -15,7 +15,7 @@ internal partial class SteamCrawler : IPlatformCrawler
     /// Returns one entry per app manifest found; Name holds the numeric app id, not a title.
     /// Returns empty when the install path or the library manifest is missing.
     /// </summary>
-    public async Task<List<(string Name, GamePlatforms Platform)>> ExecuteAsync()
+    public async Task<List<(string appId, GamePlatforms GamePlatform)>> ExecuteAsync()
     {
         string? steamPath = null;
 
@@ -90,7 +90,7 @@ internal partial class SteamCrawler : IPlatformCrawler
                         m = appIdRegex.Match(filePath);
                         if (m.Success)
                         {
-                            installedApplicationIds.Add((m.Groups[1].Value, Models.Enums.GamePlatforms.Steam));
+                            installedApplicationIds.Add((m.Groups[1].Value, GamePlatforms.Steam));
                         }
                     }
                 }

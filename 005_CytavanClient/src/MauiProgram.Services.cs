@@ -1,0 +1,80 @@
+using Blazored.LocalStorage;
+using Blazored.Toast;
+using FluentValidation;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.Localization;
+using MobileAppConnectivity;
+using MudBlazor.Services;
+using OverlayConnectivity;
+using Cytavan.Client.Data.Objects;
+using Cytavan.Client.Data.Objects.Account;
+using Cytavan.Client.Extensions;
+using Cytavan.Client.Helpers;
+using Cytavan.Client.Services;
+using Cytavan.Client.Services.Authentication;
+using Cytavan.Client.Services.Interfaces;
+using Cytavan.Client.Validators;
+using TrainerLib;
+
+namespace Cytavan.Client;
+
+public static partial class MauiProgram
+{
+    /// <summary>
+    /// Registers every service the client's pages, layouts and services inject; the Windows head (CreateMauiApp)
+    /// and the stand-in host share it. The client is one user's desktop app, so its services are singletons:
+    /// state such as the signed-in user, the tour and the storage caches outlives a reload of the page.
+    /// </summary>
+    public static IServiceCollection AddCytavanClientServices(this IServiceCollection services)
+    {
+        MapsterConfigs.RegisterMapping();
+
+        services.AddMudServices();
+        services.AddBlazoredLocalStorage();
+        services.AddBlazoredToast();
+
+        // No resource files: a localizer returns the key it is asked for.
+        services.AddLocalization();
+        services.AddSingleton<IStringLocalizer>(sp => sp.GetRequiredService<IStringLocalizerFactory>().Create(typeof(MauiProgram)));
+
+        services.AddAuthorizationCore();
+        services.AddSingleton<CytavanClientAuthenticationStateProvider>();
+        services.AddSingleton<AuthenticationStateProvider>(sp => sp.GetRequiredService<CytavanClientAuthenticationStateProvider>());
+
+        // A new client per use carries the application id known at that moment; they share one handler.
+        services.AddTransient(_ => ClientHelpers.GetPooledHttpClient());
+        services.AddCytavanApiClientServices();
+
+        services.AddSingleton<IValidator<AccountDetailsEditModel>, AccountDetailsEditModelValidator>();
+        services.AddSingleton<IValidator<AccountUsernameEditModel>, AccountUsernameEditModelValidator>();
+        services.AddSingleton<IValidator<AccountPasswordEditModel>, AccountPasswordEditModelValidator>();
+        services.AddSingleton<IValidator<AccountBillingInfoEditModel>, AccountBillingInfoEditModelValidator>();
+        services.AddSingleton<IValidator<AchievementFrameEditModel>, AchievementFrameEditModelValidator>();
+        services.AddSingleton<IValidator<PublicProfileEditModel>, PublicProfileEditModelValidator>();
+
+        services.AddSingleton(sp => new SimpleStorageService<LocalAppSettings>("localappsettings.bin",
+            sp.GetService<ILogger<SimpleStorageService<LocalAppSettings>>>()));
+        services.AddSingleton(sp => new UserProfileStorageService("userprofile.bin",
+            sp.GetRequiredService<CytavanClientAuthenticationStateProvider>(), sp.GetService<ILogger<UserProfileStorageService>>()));
+        services.AddSingleton(sp => new SyncDataService("localdb.bin", sp.GetService<ILogger<SyncDataService>>()));
+
+        services.AddSingleton<AppServer>();
+        services.AddSingleton<OverlayServer>();
+        services.AddSingleton<ITrainerLibService, TrainerLibService>();
+        services.AddSingleton<IActiveGameService, ActiveGameService>();
+        services.AddSingleton<IGameClientService, GameClientService>();
+        services.AddSingleton<IGameRequestClientService, GameRequestClientService>();
+        services.AddSingleton<IAccountBasicInfoClientService, AccountBasicInfoClientService>();
+        services.AddSingleton<IAccountClientService, AccountClientService>();
+        services.AddSingleton<IAchievementService, AchievementService>();
+        services.AddSingleton<IImageClientService, ImageClientService>();
+        services.AddSingleton<IOverlayService, OverlayService>();
+        services.AddSingleton<HardwareInfoService>();
+        services.AddSingleton<GameCrawler>();
+        services.AddSingleton<ClientTourService>();
+        services.AddSingleton<ClientShutdownService>();
+        services.AddSingleton<ClientUpdateService>();
+
+        return services;
+    }
+}
