@@ -37,3 +37,18 @@ window.ShowPopoverOnKeyboardFocus = function (popover, trigger) {
 window.HidePopover = function (popover) {
     if (popover) popover.style.display = 'none';
 };
+
+// The client tour marks the cut-out elements of its current step and clears them when it ends.
+window.ClientTour = {
+    setStep: function (step) {
+        window.ClientTour.finish();
+        (step.cutOutElements || []).forEach(function (cutOut) {
+            document.querySelectorAll(cutOut.highlightedElementSelector || cutOut.elementSelector)
+                .forEach(function (element) { element.classList.add('client-tour-highlight'); });
+        });
+    },
+    finish: function () {
+        document.querySelectorAll('.client-tour-highlight')
+            .forEach(function (element) { element.classList.remove('client-tour-highlight'); });
+    }
+};
