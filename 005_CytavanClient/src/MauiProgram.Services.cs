@@ -64,6 +64,9 @@ public static partial class MauiProgram
         services.AddSingleton<IActiveGameService, ActiveGameService>();
         services.AddSingleton<IGameClientService, GameClientService>();
         services.AddSingleton<IGameRequestClientService, GameRequestClientService>();
+        services.AddSingleton<IForumService, ForumService>();
+        services.AddSingleton<IGamePlatformClientService, GamePlatformClientService>();
+        services.AddSingleton<IGamePlatformRequestService, GamePlatformRequestService>();
         services.AddSingleton<IAccountBasicInfoClientService, AccountBasicInfoClientService>();
         services.AddSingleton<IAccountClientService, AccountClientService>();
         services.AddSingleton<IAchievementService, AchievementService>();

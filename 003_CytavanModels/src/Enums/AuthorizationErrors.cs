@@ -8,5 +8,7 @@ public enum AuthorizationErrors
     BannedFromForum,
     BannedFromPostGameRequest,
     IsBanned = BannedFromForum,
-    IsTimeouted
+    IsTimeouted,
+    NotAuthorized,
+    AccessDenied
 }

@@ -12,5 +12,11 @@ public enum GameRequestErrors
     NotFound,
     NotRequestCreator,
     NotEnoughPoints,
-    AlreadyVotedOnRequest
+    AlreadyVotedOnRequest,
+    ThreadMinRequiredCategory,
+    ThreadMaxCategoriesExceeded,
+    PostNotFound,
+    AccessDenied,
+    GameAlreadyExists,
+    PendingRequestAlreadyExists
 }

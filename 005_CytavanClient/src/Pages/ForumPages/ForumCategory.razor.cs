@@ -11,10 +11,7 @@ using Cytavan.Client.Services;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.FrontendComponents.Components;
 using Cytavan.FrontendComponents.Components.ForumThread;
-using Cytavan.FrontendComponents.Utils;
 using Cytavan.Models.Forum;
-using Cytavan.Models.General;
-using static MudBlazor.CategoryTypes;
 
 namespace Cytavan.Client.Pages.ForumPages
 {

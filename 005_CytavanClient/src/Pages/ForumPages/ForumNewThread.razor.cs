@@ -95,7 +95,7 @@ public partial class ForumNewThread : ComponentBase
 
         if (newThreadResult.IsComplete)
         {
-            await _jsRuntime.TrackEvent(MatomoEventConstants.EventCategoryForum, MatomoEventConstants.EventActionCreatedThread);
+            await MatomoProviderJs.TrackEvent(_jsRuntime, MatomoEventConstants.EventCategoryForum, MatomoEventConstants.EventActionCreatedThread);
             _navigationManager.NavigateTo($"/forum/thread/{newThreadResult.Value?.Id}");
         }
         else if(newThreadResult.ErrorCode != null)

@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
+using Cytavan.Client.Data.Components;
 using Cytavan.Client.Data.Constants;
 using Cytavan.Client.Data.Matomo;
 using Cytavan.Client.Data.Objects.Abstractions;

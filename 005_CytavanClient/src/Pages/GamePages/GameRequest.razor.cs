@@ -2,11 +2,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
-using Cytavan.Client.Components.ClientPagination;
-using Cytavan.Client.Controls.Alerts;
 using Cytavan.Client.Data.Matomo;
 using Cytavan.Client.Helpers;
-using Cytavan.Client.Resources.GamePages;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.FrontendComponents.Components;
@@ -108,7 +105,7 @@ public partial class GameRequest : ComponentBase,
             .Split(",")
             .Where(s => Enum.TryParse<GameRequestStates>(s, out _))
             .Select(Enum.Parse<GameRequestStates>)
-            .Where(s => s != GameRequestStates.NotInterested)
+            .Where(s => s != GameRequestStates.AdminAbandoned)
             .Distinct()
             ?? Array.Empty<GameRequestStates>();
 
@@ -121,12 +118,12 @@ public partial class GameRequest : ComponentBase,
             OnSearchClick();
         else
         {
-            foreach (GameRequestStates stateValue in Enum.GetValues<GameRequestStates>())
+            foreach (GameRequestStates stateValue in Enum.GetValues<GameRequestStates>().Distinct())
             {
-                if (stateValue == GameRequestStates.NotInterested)
+                if (stateValue == GameRequestStates.AdminAbandoned)
                     continue;
 
-                _statusFilters.Add(new(stateValue, stateValue.GetColor()));
+                _statusFilters.Add(new(stateValue, EnumColorHelper.GetColor(stateValue)));
             }
         }
 
@@ -182,7 +179,7 @@ public partial class GameRequest : ComponentBase,
                         (!_filterModel.States.Any() ||
                         _filterModel.States.Any(st => gr.RequestState == st)) &&
                             gr.IsActive)
-            .OrderBy(gr => gr.RequestState == GameRequestStates.Fulfilled)
+            .OrderBy(gr => gr.RequestState == GameRequestStates.Completed)
             .ThenByDescending(gr => gr.VotesCount);
 
         _filteredGameRequestsPage = _filteredGameRequests

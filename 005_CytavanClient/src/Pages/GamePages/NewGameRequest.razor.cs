@@ -99,7 +99,7 @@ public partial class NewGameRequest
             {
                 // Only the first name-ascending hit is used; with no hit the overlay gets no
                 // redirect target.
-                var game = (await _gameService.GameSearchAsync(_jSRuntime, _model.GameName, null, null, GameSearchSort.NameAsc))
+                var game = (await _gameService.GameSearchAsync(_jSRuntime, _model.GameName, null, null, GameSearchSort.Alphabetical))
                     .FirstOrDefault();
 
                 if (game is not null)

@@ -13,8 +13,8 @@ using Cytavan.Client.Services.Interfaces;
 using Cytavan.FrontendComponents.Components;
 using Cytavan.FrontendComponents.Components.Overlays;
 using Cytavan.Models.Forum;
+using Cytavan.Models.Enums;
 using Microsoft.JSInterop;
-using Cytavan.Models.Dtos.Interfaces;
 using Cytavan.Models.User;
 
 namespace Cytavan.Client.Data.Components.Forum;
@@ -287,7 +287,7 @@ public class ForumCreateThread : ComponentBase
             EventCallback.Factory.Create<string>(this, OnNewThreadMessageChanged));
         builder.AddComponentParameter(35, "FileAttachmentEnabled", false);
         // Links are parsed unless the user has a Free account. Without a user, links are parsed.
-        builder.AddComponentParameter(36, "ParseLinks", CurrentUser == null || CurrentUser.AccountType != AccountType.Free);
+        builder.AddComponentParameter(36, "ParseLinks", CurrentUser == null || CurrentUser.AccountType != AccountTypes.Free);
         builder.AddComponentReferenceCapture(37, value => _newThreadRichTextEditor = (CytavanRichTextEditor)value);
         builder.CloseComponent();
 

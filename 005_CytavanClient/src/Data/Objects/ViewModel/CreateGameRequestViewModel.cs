@@ -2,8 +2,6 @@ using Cytavan.Models.Country;
 using Cytavan.Models.Enums;
 using Cytavan.Models.Extensions;
 using Cytavan.Models.Game;
-using Cytavan.Models.Validators;
-using Cytavan.Shared.Resources.Localizer;
 
 namespace Cytavan.Client.Data.Objects.ViewModel;
 
