@@ -68,6 +68,10 @@ public static partial class MauiProgram
         services.AddSingleton<IAccountClientService, AccountClientService>();
         services.AddSingleton<IAchievementService, AchievementService>();
         services.AddSingleton<IImageClientService, ImageClientService>();
+        services.AddScoped<IPaymentService, PaymentService>();
+        services.AddSingleton<PageEventsListener>();
+        services.AddSingleton<GuideClientService>();
+        services.AddSingleton<Cytavan.FrontendComponents.Helpers.EnumDisplayHelper>();
         services.AddSingleton<IOverlayService, OverlayService>();
         services.AddSingleton<HardwareInfoService>();
         services.AddSingleton<GameCrawler>();

@@ -8,5 +8,7 @@ public enum AccountTypes
 	Free =0,
 	Premium =1,
 	Team =2,
-	EliteMember = Premium
+	EliteMember = Premium,
+	Elite = Team,
+	Anonymous = -1
 }

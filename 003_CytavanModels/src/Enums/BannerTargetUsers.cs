@@ -11,5 +11,8 @@ public enum BannerTargetUsers
     Free = 1,
     Premium = 2,
     Team = 4,
-    All = -1
+    All = -1,
+    FreeUsers = Free,
+    PremiumUsers = Premium,
+    EliteUsers = Team
 }

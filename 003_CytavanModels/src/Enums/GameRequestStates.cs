@@ -13,5 +13,6 @@ public enum GameRequestStates : byte
     Undecided = Requested,
     NotPlayed = InProgress,
     Gave = NotPossible,
-    AdminAbandoned = 6
+    AdminAbandoned = 6,
+    Inactive = 7
 }

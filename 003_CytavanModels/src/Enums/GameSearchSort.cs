@@ -11,5 +11,8 @@ public enum GameSearchSort
     LatestGames,
     Name = Alphabetical,
     FeaturedGames = TopGames,
-    LatestUpdate = LatestGames
+    LatestUpdate = LatestGames,
+    MostRelevant = TopGames,
+    Relevance = TopGames,
+    GameNameAsc = Alphabetical
 }

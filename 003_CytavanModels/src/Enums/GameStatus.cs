@@ -10,5 +10,8 @@ public enum GameStatus
     Retired,
     Live = Available,
     Undecided = Requested,
-    Support = Requested
+    Support = Requested,
+    Released = Available,
+    Active = Available,
+    OnRequest = Requested
 }

@@ -1,8 +1,6 @@
 using Cytavan.Client.Data.Constants;
 using Cytavan.Client.Data.Components.Home;
 using Cytavan.Client.Services;
-using Cytavan.Client.TutorialSteps;
-using Cytavan.Frontend.Data.Factories;
 using Cytavan.Client.Data.Components;
 using Cytavan.Models.User;
 using FluentValidation;
@@ -10,8 +8,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Microsoft.AspNetCore.Components.WebView;
-using Microsoft.AspNetCore.Components.WebView.Maui;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
 using MudBlazor;
@@ -53,7 +49,7 @@ public class Home : ComponentBase
 
         if (firstRender)
         {
-            _selectedSkin = (await _profileService.LoadAsync(includeToken: true)).AppSettings.SkinInternalName;
+            _selectedSkin = (await _profileService.LoadAsync(includeFiles: true)).AppSettings.SkinInternalName;
             StateHasChanged();
         }
 

@@ -109,7 +109,7 @@ class GuideClientService
        }
        catch (Exception ex)
        {
-           _logger?.LogError("Error when starting game. {ErrorMessage}", ex.GetExceptionMessage());
+           _logger?.LogError("Error when starting game. {ErrorMessage}", ex.GetExceptionMessage(nameof(StartFetchingGuideDetails)));
        }
        finally
        {
@@ -142,7 +142,7 @@ class GuideClientService
         }
         catch (Exception ex)
         {
-            _logger?.LogError("Error when fetching guide details. {ErrorMessage}", ex.GetExceptionMessage());
+            _logger?.LogError("Error when fetching guide details. {ErrorMessage}", ex.GetExceptionMessage(nameof(FetchGuideDetails)));
         }
     }
 }

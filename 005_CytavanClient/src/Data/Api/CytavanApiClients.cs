@@ -46,7 +46,11 @@ public partial class CytavanApiLanguageClient(string baseUrl, HttpClient httpCli
     : CytavanApiClientBase(baseUrl, httpClient, authProvider);
 
 public partial class CytavanApiPaymentClient(string baseUrl, HttpClient httpClient, CytavanClientAuthenticationStateProvider? authProvider = null)
-    : CytavanApiClientBase(baseUrl, httpClient, authProvider);
+    : CytavanApiClientBase(baseUrl, httpClient, authProvider)
+{
+    public Task<SwaggerResponse<Cytavan.Models.Payment.SkinsPricingOverviewDto>> GetSkinsPricingAsync(CancellationToken cancellationToken = default) =>
+        SendAsync<Cytavan.Models.Payment.SkinsPricingOverviewDto>(HttpMethod.Get, ApiRoutes.SkinPricing, null, null, cancellationToken);
+}
 
 public partial class CytavanApiSyncClient(string baseUrl, HttpClient httpClient, CytavanClientAuthenticationStateProvider? authProvider = null)
     : CytavanApiClientBase(baseUrl, httpClient, authProvider)

@@ -10,20 +10,15 @@ using MudBlazor;
 using Cytavan.Client.Data.Models;
 using Cytavan.Client.Data.Objects;
 using Cytavan.Client.Helpers;
-using Cytavan.Client.Hubs;
 using Cytavan.Client.Services;
 using Cytavan.Client.Services.Authentication;
-using Cytavan.Client.Services.DataAccess;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.FrontendComponents.Components;
-using Cytavan.FrontendComponents.Dialogs;
 using Cytavan.FrontendComponents.Localization;
 using Cytavan.Models;
 using Cytavan.Models.Cheats;
 using Cytavan.Models.Constants;
-using Cytavan.Models.Games;
 using System.Threading.Tasks;
-using static Cytavan.Client.Data.Constants.ProfileConstants;
 
 namespace Cytavan.Client.Data.Components
 {

@@ -280,7 +280,7 @@ public partial class Favorites : ComponentBase
 
         _gameCrawlResult = await _gameCrawler.ExecuteAsync();
         // The event value is the number of games the scan found.
-        await MatomoProviderJs.TrackEvent(_jsRuntime, MatomoEventConstants.EventCategoryGeneral, MatomoEventConstants.EventActionSyncGames, name: null, value: _gameCrawlResult.FoundGameIds.Count);
+        await MatomoProviderJs.TrackEvent(_jsRuntime, MatomoEventConstants.EventCategoryGeneral, MatomoEventConstants.EventActionSyncGames, eventName: null, eventValue: _gameCrawlResult.FoundGameIds.Count);
 
         await Task.Delay(TimeSpan.FromSeconds(1));
         // _isSyncingGames is not reset here, because the user leaves this page.

@@ -215,7 +215,7 @@ public class NewGameUpdates : ComponentBase
             cell.AddComponentParameter(3, "Text",
                 GamePassDisplayHelper.GetTooltipText(_localizer, context.Item.GamePassStartDate,
                     context.Item.GamePassEndDate));
-            cell.AddComponentParameter(4, "Placement", Placement.Center);
+            cell.AddComponentParameter(4, "Placement", Placement.Top);
             cell.AddComponentParameter(5, "ChildContent", (RenderFragment)(tooltip =>
             {
                 tooltip.OpenElement(0, "span");

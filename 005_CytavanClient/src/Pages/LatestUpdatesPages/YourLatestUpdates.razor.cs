@@ -11,7 +11,6 @@ using Cytavan.Client.Helpers;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.FrontendComponents;
 using Cytavan.FrontendComponents.Components;
-using Cytavan.FrontendComponents.Constants.Enums;
 using Cytavan.Models.Enums;
 using Cytavan.Models.Game;
 using MudBlazor;

@@ -738,17 +738,17 @@ public class HomeComponent : ComponentBase, IDisposable
             // here falls back to HomeDefault.
             if (_selectedSkin == SkinNameConstants.GoldenDragonSkinInternalName)
             {
-                builder.OpenComponent<Skins.HomeGoldenDragon>(6);
+                builder.OpenComponent<HomeGoldenDragon>(6);
                 builder.CloseComponent();
             }
             else if (_selectedSkin == SkinNameConstants.WakeUpSamuraiSkinInternalName)
             {
-                builder.OpenComponent<Skins.HomeWakeUpSamurai>(7);
+                builder.OpenComponent<HomeWakeUpSamurai>(7);
                 builder.CloseComponent();
             }
             else if (_selectedSkin != SkinNameConstants.Holiday2024SkinInternalName)
             {
-                builder.OpenComponent<Skins.HomeDefault>(8);
+                builder.OpenComponent<HomeDefault>(8);
                 builder.CloseComponent();
             }
 
