@@ -68,7 +68,7 @@ public static partial class MauiProgram
         services.AddSingleton<IAccountClientService, AccountClientService>();
         services.AddSingleton<IAchievementService, AchievementService>();
         services.AddSingleton<IImageClientService, ImageClientService>();
-        services.AddScoped<IPaymentService, PaymentService>();
+        services.AddSingleton<IPaymentService, PaymentService>();
         services.AddSingleton<PageEventsListener>();
         services.AddSingleton<GuideClientService>();
         services.AddSingleton<Cytavan.FrontendComponents.Helpers.EnumDisplayHelper>();

@@ -33,9 +33,9 @@ public class GameExplore : ComponentBase
     /// </summary>
     private const string CssScope = "b-l5y1qh53es";
 
-    private ICollection<GamePlatformDto>? _platformSelected;
-    private ICollection<GameCategoryDto>? _genreSelected;
-    private ICollection<GameSearchSort>? _sortsSelected;
+    private ICollection<GamePlatformDto>? _platformSelected = Array.Empty<GamePlatformDto>();
+    private ICollection<GameCategoryDto>? _genreSelected = Array.Empty<GameCategoryDto>();
+    private ICollection<GameSearchSort>? _sortsSelected = [GameSearchSort.MostRelevant];
     private CytavanFilter _filter = null!;
     private List<string>? _genreIds;
     private List<string>? _platformIds;
@@ -71,11 +71,11 @@ public class GameExplore : ComponentBase
     {
         get => _platformCount + _genreCount;
     }
-    private List<GameTileClientDto>? _topGames { get; set; }
-    private List<GameTileClientDto>? _favouriteGames { get; set; }
-    private List<GameTileClientDto>? _latestGames { get; set; }
-    private List<GameTileClientDto>? _installedGames { get; set; }
-    private List<GameTileClientDto>? _freeGames { get; set; }
+    private List<GameTileClientDto>? _topGames { get; set; } = [];
+    private List<GameTileClientDto>? _favouriteGames { get; set; } = [];
+    private List<GameTileClientDto>? _latestGames { get; set; } = [];
+    private List<GameTileClientDto>? _installedGames { get; set; } = [];
+    private List<GameTileClientDto>? _freeGames { get; set; } = [];
     private GameExploreDefaultOverviewDto? _gameExploreDefaultOverviewDto { get; set; }
     protected override async Task OnInitializedAsync()
     {
