@@ -3,6 +3,9 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Cytavan.ApiServer;
 
+// The client keeps its sign-in state in statics, so test classes must not run at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Cytavan.Tests.Client;
 
 /// <summary>
