@@ -67,6 +67,11 @@ public static partial class MauiProgram
         services.AddSingleton<IForumService, ForumService>();
         services.AddSingleton<IGamePlatformClientService, GamePlatformClientService>();
         services.AddSingleton<IGamePlatformRequestService, GamePlatformRequestService>();
+        services.AddSingleton<PageEventsListener>();
+        services.AddSingleton<Cytavan.FrontendComponents.Helpers.EnumDisplayHelper>();
+        services.AddSingleton<Cytavan.FrontendComponents.Helpers.DatePresentationHelper>();
+        services.AddScoped<Cytavan.FrontendComponents.Services.QuillService>();
+        services.AddSingleton(_ => new Cytavan.FrontendComponents.Services.USEMSService(ClientHelpers.GetPooledHttpClient()));
         services.AddSingleton<IAccountBasicInfoClientService, AccountBasicInfoClientService>();
         services.AddSingleton<IAccountClientService, AccountClientService>();
         services.AddSingleton<IAchievementService, AchievementService>();
