@@ -77,9 +77,7 @@ public static partial class MauiProgram
         services.AddSingleton<IAchievementService, AchievementService>();
         services.AddSingleton<IImageClientService, ImageClientService>();
         services.AddSingleton<IPaymentService, PaymentService>();
-        services.AddSingleton<PageEventsListener>();
         services.AddSingleton<GuideClientService>();
-        services.AddSingleton<Cytavan.FrontendComponents.Helpers.EnumDisplayHelper>();
         services.AddSingleton<IOverlayService, OverlayService>();
         services.AddSingleton<HardwareInfoService>();
         services.AddSingleton<GameCrawler>();
