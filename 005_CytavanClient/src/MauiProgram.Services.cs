@@ -66,6 +66,7 @@ public static partial class MauiProgram
         services.AddSingleton<IGameRequestClientService, GameRequestClientService>();
         services.AddSingleton<IAccountBasicInfoClientService, AccountBasicInfoClientService>();
         services.AddSingleton<IAccountClientService, AccountClientService>();
+        services.AddSingleton<IPaymentService, PaymentService>();
         services.AddSingleton<IAchievementService, AchievementService>();
         services.AddSingleton<IImageClientService, ImageClientService>();
         services.AddSingleton<IOverlayService, OverlayService>();

@@ -8,5 +8,10 @@ namespace Cytavan.Models.Payment
         public string TotalPrice { get; set; }
         public string DurationDays { get; set; }
         public string BillingCycleWording { get; set; }
+        public string DurationText { get; set; }
+        public string BillingSummary { get; set; }
+        public int? SavePercentage { get; set; }
+        public bool IsBestValue { get; set; }
+        public bool IsRecurring { get; set; }
     }
 }

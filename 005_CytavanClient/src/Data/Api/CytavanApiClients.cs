@@ -9,6 +9,7 @@ using Cytavan.Models.Game;
 using Cytavan.Models.Guides;
 using Cytavan.Models.Hardware;
 using Cytavan.Models.Notifications;
+using Cytavan.Models.Payment;
 using Cytavan.Models.Statistics;
 using Cytavan.Models.Ticket;
 using Cytavan.Models.User;
@@ -46,7 +47,35 @@ public partial class CytavanApiLanguageClient(string baseUrl, HttpClient httpCli
     : CytavanApiClientBase(baseUrl, httpClient, authProvider);
 
 public partial class CytavanApiPaymentClient(string baseUrl, HttpClient httpClient, CytavanClientAuthenticationStateProvider? authProvider = null)
-    : CytavanApiClientBase(baseUrl, httpClient, authProvider);
+    : CytavanApiClientBase(baseUrl, httpClient, authProvider)
+{
+    public Task<SwaggerResponse<PricingOverviewDto>> GetPricingOverviewAsync(CancellationToken cancellationToken = default) =>
+        SendAsync<PricingOverviewDto>(HttpMethod.Get, ApiRoutes.PaymentPricing, null, null, cancellationToken);
+
+    public Task<SwaggerResponse<PaymentPrepareResponseDto>> PreparePaymentAsync(PreparePaymentDto body, CancellationToken cancellationToken = default) =>
+        SendAsync<PaymentPrepareResponseDto>(HttpMethod.Post, ApiRoutes.PaymentPrepare, body, null, cancellationToken);
+
+    public Task<SwaggerResponse<PaymentPrepareResponseDto>> UpdatePaymentAsync(UpdatePaymentDto body, CancellationToken cancellationToken = default) =>
+        SendAsync<PaymentPrepareResponseDto>(HttpMethod.Post, ApiRoutes.PaymentUpdate, body, null, cancellationToken);
+
+    public Task<SwaggerResponse<PaymentSetupResponseDto>> SetupPaymentAsync(PaymentSetupDto body, CancellationToken cancellationToken = default) =>
+        SendAsync<PaymentSetupResponseDto>(HttpMethod.Post, ApiRoutes.PaymentSetup, body, null, cancellationToken);
+
+    public Task<SwaggerResponse<VerifyPaymentResponseDto>> VerifyPaymentAsync(VerifyPaymentDto body, CancellationToken cancellationToken = default) =>
+        SendAsync<VerifyPaymentResponseDto>(HttpMethod.Post, ApiRoutes.PaymentVerify, body, null, cancellationToken);
+
+    public Task<SwaggerResponse<SkinsPricingOverviewDto>> GetSkinsPricingOverviewAsync(CancellationToken cancellationToken = default) =>
+        SendAsync<SkinsPricingOverviewDto>(HttpMethod.Get, ApiRoutes.SkinPricing, null, null, cancellationToken);
+
+    public Task<SwaggerResponse<SkinPaymentPrepareResponseDto>> PrepareSkinPaymentAsync(long skinId, CancellationToken cancellationToken = default) =>
+        SendAsync<SkinPaymentPrepareResponseDto>(HttpMethod.Post, Route(ApiRoutes.SkinPaymentPrepare, skinId), null, null, cancellationToken);
+
+    public Task<SwaggerResponse<SkinPaymentPrepareResponseDto>> UpdateSkinPaymentAsync(UpdateSkinPaymentDto body, CancellationToken cancellationToken = default) =>
+        SendAsync<SkinPaymentPrepareResponseDto>(HttpMethod.Post, ApiRoutes.SkinPaymentUpdate, body, null, cancellationToken);
+
+    public Task<SwaggerResponse<PaymentSetupResponseDto>> SetupSkinPaymentAsync(SkinPaymentSetupDto body, CancellationToken cancellationToken = default) =>
+        SendAsync<PaymentSetupResponseDto>(HttpMethod.Post, ApiRoutes.SkinPaymentSetup, body, null, cancellationToken);
+}
 
 public partial class CytavanApiSyncClient(string baseUrl, HttpClient httpClient, CytavanClientAuthenticationStateProvider? authProvider = null)
     : CytavanApiClientBase(baseUrl, httpClient, authProvider)

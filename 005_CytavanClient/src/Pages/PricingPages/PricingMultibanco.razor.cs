@@ -45,7 +45,7 @@ public partial class PricingMultibanco
 
         if (multibancoDto is null || !IsWebUrl(multibancoDto.VoucherURL))
         {
-            _navigationManager.NavigateTo($"/pricing?{nameof(InstagramLogin.ErrorCodeString)}={ErrorConstants.DefaultError}");
+            _navigationManager.NavigateTo($"/pricing?{nameof(Pricing.ErrorCodeString)}={ErrorConstants.DefaultError}");
             return;
         }
 

@@ -202,12 +202,12 @@ public class ClientPricingOverview : ComponentBase
             return;
         }
 
-        MembershipDto? monthly = FindMembership(Memberships.Monthly);
-        MembershipDto? threeMonths = FindMembership(Memberships.ThreeMonthly);
+        MembershipDto? monthly = FindMembership(Memberships.MonthlySub);
+        MembershipDto? threeMonths = FindMembership(Memberships.ThreeMonthSub);
         MembershipDto? yearlyRecurring =
-            FindMembership(Memberships.FourYearly);
+            FindMembership(Memberships.TwelveMonthSub);
         MembershipDto? yearlyNonRecurring =
-            FindMembership(Memberships.Yearly);
+            FindMembership(Memberships.TwelveMonth);
 
         // The plans are added in display order: recurring yearly (best value), three months, then
         // monthly. The one-time yearly plan is never added to the list and is only rendered in

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 using MudBlazor;
-using Cytavan.Client.Data.Components.Auth.Membership;
 using Cytavan.Client.Services;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.FrontendComponents.Components.PricingTabs;
