@@ -8,6 +8,7 @@ using MudBlazor.Services;
 using OverlayConnectivity;
 using Cytavan.Client.Data.Objects;
 using Cytavan.Client.Data.Objects.Account;
+using Cytavan.Client.Data.Objects.ViewModel;
 using Cytavan.Client.Extensions;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Services;
@@ -51,6 +52,8 @@ public static partial class MauiProgram
         services.AddSingleton<IValidator<AccountBillingInfoEditModel>, AccountBillingInfoEditModelValidator>();
         services.AddSingleton<IValidator<AchievementFrameEditModel>, AchievementFrameEditModelValidator>();
         services.AddSingleton<IValidator<PublicProfileEditModel>, PublicProfileEditModelValidator>();
+        services.AddSingleton<IValidator<BillingInfoViewModel>, BillingInfoViewModelValidator>();
+        services.AddSingleton<IValidator<VoucherRedemptionViewModel>, VoucherRedemptionViewModelValidator>();
 
         services.AddSingleton(sp => new SimpleStorageService<LocalAppSettings>("localappsettings.bin",
             sp.GetService<ILogger<SimpleStorageService<LocalAppSettings>>>()));
