@@ -8,6 +8,7 @@ using MudBlazor.Services;
 using OverlayConnectivity;
 using Cytavan.Client.Data.Objects;
 using Cytavan.Client.Data.Objects.Account;
+using Cytavan.Client.Data.Objects.ViewModel;
 using Cytavan.Client.Extensions;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Services;
@@ -51,6 +52,8 @@ public static partial class MauiProgram
         services.AddSingleton<IValidator<AccountBillingInfoEditModel>, AccountBillingInfoEditModelValidator>();
         services.AddSingleton<IValidator<AchievementFrameEditModel>, AchievementFrameEditModelValidator>();
         services.AddSingleton<IValidator<PublicProfileEditModel>, PublicProfileEditModelValidator>();
+        services.AddSingleton<IValidator<BillingInfoViewModel>, BillingInfoViewModelValidator>();
+        services.AddSingleton<IValidator<VoucherRedemptionViewModel>, VoucherRedemptionViewModelValidator>();
 
         services.AddSingleton(sp => new SimpleStorageService<LocalAppSettings>("localappsettings.bin",
             sp.GetService<ILogger<SimpleStorageService<LocalAppSettings>>>()));
@@ -74,6 +77,7 @@ public static partial class MauiProgram
         services.AddSingleton(_ => new Cytavan.FrontendComponents.Services.USEMSService(ClientHelpers.GetPooledHttpClient()));
         services.AddSingleton<IAccountBasicInfoClientService, AccountBasicInfoClientService>();
         services.AddSingleton<IAccountClientService, AccountClientService>();
+        services.AddSingleton<IPaymentService, PaymentService>();
         services.AddSingleton<IAchievementService, AchievementService>();
         services.AddSingleton<IImageClientService, ImageClientService>();
         services.AddSingleton<IPaymentService, PaymentService>();

@@ -30,6 +30,7 @@ public class StartAndSignInTests : ClientTestContext
     [Fact]
     public async Task Sign_in_accepts_the_right_password_and_refuses_a_wrong_one()
     {
+        await Auth.LogoutAsync();
         Assert.Equal(LoginResults.InvalidPassword, await Auth.LoginAsync(Hardware, "demo", "wrong#Pass1"));
         Assert.Null(CytavanClientAuthenticationStateProvider.CurrentUser);
         Assert.Equal(LoginResults.Success, await Auth.LoginAsync(Hardware, "demo", "Cytavan#Demo1"));
