@@ -74,6 +74,10 @@ public static partial class MauiProgram
         services.AddSingleton<ClientTourService>();
         services.AddSingleton<ClientShutdownService>();
         services.AddSingleton<ClientUpdateService>();
+        services.AddSingleton<IPaymentService, PaymentService>();
+        services.AddSingleton<IPatchnoteService, PatchnoteService>();
+        services.AddScoped<SoundService>();
+        services.AddScoped<IStorageAccessorClient, CookieStorageAccessorClient>();
 
         return services;
     }

@@ -7,6 +7,9 @@ public static class AccountConstants
 {
     public static readonly int MinUsernameLength = 3;
     public static readonly int MaxUsernameLength = 20;
+    public static readonly int MaxEmailAddressLength = 254;
+    public static readonly int BillingInfoMaxLength = 100;
+    public static readonly int ZipcodeMaxLength = 20;
 
     /// <summary>One @, no blanks, and a dot in the domain part.</summary>
     public static readonly Regex EmailRegex = new(@"^[^@\s]+@[^@\s]+\.[^@\s]+$", RegexOptions.Compiled);

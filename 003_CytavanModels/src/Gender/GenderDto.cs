@@ -5,4 +5,5 @@ public class GenderDto
 {
     public long Id { get; set; }
     public string Name { get; set; }
+    public List<TranslationDto>? Translations { get; set; }
 }

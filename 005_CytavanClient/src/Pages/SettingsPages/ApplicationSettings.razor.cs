@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using MudBlazor;
 using Cytavan.Client.Data.Components.Overlays;
+using Cytavan.Client.Data.Components.MyAccount.Application;
 using Cytavan.Client.Data.Components.Settings.Application;
 using Cytavan.Client.Data.Components.Settings.Profile;
 using Cytavan.Client.Data.Constants;

@@ -37,3 +37,9 @@ window.ShowPopoverOnKeyboardFocus = function (popover, trigger) {
 window.HidePopover = function (popover) {
     if (popover) popover.style.display = 'none';
 };
+
+window.PlaySound = function (src, volume) {
+    const audio = new Audio(src);
+    audio.volume = Math.min(Math.max(volume, 0), 1);
+    return audio.play().catch(() => { });
+};

@@ -1,6 +1,4 @@
 using Cytavan.Models.Country;
-using Cytavan.Models.Validators;
-using Cytavan.Shared.Resources.Localizer;
 
 
 

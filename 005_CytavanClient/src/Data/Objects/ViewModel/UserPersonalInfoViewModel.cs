@@ -1,8 +1,6 @@
 using Cytavan.Models.Enums;
 using Cytavan.Models.Extensions;
 using Cytavan.Client.Helpers;
-using Cytavan.Models.Validators;
-using Cytavan.Shared.Resources.Localizer;
 using System;
 using Cytavan.Models.Gender;
 namespace Cytavan.Client.Data.Objects.ViewModel;

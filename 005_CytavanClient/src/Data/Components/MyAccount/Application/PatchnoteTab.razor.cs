@@ -18,7 +18,7 @@ public class PatchnoteTab : Base.MyAccountTabComponent
     private List<ClientPatchnoteSyncDto> _patchnotes;
     
     [Inject] private IStringLocalizer _localizer { get; init; }
-    [Inject] private Services.Interfaces.IPatchnoteService _patchnoteService { get; init; }
+    [Inject] private Cytavan.Client.Services.Interfaces.IPatchnoteService _patchnoteService { get; init; }
 
     protected override async Task OnInitializedAsync()
     {

@@ -9,7 +9,6 @@ using Cytavan.Client.Data.Enums;
 using Cytavan.Client.Data.Matomo;
 using Cytavan.Client.Data.Objects;
 using Cytavan.Client.Data.Objects.Messages;
-using Cytavan.Client.Data.Objects.Responses;
 using Cytavan.Client.Data.Objects.ViewModel;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Services;
@@ -131,7 +130,7 @@ public partial class LanguageTab : SettingsEditTabComponent
               _userProfile.AppSettings.Language = selectedLanguage;
               await _profileService.SaveAsync(_userProfile);
 
-              await _activeGameService.RefreshCheatsAsync(doMatomoTracking: false);
+              await _activeGameService.RefreshCheatsAsync();
               return true;
        }
 

@@ -13,6 +13,7 @@ using Cytavan.Client.Extensions;
 using Cytavan.Client.Services;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.FrontendComponents.Components;
+using Cytavan.FrontendComponents.Components.Dropdown;
 using Cytavan.Models;
 using Cytavan.Models.Constants;
 using Cytavan.Models.Enums;
@@ -35,7 +36,7 @@ public class SkinTab : SettingsEditTabComponent
 
     private Cytavan.FrontendComponents.Components.CytavanOverlay _paymentErrorOverlay = null!;
     private Cytavan.Client.Data.Objects.UserProfile _userProfile = null!;
-    private List<IGrouping<int, UserSkinDto>> _skinGroups = null!;
+    private List<IGrouping<int, UserSkinDto>> _skinGroups = [];
     private UserSkinDto _selectedSkin = null!;
     private UserSkinDto _currentSkin = null!;
     private List<SkinPriceDto> _skinPrices = null!;
@@ -563,8 +564,8 @@ public class SkinTab : SettingsEditTabComponent
     {
         // The error code is matched against the full names of these two enum values. Any other
         // non-empty code gets the default header, text and buttons.
-        bool isBannedFromPaying = ErrorCodeString == EnumExtensions.GetFullName(PaymentSystemError.BannedFromPaying);
-        bool hasOpenDisputes = ErrorCodeString == EnumExtensions.GetFullName(PaymentSystemError.HasOpenDisputes);
+        bool isBannedFromPaying = ErrorCodeString == EnumExtensions.GetFullName(PaymentSystemError.BannedFromPurchase);
+        bool hasOpenDisputes = ErrorCodeString == EnumExtensions.GetFullName(PaymentSystemError.HasOpenDispute);
 
         builder.OpenElement(400, "div");
         builder.AddAttribute(401, "class", "d-flex align-center justify-center");

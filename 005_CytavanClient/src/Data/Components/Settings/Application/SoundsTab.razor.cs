@@ -51,7 +51,7 @@ namespace Cytavan.Client.Data.Components.Settings.Application
 
         private UserProfile _userProfile = null;
 
-        private Dictionary<string, bool> _skinsWithSoundPack = null;
+        private Dictionary<string, bool> _skinsWithSoundPack = new();
 
         private SoundsTabViewModel _model = new SoundsTabViewModel();
 

@@ -1,11 +1,9 @@
 #pragma warning disable CA1416
 
 using Cytavan.Client.Data.Constants;
-using Cytavan.Client.Data.Exceptions.Utils;
 using Cytavan.Client.Data.Matomo;
 using Cytavan.Client.Services;
 using Cytavan.Client.Services.Interfaces;
-using Cytavan.Models.Response;
 using System;
 using System.Threading.Tasks;
 

@@ -1,0 +1,31 @@
+using Bunit;
+using Microsoft.Extensions.DependencyInjection;
+using Cytavan.Client;
+using Cytavan.Client.Data.Components.Settings.Application;
+using Cytavan.Client.Pages.SettingsPages;
+using Cytavan.Client.Services;
+using Cytavan.Client.Services.Interfaces;
+using Cytavan.Tests.FrontendComponents;
+
+namespace Cytavan.Tests.Account;
+
+public class ApplicationSettingsTests : ComponentTestContext
+{
+    public ApplicationSettingsTests() => Services.AddCytavanClientServices();
+
+    [Fact]
+    public void Page_shows_every_tab_and_save_waits_for_an_edit()
+    {
+        Render<MudBlazor.MudPopoverProvider>();
+        var page = Render<ApplicationSettings>();
+        Assert.Equal(8, page.FindAll(".application-settings-title-icon").Count);
+        Assert.False(page.Instance.SettingsStateManager.IsContextModified);
+        Assert.True(page.FindComponent<LegalTab>().Instance.SaveChangesAsync().Result);
+    }
+
+    [Fact]
+    public async Task Skin_prices_of_a_signed_out_user_are_not_given()
+    {
+        Assert.Null(await Services.GetRequiredService<IPaymentService>().GetSkinsPricingOverviewAsync());
+    }
+}
