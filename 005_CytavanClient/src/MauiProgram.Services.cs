@@ -14,6 +14,7 @@ using Cytavan.Client.Services;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.Client.Validators;
+using Cytavan.Client.Data.Objects.ViewModel;
 using TrainerLib;
 
 namespace Cytavan.Client;
@@ -51,6 +52,10 @@ public static partial class MauiProgram
         services.AddSingleton<IValidator<AccountBillingInfoEditModel>, AccountBillingInfoEditModelValidator>();
         services.AddSingleton<IValidator<AchievementFrameEditModel>, AchievementFrameEditModelValidator>();
         services.AddSingleton<IValidator<PublicProfileEditModel>, PublicProfileEditModelValidator>();
+        services.AddSingleton<IValidator<UserPersonalInfoViewModel>, UserPersonalInfoViewModelValidator>();
+        services.AddSingleton<IValidator<BillingInfoViewModel>, BillingInfoViewModelValidator>();
+        services.AddSingleton<IValidator<VoucherRedemptionViewModel>, VoucherRedemptionViewModelValidator>();
+        services.AddSingleton<IValidator<ChangePasswordViewModel>, ChangePasswordViewModelValidator>();
 
         services.AddSingleton(sp => new SimpleStorageService<LocalAppSettings>("localappsettings.bin",
             sp.GetService<ILogger<SimpleStorageService<LocalAppSettings>>>()));
@@ -78,6 +83,7 @@ public static partial class MauiProgram
         services.AddSingleton<IPatchnoteService, PatchnoteService>();
         services.AddScoped<SoundService>();
         services.AddScoped<IStorageAccessorClient, CookieStorageAccessorClient>();
+        services.AddSingleton<Cytavan.FrontendComponents.Helpers.DatePresentationHelper>();
 
         return services;
     }

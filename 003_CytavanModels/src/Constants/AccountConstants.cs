@@ -10,6 +10,9 @@ public static class AccountConstants
     public static readonly int MaxEmailAddressLength = 254;
     public static readonly int BillingInfoMaxLength = 100;
     public static readonly int ZipcodeMaxLength = 20;
+    public static readonly int MaxAvatarFileSizeKiB = 2048;
+    public static readonly int MinimumRequiredNameChanges = 1;
+    public static readonly string AvatarDefaultPath = "avatars/default.webp";
 
     /// <summary>One @, no blanks, and a dot in the domain part.</summary>
     public static readonly Regex EmailRegex = new(@"^[^@\s]+@[^@\s]+\.[^@\s]+$", RegexOptions.Compiled);

@@ -49,6 +49,16 @@ public class UserEditDto
     [JsonPropertyName("avatar_frame_uri")]
     public string? AvatarFrameUri { get; set; }
 
+    [JsonPropertyName("password")]
+    public string? Password { get; set; }
+
+    [JsonPropertyName("old_password")]
+    public string? OldPassword { get; set; }
+
+    /// <summary>Base64 of the new avatar; an empty string removes it, null keeps it.</summary>
+    [JsonPropertyName("avatar_file_data")]
+    public string? AvatarFileData { get; set; }
+
     [JsonPropertyName("dont_show_trustpilot")]
     public bool DontShowTrustpilot { get; set; }
 }

@@ -24,7 +24,7 @@ public static class MapsterConfigs
         // these pairs at startup.
         TypeAdapterConfig<AccountDetailsEditModel, UserEditDto>.NewConfig();
         TypeAdapterConfig<AccountUsernameEditModel, UserEditDto>.NewConfig();
-        TypeAdapterConfig<AccountPasswordEditModel, UserEditDto>.NewConfig();
+        TypeAdapterConfig<AccountPasswordEditModel, UserEditDto>.NewConfig().Map(d => d.Password, s => s.NewPassword);
         TypeAdapterConfig<AccountBillingInfoEditModel, UserEditDto>.NewConfig();
 
         // Map the base GameRequestDto to GameExploreSearchResultDto

@@ -59,6 +59,6 @@ public class PublicProfileEditModelValidator : AbstractValidator<PublicProfileEd
 {
     public PublicProfileEditModelValidator()
     {
-        RuleFor(x => x.AvatarFileData).NotEmpty();
+        RuleFor(x => x.AvatarFileData).NotNull();
     }
 }

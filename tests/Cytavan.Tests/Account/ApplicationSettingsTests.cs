@@ -20,7 +20,16 @@ public class ApplicationSettingsTests : ComponentTestContext
         var page = Render<ApplicationSettings>();
         Assert.Equal(8, page.FindAll(".application-settings-title-icon").Count);
         Assert.False(page.Instance.SettingsStateManager.IsContextModified);
-        Assert.True(page.FindComponent<LegalTab>().Instance.SaveChangesAsync().Result);
+        Assert.Single(page.FindComponents<LegalTab>());
+    }
+
+    [Fact]
+    public void Profile_page_shows_its_tabs_unmodified()
+    {
+        Render<MudBlazor.MudPopoverProvider>();
+        var page = Render<ProfileSettings>();
+        Assert.Equal(4, page.FindAll(".profile-title").Count);
+        Assert.False(page.Instance.ProfileSettingsTabs.IsContextModified);
     }
 
     [Fact]

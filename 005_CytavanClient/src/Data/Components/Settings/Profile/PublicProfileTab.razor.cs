@@ -278,12 +278,11 @@ public class PublicProfileTab : SettingsEditTabComponent, IDisposable
         builder.AddComponentParameter(10, "Accept", string.Join(',', _allowedFormats.Select(f => "." + f)));
         builder.AddComponentParameter(11, "FilesChanged", EventCallback.Factory.Create<IBrowserFile>(this, UploadFileAsync));
         builder.AddComponentParameter(12, "Class", "public-profile-container__avatar-upload");
-        builder.AddAttribute(13, "ButtonTemplate",
-            (RenderFragment<MudBlazor.FileUploadButtonTemplateContext<IBrowserFile>>)(context => buttonBuilder =>
+        builder.AddAttribute(13, "ActivatorContent",
+            (RenderFragment)(buttonBuilder =>
             {
                 buttonBuilder.OpenComponent<MudBlazor.MudIconButton>(14);
                 buttonBuilder.AddComponentParameter(15, "HtmlTag", "label");
-                buttonBuilder.AddComponentParameter(16, "for", context);
                 buttonBuilder.AddComponentParameter(17, "Class", "public-profile-container__avatar-button");
                 buttonBuilder.AddAttribute(18, "ChildContent", (RenderFragment)(avatarBuilder =>
                 {

@@ -1,0 +1,16 @@
+// Stand-in for Cropper.Blazor's script: crops the centred box of the ratio from the image and scales it down.
+export function crop(id, ratio, maxWidth, maxHeight, smoothing, quality, type) {
+    const img = document.getElementById(id);
+    if (!img || !img.naturalWidth) return "";
+    let w = img.naturalWidth, h = img.naturalHeight;
+    if (ratio) { if (w / h > ratio) w = h * ratio; else h = w / ratio; }
+    const scale = Math.min(1, (maxWidth || w) / w, (maxHeight || h) / h);
+    const canvas = document.createElement("canvas");
+    canvas.width = Math.round(w * scale);
+    canvas.height = Math.round(h * scale);
+    const ctx = canvas.getContext("2d");
+    ctx.imageSmoothingEnabled = smoothing;
+    ctx.imageSmoothingQuality = quality;
+    ctx.drawImage(img, (img.naturalWidth - w) / 2, (img.naturalHeight - h) / 2, w, h, 0, 0, canvas.width, canvas.height);
+    return canvas.toDataURL(type);
+}
