@@ -15,6 +15,7 @@ using Cytavan.Client.Services;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.Client.Validators;
+using Cytavan.Client.Data.Objects.ViewModel;
 using TrainerLib;
 
 namespace Cytavan.Client;
@@ -54,6 +55,8 @@ public static partial class MauiProgram
         services.AddSingleton<IValidator<PublicProfileEditModel>, PublicProfileEditModelValidator>();
         services.AddSingleton<IValidator<BillingInfoViewModel>, BillingInfoViewModelValidator>();
         services.AddSingleton<IValidator<VoucherRedemptionViewModel>, VoucherRedemptionViewModelValidator>();
+        services.AddSingleton<IValidator<UserPersonalInfoViewModel>, UserPersonalInfoViewModelValidator>();
+        services.AddSingleton<IValidator<ChangePasswordViewModel>, ChangePasswordViewModelValidator>();
 
         services.AddSingleton(sp => new SimpleStorageService<LocalAppSettings>("localappsettings.bin",
             sp.GetService<ILogger<SimpleStorageService<LocalAppSettings>>>()));
@@ -80,7 +83,6 @@ public static partial class MauiProgram
         services.AddSingleton<IPaymentService, PaymentService>();
         services.AddSingleton<IAchievementService, AchievementService>();
         services.AddSingleton<IImageClientService, ImageClientService>();
-        services.AddSingleton<IPaymentService, PaymentService>();
         services.AddSingleton<GuideClientService>();
         services.AddSingleton<IOverlayService, OverlayService>();
         services.AddSingleton<HardwareInfoService>();
@@ -88,6 +90,9 @@ public static partial class MauiProgram
         services.AddSingleton<ClientTourService>();
         services.AddSingleton<ClientShutdownService>();
         services.AddSingleton<ClientUpdateService>();
+        services.AddSingleton<IPatchnoteService, PatchnoteService>();
+        services.AddScoped<SoundService>();
+        services.AddScoped<IStorageAccessorClient, CookieStorageAccessorClient>();
 
         return services;
     }

@@ -28,6 +28,7 @@ public static class SkinNameConstants
     public static readonly string OldeRealmsSkinInternalName = "olde_realms";
     public static readonly string HighSeasSkinInternalName = "high_seas";
     public static readonly string GoldenLightSkinInternalName = "golden_light";
+    public static readonly string TidesSkinInternalName = "tides";
 
     /// <summary>Skins whose stylesheet brings a background of its own for pages other than home and pricing.</summary>
     public static readonly List<string> SecondaryBackgroundSkins = [LuminescentSkinInternalName];

@@ -52,3 +52,9 @@ window.ClientTour = {
             .forEach(function (element) { element.classList.remove('client-tour-highlight'); });
     }
 };
+
+window.PlaySound = function (src, volume) {
+    const audio = new Audio(src);
+    audio.volume = Math.min(Math.max(volume, 0), 1);
+    return audio.play().catch(() => { });
+};
