@@ -1,21 +1,23 @@
 using Cytavan.Client;
 using Cytavan.Client.Data.Enums;
 using Cytavan.Client.Helpers;
+using Cytavan.Client.Pages.PricingPages;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.Models.Enums;
 using Cytavan.Models.Payment;
 using Cytavan.Models.User;
 using Cytavan.Tests.Client;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Cytavan.Tests.Purchases;
 
 /// <summary>Pricing, checkout and vouchers through the client's services against the billing stand-in (always unpaid).</summary>
 [Collection("SignedIn")]
-public class PurchaseTests
+public class PurchaseTests : ClientTestContext
 {
-    private readonly IServiceProvider _services = new ServiceCollection().AddCytavanClientServices().BuildServiceProvider();
+    private IServiceProvider _services => Services;
     private IPaymentService Payments => _services.GetRequiredService<IPaymentService>();
     private IAccountBasicInfoClientService Vouchers => _services.GetRequiredService<IAccountBasicInfoClientService>();
 
@@ -50,6 +52,11 @@ public class PurchaseTests
         await Payments.UpdatePaymentSummaryAsync(new UpdatePaymentDto { MembershipId = 4, Firstname = "Ann", Lastname = "Buyer", Zipcode = "1000", CountryId = 1 });
         var card = await Payments.SetupPaymentAsync(new PaymentSetupDto { MembershipId = 4, PaymentMethod = "card" });
         Assert.False((await Payments.VerifyPaymentAsync(new VerifyPaymentDto { PaymentIntent = card.PaymentIntent })).PaymentSuccessful);
+        var nav = Services.GetRequiredService<NavigationManager>();
+        nav.NavigateTo("pricing/payment/pending?payment_intent=" + card.PaymentIntent);
+        Render<PricingPaymentPending>();
+        await Task.Run(() => SpinWait.SpinUntil(() => nav.Uri.EndsWith("/pricing/payment/failed"), 5000));
+        Assert.EndsWith("/pricing/payment/failed", nav.Uri);
         var transfer = await Payments.SetupSkinPaymentAsync(new SkinPaymentSetupDto { SkinId = 3, PaymentMethod = "prepayment" });
         Assert.Null((await Payments.VerifySkinPaymentAsync(new VerifyPaymentDto { PaymentIntent = transfer.BankTransferDetails!.PaymentIntentId })).PaymentSuccessful);
         Assert.Null((await _services.GetRequiredService<IAccountClientService>().GetPremiumOverviewAsync())!.ActiveMembership);

@@ -49,7 +49,10 @@ namespace Cytavan.Client.Pages.PricingPages
             // own 60 attempts.
             _maxRetries = 60;
             await base.OnParametersSetAsync();
-            VerifyPaymentAsync(true);
+            // Leaving the page sets its query parameters once more, from the next address; only
+            // this page's own address is verified.
+            if (new Uri(_navigationManager.Uri).AbsolutePath.EndsWith("/pricing/payment/pending"))
+                VerifyPaymentAsync(true);
         }
 
         async Task VerifyPaymentAsync(bool firstRequest)

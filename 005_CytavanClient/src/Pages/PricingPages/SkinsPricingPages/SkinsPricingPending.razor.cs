@@ -60,8 +60,10 @@ public class SkinsPricingPending : ComponentBase
         };
 
         // The returned task is not awaited, so this method completes and the page renders while
-        // polling continues in the background.
-        VerifyPaymentAsync(firstRequest: true);
+        // polling continues in the background. Leaving the page sets its query parameters once
+        // more, from the next address; only this page's own address is verified.
+        if (new Uri(_navigationManager!.Uri).AbsolutePath.EndsWith("/pricing/skins/pending"))
+            VerifyPaymentAsync(firstRequest: true);
     }
 
     /// <summary>
