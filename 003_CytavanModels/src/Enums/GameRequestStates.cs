@@ -14,5 +14,5 @@ public enum GameRequestStates : byte
     NotPlayed = InProgress,
     Gave = NotPossible,
     AdminAbandoned = 6,
-    Inactive = 7
+    Inactive = AdminAbandoned
 }
