@@ -89,6 +89,7 @@ public static partial class MauiProgram
         services.AddSingleton<GameCrawler>();
         services.AddSingleton<ClientTourService>();
         services.AddSingleton<ClientShutdownService>();
+        services.AddSingleton<IClientService, ClientService>();
         services.AddSingleton<ClientUpdateService>();
         services.AddSingleton<IPatchnoteService, PatchnoteService>();
         services.AddScoped<SoundService>();

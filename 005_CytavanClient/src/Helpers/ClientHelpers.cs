@@ -173,7 +173,7 @@ internal static partial class ClientHelpers
         return result;
     }
 
-    public static string? DecodeHTMLFromBBCode(string input)
+    public static string? DecodeHTMLFromBBCode(this string input)
     {
         if (string.IsNullOrWhiteSpace(input))
         {

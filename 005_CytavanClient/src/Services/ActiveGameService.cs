@@ -59,6 +59,7 @@ internal class ActiveGameService(IGameClientService gameClientService, SyncDataS
 
         SelectedGame = game;
         SelectedVersion = game.Versions.FirstOrDefault(v => v.Id == versionId) ?? game.Versions.MaxBy(v => v.TimeCreated)!;
+        game.IsPrepareAutomatic = SelectedVersion.IsPrepareAutomatic;
         _cheatsToRestore.Clear();
         await RefreshCheatsAsync();
         OnStateChanged?.Invoke();
@@ -169,6 +170,8 @@ internal class ActiveGameService(IGameClientService gameClientService, SyncDataS
         var groupIds = SelectedCheats.Select(c => c.CheatData.CheatGroupId).ToHashSet();
         SelectedCheatGroups = localDb.Data?.CheatGroups?.Where(g => groupIds.Contains(g.Id)).ToList() ?? [];
         CheatRecommendationStartDate = _cheatInfo.CheatRecommendationStartDate;
+        if (SelectedGame is not null)
+            SelectedGame.PlatformUpdates = _cheatInfo.PlatformUpdates ?? [];
 
         OnCheatsRefreshed?.Invoke(SelectedCheats, SelectedCheatGroups);
         return true;

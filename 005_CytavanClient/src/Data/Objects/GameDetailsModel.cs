@@ -1,4 +1,5 @@
 using Cytavan.Models;
+using Cytavan.Models.Enums;
 
 namespace Cytavan.Client.Data.Objects;
 
@@ -28,4 +29,12 @@ public class GameDetailsModel
     public string? RetiredReasonText { get; set; }
     public string? AffiliateLinkUrl { get; set; }
     public string? AffiliateButtonText { get; set; }
+    /// <summary>Patch state per platform, from the selected version's cheat info.</summary>
+    public Dictionary<GamePlatforms, PatchUpdateStatus> PlatformUpdates { get; set; } = [];
+    /// <summary>The selected version prepares the game itself, so the activate-first cheats are not offered.</summary>
+    public bool IsPrepareAutomatic { get; set; }
+    /// <summary>The trainer's dependencies are outdated; the cheat lists show that instead of the cheats.</summary>
+    public bool HasInvalidDependencies { get; set; }
+    /// <summary>The game runs with administrator rights, so the trainer needs them too.</summary>
+    public bool RequiresAdminRights { get; set; }
 }

@@ -11,10 +11,8 @@ using Cytavan.Client.Data.Components.GameDetails;
 using Cytavan.Client.Data.Components.Overlays;
 using Cytavan.Client.Data.Constants;
 using Cytavan.Client.Data.Enums;
-using Cytavan.Client.Data.Helpers;
 using Cytavan.Client.Data.Matomo;
 using Cytavan.Client.Data.Objects;
-using Cytavan.Client.Data.Services.Parsers;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Services;
 using Cytavan.Client.Services.Authentication;
@@ -26,6 +24,7 @@ using Cytavan.Models.Constants;
 using Cytavan.Models.Enums;
 using Cytavan.Models.Game;
 using Cytavan.Models.User;
+using SurveyConstants = Cytavan.Models.Constants.SurveyConstants;
 
 namespace Cytavan.Client.Pages.GamePages;
 
@@ -765,10 +764,10 @@ public partial class GameDetails : ComponentBase, IDisposable
     private bool ShouldOpenNpsSurveyOverlay(LocalDb localDb, UserProfile userProfile)
     {
         var hasNpsSurveyAvailable = localDb.Data?.Surveys?.Any(survey => survey.Id == SurveyConstants.NPSSurveyId) ?? false;
-        // Only default accounts qualify, and only when the survey exists in synced data and has
+        // Only free accounts qualify, and only when the survey exists in synced data and has
         // not been seen. RegisterDate must be before midnight UTC, NPSSurveyMinimumAccountAgeDays
         // days ago.
-        if (CurrentUser!.AccountType != AccountTypes.Default || !hasNpsSurveyAvailable || userProfile.HasSeenNPSSurveyOverlay)
+        if (CurrentUser!.AccountType != AccountTypes.Free || !hasNpsSurveyAvailable || userProfile.HasSeenNPSSurveyOverlay)
         {
             return false;
         }

@@ -66,9 +66,9 @@ public class FavoriteCheatsTab : ComponentBase
 
     protected override void OnParametersSet()
     {
-        // Only favorites whose status is above PossiblyPayingTarget are listed, so this depends on
-        // the order of the CheatStatus values.
-        _favoriteCheats = [.. Cheats.Where(c => c.CheatData.Status > CheatStatus.PossiblyPayingTarget && c.IsFavorite)];
+        // Only favorites whose status is above Hidden (free, premium, team) are listed, so this
+        // depends on the order of the CheatStatus values.
+        _favoriteCheats = [.. Cheats.Where(c => c.CheatData.Status > CheatStatus.Hidden && c.IsFavorite)];
         // When the game prepares automatically, cheats in the activate-first group are hidden from
         // favorites.
         if (_automaticPreparePresent)

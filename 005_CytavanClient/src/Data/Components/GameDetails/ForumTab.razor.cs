@@ -8,7 +8,6 @@ using Cytavan.Client.Data.Components.Forum;
 using Cytavan.Client.Data.Enums;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Services.Interfaces;
-using Cytavan.Client.State;
 using Cytavan.FrontendComponents.Components;
 using Cytavan.FrontendComponents.Components.ForumThread;
 using Cytavan.Models.Forum;
@@ -106,10 +105,10 @@ public class ForumTab : ComponentBase
     {
         _threadsDisplayList = _threads
             .Pagination(
-                page: page,
+                pageNumber: page,
                 pageSize: 5,
-                totalRecordCount: _threads.Count,
-                totalPages: out int totalPages,
+                rowCount: _threads.Count,
+                pageCount: out int totalPages,
                 currentPage: out int currentPage)
             .ToList();
 

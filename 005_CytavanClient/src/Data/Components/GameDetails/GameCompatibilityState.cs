@@ -32,8 +32,8 @@ internal static class GameCompatibilityStates {
     /// </summary>
     public static GameCompatibilityState GetState(PatchUpdateStatus updateStatus) {
         return updateStatus switch {
-            PatchUpdateStatus.PatchUpdatedToCurrentCytavanVersion => MayWork,
-            PatchUpdateStatus.PatchUpdated => NeedsUpdate,
+            PatchUpdateStatus.Yellow => MayWork,
+            PatchUpdateStatus.Red => NeedsUpdate,
             _ => UpToDate,
         };
     }

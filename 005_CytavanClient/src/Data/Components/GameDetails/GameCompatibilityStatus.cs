@@ -1,5 +1,11 @@
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.Localization;
+using Microsoft.JSInterop;
+using Cytavan.Client.Data.Objects;
+using Cytavan.Models.Enums;
+using Cytavan.Models.Game;
 
 namespace Cytavan.Client.Data.Components.GameDetails;
 
@@ -38,7 +44,7 @@ public class GameCompatibilityStatus : ComponentBase, IDisposable
     [Parameter]
     public required GamePlatformDto Platform { get; set; }
 
-    private GameCompatibilityState CurrentState = GameCompatibilityStates.GetState(PatchUpdateStatus.InSync);
+    private GameCompatibilityState CurrentState = GameCompatibilityStates.GetState(PatchUpdateStatus.Green);
     private string CurrentLabel = string.Empty;
     private string CurrentDescription = string.Empty;
 
@@ -47,8 +53,8 @@ public class GameCompatibilityStatus : ComponentBase, IDisposable
 
     protected override async Task OnInitializedAsync()
     {
-        // A platform with no entry in PlatformUpdates is treated as InSync.
-        CurrentState = GameCompatibilityStates.GetState(Game.PlatformUpdates.GetValueOrDefault((GamePlatforms)Platform.Id, PatchUpdateStatus.InSync));
+        // A platform with no entry in PlatformUpdates is treated as Green (up to date).
+        CurrentState = GameCompatibilityStates.GetState(Game.PlatformUpdates.GetValueOrDefault((GamePlatforms)Platform.Id, PatchUpdateStatus.Green));
         CurrentLabel = _localizer[CurrentState.LabelKey];
         CurrentDescription = _localizer[CurrentState.DescriptionKey];
 

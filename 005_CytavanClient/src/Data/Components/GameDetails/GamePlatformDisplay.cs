@@ -1,3 +1,8 @@
+using Microsoft.Extensions.Localization;
+using Cytavan.Client.Data.Objects;
+using Cytavan.Models.Enums;
+using Cytavan.Models.Game;
+
 namespace Cytavan.Client.Data.Components.GameDetails;
 
 /// <summary>
@@ -16,11 +21,11 @@ internal static class GamePlatformDisplay
     /// </returns>
     internal static string GetName(GameDetailsModel game, GamePlatformDto platform, IStringLocalizer localizer)
     {
-        // Only Xbox One gets the label, and only when the game also lists Game Pass for Consoles;
+        // Only the Microsoft Store gets the label, and only when the game also lists Game Pass;
         // it is prepended with no separator.
-        if (platform.Id == (long)GamePlatforms.XboxOne)
+        if (platform.Id == (long)GamePlatforms.MicrosoftStore)
         {
-            if (game.Platforms.Any(p => p.Id == (long)GamePlatforms.GamePassForConsoles))
+            if (game.Platforms.Any(p => p.Id == (long)GamePlatforms.GamePass))
             {
                 return localizer["game_pass_additional_platform_text"] + platform.Name;
             }
