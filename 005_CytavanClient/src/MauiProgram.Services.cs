@@ -63,6 +63,9 @@ public static partial class MauiProgram
         services.AddSingleton(sp => new UserProfileStorageService("userprofile.bin",
             sp.GetRequiredService<CytavanClientAuthenticationStateProvider>(), sp.GetService<ILogger<UserProfileStorageService>>()));
         services.AddSingleton(sp => new SyncDataService("localdb.bin", sp.GetService<ILogger<SyncDataService>>()));
+        services.AddSingleton(sp => new SimpleStorageService<UserStatistics>("userstatistics.bin",
+            sp.GetService<ILogger<SimpleStorageService<UserStatistics>>>()));
+        services.AddSingleton<IUserStatisticsService, UserStatisticsService>();
 
         services.AddSingleton<AppServer>();
         services.AddSingleton<OverlayServer>();

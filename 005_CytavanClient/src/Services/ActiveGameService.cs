@@ -18,7 +18,7 @@ namespace Cytavan.Client.Services;
 /// trainer. Premium cheats stay locked for users without premium outside the game's free-cheat window.
 /// </summary>
 internal class ActiveGameService(IGameClientService gameClientService, SyncDataService dataService,
-    UserProfileStorageService profileService, ITrainerLibService trainer,
+    UserProfileStorageService profileService, ITrainerLibService trainer, IUserStatisticsService statistics,
     CytavanClientAuthenticationStateProvider authProvider, ILogger<ActiveGameService>? logger = null) : IActiveGameService
 {
     private readonly CytavanApiGameClient _apiGameClient = new(GlobalConfigs.BaseApiUri, ClientHelpers.GetPooledHttpClient(), authProvider);
@@ -95,6 +95,7 @@ internal class ActiveGameService(IGameClientService gameClientService, SyncDataS
             {
                 GameId = gameId, VersionId = SelectedVersion.Id, Name = SelectedGame.Name, CoverUri = SelectedGame.CoverUri
             };
+            await statistics.RecordGameStarted(gameId, PlatformName);
             foreach (var cheat in SelectedCheats.Where(c => _cheatsToRestore.Contains(c.CheatData.Id)).ToList())
                 SwitchCheat(cheat, true);
 
@@ -190,6 +191,7 @@ internal class ActiveGameService(IGameClientService gameClientService, SyncDataS
         _cheatsToRestore.UnionWith(SelectedCheats.Where(c => c.RuntimeState == CheatRuntimeState.Active).Select(c => c.CheatData.Id));
         await DeactivateAllCheatsAsync();
         trainer.StopGame();
+        await statistics.RecordGameStopped();
         ActiveGameTile = null;
         OnGameStartStop?.Invoke(null!);
     }
@@ -206,12 +208,16 @@ internal class ActiveGameService(IGameClientService gameClientService, SyncDataS
 
         cheat.RuntimeState = CheatRuntimeStateResolver.ResolveStateForActivationRequest(cheat.RuntimeState,
             cheat.CheatData.IsScript, isActive, cheat.CheatData.PointerData?.Freeze == true);
+        if (activate)
+            statistics.RecordCheatActivationStarted(SelectedGame.Id, cheat.CheatData.Id, PlatformName);
         var error = trainer.SetCheatActive(cheat.CheatData.Id, activate);
         if (error != 0)
         {
             Fail(cheat, error);
             return;
         }
+        if (activate)
+            statistics.RecordCheatActivated(SelectedGame.Id, cheat.CheatData.Id, PlatformName);
 
         cheat.RuntimeState = activate ? CheatRuntimeState.Active : CheatRuntimeState.Activatable;
         if (activate && cheat.CustomValue is not null && trainer.SetCheatValue(cheat.CheatData.Id, cheat.CustomValue) is var valueError and not 0)
@@ -223,6 +229,8 @@ internal class ActiveGameService(IGameClientService gameClientService, SyncDataS
         cheat.RuntimeState = CheatRuntimeState.ActivationFailed;
         OnCheatActivationFailed?.Invoke(cheat.CheatData.Id, errorCode);
     }
+
+    private string PlatformName => GamePlatformHelper.GetPlatformName(SelectedVersion.GamePlatformId);
 
     private CheatRowClientDto? FindCheat(long cheatId) => SelectedCheats.FirstOrDefault(c => c.CheatData.Id == cheatId);
 

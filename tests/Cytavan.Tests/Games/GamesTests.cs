@@ -3,11 +3,14 @@ using Cytavan.Client;
 using Cytavan.Client.Data.Enums;
 using Cytavan.Client.Data.Objects.Comparers;
 using Cytavan.Client.Helpers;
+using Cytavan.Client.Pages.GamePages;
 using Cytavan.Client.Pages.LatestUpdatesPages;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.Models.Enums;
 using Cytavan.Tests.FrontendComponents;
+using Cytavan.Models.User;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
@@ -38,6 +41,20 @@ public class GamesTests : ComponentTestContext
 
         var action = await games.GameSearchAsync(js, "keep", null, [1], GameSearchSort.Name);
         Assert.Equal("Hollow Keep", Assert.Single(action).Name);
+    }
+
+    [Fact]
+    public async Task Explore_search_page_lists_only_the_games_of_the_chosen_platform()
+    {
+        await SignedInAsync();
+        Render<MudBlazor.MudPopoverProvider>();
+        Services.GetRequiredService<NavigationManager>().NavigateTo("/game-explore/search?p=2");
+        var page = Render<CascadingValue<UserDto>>(p => p.Add(c => c.Name, "CurrentUser")
+            .Add(c => c.Value, CytavanClientAuthenticationStateProvider.CurrentUser!)
+            .AddChildContent<GameExploreSearch>());
+        page.WaitForAssertion(() => Assert.Contains("Tidebound", page.Markup), TimeSpan.FromSeconds(10));
+        Assert.Contains("Iron Frontier", page.Markup);
+        Assert.DoesNotContain("Starfall Odyssey", page.Markup);
     }
 
     [Fact]

@@ -37,7 +37,7 @@ public class SelectedItemChipClient : ComponentBase
         // styles scoped to it stop matching.
         builder.AddAttribute(2, "b-p44ld7fcpc");
 
-        builder.OpenComponent<MudChip>(3);
+        builder.OpenComponent<MudChip<string>>(3);
         builder.AddComponentParameter(4, "Class", "py-5 selected-chip");
         builder.AddComponentParameter(5, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Clear));
         builder.AddAttribute(6, "ChildContent", (RenderFragment)(chipContent =>
