@@ -20,10 +20,11 @@ public class GameDetailsTests : ClientTestContext
 {
     private const long Game = 1001, SteamVersion = 5001, EpicVersion = 5002, InfiniteHealth = 100101;
 
-    private static readonly Lazy<bool> KaiPremium = new(() =>
+    /// <summary>An account of its own, made premium through the store (as only a test may), so other tests' free accounts stay free.</summary>
+    private static readonly Lazy<bool> VoterPremium = new(() =>
     {
-        var a = ApiServerFixture.Store.LogIn(new UserLoginDto { LoginName = "kai", Password = "Cytavan#Kai3" }).Account!;
-        ApiServerFixture.Store.SaveBilling(a, new Cytavan.ApiServer.UpdatePaymentDto(4, 0, null, "Kai", "User", "1000", a.User.CountryId, null));
+        var a = ApiServerFixture.Store.Register(new UserRegisterDto { Username = "voter", Email = "voter@cytavan.test", Password = "Voter#Pass1", HardwareProfileId = "hw-games", CountryId = 1, ContactLanguageId = 1 }).Account!;
+        ApiServerFixture.Store.SaveBilling(a, new Cytavan.ApiServer.UpdatePaymentDto(4, 0, null, "Vo", "Ter", "1000", a.User.CountryId, null));
         ApiServerFixture.Store.MarkPurchasePaid(ApiServerFixture.Store.SetupPayment(a, new PaymentSetupDto { MembershipId = 4, PaymentMethod = "card" }).PaymentIntent!);
         return true;
     });
@@ -67,7 +68,7 @@ public class GameDetailsTests : ClientTestContext
     [Fact]
     public async Task Start_runs_the_game_in_the_trainer_and_a_free_cheat_switches_on_and_off()
     {
-        var page = await OpenAsync();
+        var page = await OpenAsync("kai", "Cytavan#Kai3");
         page.Find("#play-btn-el").Click();
         page.WaitForAssertion(() => Assert.True(Services.GetRequiredService<ITrainerLibService>().IsGameRunning));
 
@@ -94,8 +95,8 @@ public class GameDetailsTests : ClientTestContext
     [Fact]
     public async Task A_premium_user_votes_on_a_missing_platform_once_and_takes_the_vote_back()
     {
-        Assert.True(KaiPremium.Value);
-        var page = await OpenAsync("kai", "Cytavan#Kai3");
+        Assert.True(VoterPremium.Value);
+        var page = await OpenAsync("voter", "Voter#Pass1");
         page.Find(".version-dropdown__trigger").Click();
         page.Find(".game-platform-request-trigger button").Click();
 

@@ -53,8 +53,8 @@ public class GameExplore : ComponentBase
     [Inject] private IJSRuntime _jsRuntime { get; init; } = null!;
     [Parameter, SupplyParameterFromQuery(Name = "sf")]
     public bool ShowFilter { get; set; }
-    private List<GameCategoryDto>? _gameCategories { get; set; }
-    private List<GamePlatformDto>? _gamePlatforms { get; set; }
+    private List<GameCategoryDto>? _gameCategories { get; set; } = [];
+    private List<GamePlatformDto>? _gamePlatforms { get; set; } = [];
     private string? _searchStr { get; set; }
     private int _platformCount
     {
