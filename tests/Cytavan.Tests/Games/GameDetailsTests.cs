@@ -54,11 +54,12 @@ public class GameDetailsTests : ClientTestContext
     [Fact]
     public async Task The_version_dropdown_switches_to_another_platforms_version()
     {
-        var page = await OpenAsync();
+        var page = await OpenAsync("kai", "Cytavan#Kai3");
         Assert.Contains("Starfall Odyssey", page.Markup);
         page.Find(".version-dropdown__trigger").Click();
+        page.WaitForAssertion(() => Assert.Contains("Epic", page.Find(".version-expansion-container").TextContent));
         page.FindAll(".version-dropdown-group__selection").Single(b => b.TextContent.Contains("Epic")).Click();
-        Assert.EndsWith($"/game-details/{Game}/version/{EpicVersion}", Services.GetRequiredService<NavigationManager>().Uri);
+        page.WaitForAssertion(() => Assert.EndsWith($"/game-details/{Game}/version/{EpicVersion}", Services.GetRequiredService<NavigationManager>().Uri));
 
         page.Render(p => p.Add(d => d.VersionId, EpicVersion));
         page.WaitForAssertion(() => Assert.Equal(EpicVersion, Services.GetRequiredService<IActiveGameService>().SelectedVersion.Id));
@@ -98,9 +99,10 @@ public class GameDetailsTests : ClientTestContext
         Assert.True(VoterPremium.Value);
         var page = await OpenAsync("voter", "Voter#Pass1");
         page.Find(".version-dropdown__trigger").Click();
-        page.Find(".game-platform-request-trigger button").Click();
+        page.WaitForElement(".game-platform-request-trigger button").Click();
 
         AngleSharp.Dom.IElement Gog() => page.FindAll(".game-platform-request-overlay__platform-row").Single(r => r.TextContent.Contains("GOG"));
+        page.WaitForAssertion(() => Gog());
         var before = int.Parse(Gog().QuerySelector("[role=progressbar]")!.GetAttribute("aria-valuenow")!);
         Gog().QuerySelector(".game-platform-request-overlay__vote-button")!.Click();
         page.WaitForAssertion(() => Assert.Contains("is-voted", Gog().QuerySelector(".game-platform-request-overlay__vote-button")!.ClassName));
