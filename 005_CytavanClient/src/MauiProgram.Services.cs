@@ -66,6 +66,7 @@ public static partial class MauiProgram
 
         services.AddSingleton<AppServer>();
         services.AddSingleton<OverlayServer>();
+        services.AddSingleton<CompanionAppService>();
         services.AddSingleton<ITrainerLibService, TrainerLibService>();
         services.AddSingleton<IActiveGameService, ActiveGameService>();
         services.AddSingleton<IGameClientService, GameClientService>();

@@ -61,6 +61,11 @@ namespace Cytavan.ApiServer
             var log = app.Logger;
             var hub = app.Services.GetRequiredService<IHubContext<NotificationHub>>();
             app.Services.GetRequiredService<ApiStore>().Pushed += (userId, method) => _ = hub.Clients.Group(NotificationHub.Group(userId)).SendAsync(method);
+            // A new appcast (the updater's feed, under wwwroot) is a release: every connected client is told, as the backend does.
+            var appcast = new FileSystemWatcher(Path.Combine(AppContext.BaseDirectory, "wwwroot", "auto-updater"), "appcast.xml") { EnableRaisingEvents = true };
+            appcast.Changed += (_, _) => _ = hub.Clients.All.SendAsync("ClientUpdateAvailable");
+            appcast.Created += (_, _) => _ = hub.Clients.All.SendAsync("ClientUpdateAvailable");
+            app.Lifetime.ApplicationStopping.Register(appcast.Dispose);
             app.UseStaticFiles();
             app.Use(async (ctx, next) =>
             {

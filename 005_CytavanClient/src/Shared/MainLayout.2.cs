@@ -117,6 +117,17 @@ public partial class MainLayout : LayoutComponentBase, IAsyncDisposable
 
             await _activeGameService.UpdateCheat(_jsRuntime, cheatUpdateObject);
         }
+
+        if (e.Activate != null)
+        {
+            await _activeGameService.UpdateCheat(_jsRuntime, new CheatUpdateType.Activation(e.CheatId, e.Activate.Value));
+        }
+    }
+
+    private async void App_CheatValueReceived(object? sender, CheatValueDto e)
+    {
+        await _activeGameService.UpdateCheat(_jsRuntime,
+            new CheatUpdateType.CustomValue(e.CheatId, e.NewValue.ToString(CultureInfo.InvariantCulture)));
     }
 
     #endregion

@@ -14,6 +14,9 @@ namespace Cytavan.Client.Shared;
 /// </summary>
 public partial class MainLayout
 {
+    /// <summary>Sends the companion app its games and the started game from the first injection on.</summary>
+    [Inject] private CompanionAppService _companionAppService { init; get; }
+
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync();
@@ -29,10 +32,12 @@ public partial class MainLayout
         _appConnectionServer.AppDisconnected += AppConnection_AppDisconnected;
         _appConnectionServer.GameStatusReceived += AppConnection_GameStatusReceived;
         _appConnectionServer.CheatStatusReceived += App_CheatStatusReceived;
+        _appConnectionServer.CheatValueReceived += App_CheatValueReceived;
         _overlayConnectionServer.OverlayConnected += AppConnection_AppConnected;
         _overlayConnectionServer.OverlayDisconnected += AppConnection_AppDisconnected;
         _overlayConnectionServer.GameStatusReceived += AppConnection_GameStatusReceived;
         _overlayConnectionServer.CheatStatusReceived += App_CheatStatusReceived;
+        _overlayConnectionServer.CheatValueReceived += App_CheatValueReceived;
         _authProvider.OnUserUpdated += AuthProvider_OnUserUpdated;
         _authProvider.OnUserStampChanged += AuthProvider_OnUserStampChanged;
         _activeGameService.OnGameStartStop += ActiveGame_OnGameStartStop;

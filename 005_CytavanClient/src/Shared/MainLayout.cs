@@ -162,10 +162,12 @@ public partial class MainLayout : LayoutComponentBase, IAsyncDisposable
         _appConnectionServer.AppDisconnected -= AppConnection_AppDisconnected;
         _appConnectionServer.GameStatusReceived -= AppConnection_GameStatusReceived;
         _appConnectionServer.CheatStatusReceived -= App_CheatStatusReceived;
+        _appConnectionServer.CheatValueReceived -= App_CheatValueReceived;
         _overlayConnectionServer.OverlayConnected -= AppConnection_AppConnected;
         _overlayConnectionServer.OverlayDisconnected -= AppConnection_AppDisconnected;
         _overlayConnectionServer.GameStatusReceived -= AppConnection_GameStatusReceived;
         _overlayConnectionServer.CheatStatusReceived -= App_CheatStatusReceived;
+        _overlayConnectionServer.CheatValueReceived -= App_CheatValueReceived;
         _authProvider.OnUserUpdated -= AuthProvider_OnUserUpdated;
         _authProvider.OnUserStampChanged -= AuthProvider_OnUserStampChanged;
         _activeGameService.OnGameStartStop -= ActiveGame_OnGameStartStop;
@@ -263,6 +265,12 @@ public partial class MainLayout : LayoutComponentBase, IAsyncDisposable
                 currentClientTour.StepNumber < _clientTourService.LastStepNumber)
             {
                 await _clientTourStepsOverlay.OpenAsync();
+            }
+
+            // Step 0 is the start overlay's: a tour started elsewhere (the FAQ page) opens it here.
+            if (currentClientTour.StepNumber == 0 && !_clientTourStartOverlay.IsVisible && !_clientTourSkipOverlay.IsVisible)
+            {
+                await _clientTourStartOverlay.OpenAsync();
             }
 
             await _clientTourService.SetClientTourStepAsync(_jsRuntime);

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Mvc;
 using Cytavan.Client.Data;
 using Cytavan.Models.Enums;
 using Cytavan.Models.Statistics;
+using Cytavan.Models.Vouchers;
 using static Cytavan.ApiServer.ApiEndpoints;
 
 namespace Cytavan.ApiServer;
@@ -20,6 +21,11 @@ public static class GameEndpoints
         app.MapGet(ApiRoutes.GameVersionCheats, (HttpContext ctx, ApiStore s, long id) => Auth(ctx, s, _ => Negotiate(ctx, s.Cheats(id))));
         app.MapGet(ApiRoutes.GuideDetails, (HttpContext ctx, ApiStore s, long id) => s.GuideDetails(id) is { } g ? Negotiate(ctx, g) : Results.NoContent());
         app.MapPost(ApiRoutes.GameStatistics, (HttpContext ctx, ApiStore s, List<GameStatUploadDto> body) => Auth(ctx, s, a => s.AddStatistics(a, body)));
-        app.MapPost(ApiRoutes.Survey, (HttpContext ctx, ApiStore s, long id, [FromBody] string body) => Auth(ctx, s, a => s.SubmitSurvey(a, id, body)));
+        // The answer is the reward voucher; the stand-in holds none, so it has no code.
+        app.MapPost(ApiRoutes.Survey, (HttpContext ctx, ApiStore s, long id, [FromBody] string body) => Auth(ctx, s, a =>
+        {
+            s.SubmitSurvey(a, id, body);
+            return new VoucherDto();
+        }));
     }
 }
