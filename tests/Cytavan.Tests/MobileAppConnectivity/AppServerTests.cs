@@ -44,7 +44,7 @@ public class AppServerTests : IDisposable
     }
 
     // Skips the keep-alives (1000) the server sends while the code waits for confirmation.
-    static ushort ReadTypeAfterKeepAlives(NetworkStream stream)
+    internal static ushort ReadTypeAfterKeepAlives(NetworkStream stream)
     {
         ushort type;
         while ((type = ReadType(stream)) == 1000) { }
@@ -52,7 +52,7 @@ public class AppServerTests : IDisposable
     }
 
     // As the phone does: UDP broadcast, 1001 reply with the TCP port, then 1002 with the verification code.
-    static async Task<TcpClient> ConnectAsync(string deviceGuid)
+    internal static async Task<TcpClient> ConnectAsync(string deviceGuid)
     {
         using var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
         var hello = Encoding.Unicode.GetBytes(ConnectionConstants.BROADCAST_IDENTIFIER);
