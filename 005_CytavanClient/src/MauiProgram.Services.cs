@@ -53,6 +53,8 @@ public static partial class MauiProgram
         services.AddSingleton<IValidator<AccountBillingInfoEditModel>, AccountBillingInfoEditModelValidator>();
         services.AddSingleton<IValidator<AchievementFrameEditModel>, AchievementFrameEditModelValidator>();
         services.AddSingleton<IValidator<PublicProfileEditModel>, PublicProfileEditModelValidator>();
+        services.AddSingleton<IValidator<AccountPreferencesEditModel>, AccountPreferencesEditModelValidator>();
+        services.AddSingleton<IValidator<PreferencesViewModel>, PreferencesViewModelValidator>();
         services.AddSingleton<IValidator<BillingInfoViewModel>, BillingInfoViewModelValidator>();
         services.AddSingleton<IValidator<VoucherRedemptionViewModel>, VoucherRedemptionViewModelValidator>();
         services.AddSingleton<IValidator<UserPersonalInfoViewModel>, UserPersonalInfoViewModelValidator>();
@@ -77,6 +79,7 @@ public static partial class MauiProgram
         services.AddSingleton<Cytavan.FrontendComponents.Helpers.EnumDisplayHelper>();
         services.AddSingleton<Cytavan.FrontendComponents.Helpers.DatePresentationHelper>();
         services.AddScoped<Cytavan.FrontendComponents.Services.QuillService>();
+        services.AddScoped<Cytavan.FrontendComponents.Services.FileService>();
         services.AddSingleton(_ => new Cytavan.FrontendComponents.Services.USEMSService(ClientHelpers.GetPooledHttpClient()));
         services.AddSingleton<IAccountBasicInfoClientService, AccountBasicInfoClientService>();
         services.AddSingleton<IAccountClientService, AccountClientService>();

@@ -13,6 +13,8 @@ public static class AccountConstants
     public static readonly int MaxAvatarFileSizeKiB = 2048;
     public static readonly int MinimumRequiredNameChanges = 1;
     public static readonly string AvatarDefaultPath = "avatars/default.webp";
+    public static readonly string JpgFormat = "jpg";
+    public static readonly string PngFormat = "png";
 
     /// <summary>One @, no blanks, and a dot in the domain part.</summary>
     public static readonly Regex EmailRegex = new(@"^[^@\s]+@[^@\s]+\.[^@\s]+$", RegexOptions.Compiled);

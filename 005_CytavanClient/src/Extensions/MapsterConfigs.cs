@@ -22,7 +22,8 @@ public static class MapsterConfigs
 
         // These configs have no rules. Registering them still lets Compile below build and check
         // these pairs at startup.
-        TypeAdapterConfig<AccountDetailsEditModel, UserEditDto>.NewConfig();
+        TypeAdapterConfig<AccountDetailsEditModel, UserEditDto>.NewConfig().IgnoreNullValues(true);
+        TypeAdapterConfig<AccountPreferencesEditModel, UserEditDto>.NewConfig();
         TypeAdapterConfig<AccountUsernameEditModel, UserEditDto>.NewConfig();
         TypeAdapterConfig<AccountPasswordEditModel, UserEditDto>.NewConfig().Map(d => d.Password, s => s.NewPassword);
         TypeAdapterConfig<AccountBillingInfoEditModel, UserEditDto>.NewConfig();

@@ -27,6 +27,7 @@ public class AccountClientService : IAccountClientService
     private readonly IValidator<AccountBillingInfoEditModel> _billingInfoEditValidator;
     private readonly IValidator<AchievementFrameEditModel> _frameEditValidator;
     private readonly IValidator<PublicProfileEditModel> _publicProfileEditValidator;
+    private readonly IValidator<AccountPreferencesEditModel> _preferencesEditValidator;
     private readonly ILogger<AccountClientService>? _logger;
 
     public AccountClientService(
@@ -37,6 +38,7 @@ public class AccountClientService : IAccountClientService
         IValidator<AccountBillingInfoEditModel> billingInfoEditValidator,
         IValidator<AchievementFrameEditModel> frameEditValidator,
         IValidator<PublicProfileEditModel> publicProfileEditValidator,
+        IValidator<AccountPreferencesEditModel> preferencesEditValidator,
         ILogger<AccountClientService>? logger = null)
     {
         _authenticationStateProvider = authenticationStateProvider;
@@ -50,6 +52,7 @@ public class AccountClientService : IAccountClientService
         _apiUserClient = new CytavanApiUserClient(GlobalConfigs.BaseApiUri, _httpClient, _authenticationStateProvider);
         _frameEditValidator = frameEditValidator;
         _publicProfileEditValidator = publicProfileEditValidator;
+        _preferencesEditValidator = preferencesEditValidator;
         _logger = logger;
     }
 
@@ -96,6 +99,9 @@ public class AccountClientService : IAccountClientService
 
     public Task<IServiceResultClient<UserDto>> EditAccountDetailsAsync(AccountDetailsEditModel editModel)
         => this.EditUserAsync(editModel, _detailsEditValidator);
+
+    public Task<IServiceResultClient<UserDto>> EditPreferencesAsync(AccountPreferencesEditModel editModel)
+        => this.EditUserAsync(editModel, _preferencesEditValidator);
 
     public Task<IServiceResultClient<UserDto>> EditUsernameAsync(AccountUsernameEditModel editModel)
         => this.EditUserAsync(editModel, _nameEditValidator);

@@ -138,7 +138,7 @@ namespace Cytavan.Client.Pages.AchievementPages
             {
                 // The subscription is made once, on the first render, and is removed in Dispose.
                 _authProvider.OnUserUpdated += AuthProviderOnUserUpdated!;
-                var userProfile = await _profileService.LoadAsync(firstRender: true);
+                var userProfile = await _profileService.LoadAsync(includeFiles: true);
                 // The premium-expired notice wins over the help overlay, so at most one overlay
                 // opens on the first visit. The help overlay is checked only when the notice is
                 // not shown.
@@ -149,7 +149,7 @@ namespace Cytavan.Client.Pages.AchievementPages
                 }
                 else
                 {
-                    var data = await _dataService.LoadAsync(firstRender: true);
+                    var data = await _dataService.LoadAsync(includeFiles: true);
                     if (!data.HasSeenAchievementsInfoOverlay)
                     {
                         await _achievementInfoOverlay.OpenAsync();

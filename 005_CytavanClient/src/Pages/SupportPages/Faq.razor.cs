@@ -380,6 +380,25 @@ public partial class Faq : ComponentBase {
 	}
 
 	/// <summary>
+	/// The how-to video's buttons: replay the video, or start the client tour on the home page.
+	/// </summary>
+	private void RenderOverlayButtons(RenderTreeBuilder builder) {
+		builder.OpenComponent<CytavanButton>(206);
+		builder.AddComponentParameter(207, "Text", (string)_localizer["client_faq_video_replay_btn"]);
+		builder.AddComponentParameter(208, "TextColor", "var(--tertiary-btn-color)");
+		builder.AddComponentParameter(209, "Variant", Variant.Outlined);
+		builder.AddComponentParameter(210, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ReplayBtnClicked));
+		builder.CloseComponent();
+		builder.OpenComponent<CytavanButton>(211);
+		builder.AddComponentParameter(212, "Text", (string)_localizer["client_tour_start_btn"]);
+		builder.AddComponentParameter(213, "TextColor", "var(--primary-btn-color)");
+		builder.AddComponentParameter(214, "Color", Color.Primary);
+		builder.AddComponentParameter(215, "Variant", Variant.Filled);
+		builder.AddComponentParameter(216, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, StartTour));
+		builder.CloseComponent();
+	}
+
+	/// <summary>
 	/// This uses sequence through sequence+8, so callers must leave nine numbers free before their
 	/// next frame.
 	/// </summary>

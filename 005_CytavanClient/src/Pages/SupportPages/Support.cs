@@ -67,10 +67,10 @@ namespace Cytavan.Client.Pages.SupportPages
         private readonly Dictionary<TicketStates, string> _dotColorByTicketStatus
             = new()
             {
-                { TicketStates.OPEN, "#78E037" },
-                { TicketStates.CLOSED, "#E75151" },
-                { TicketStates.ASSIGNED, "#41B2F8" },
-                { TicketStates.PENDING, "#D0B02D" }
+                { TicketStates.Open, "#78E037" },
+                { TicketStates.Closed, "#E75151" },
+                { TicketStates.Processing, "#41B2F8" },
+                { TicketStates.Pending, "#D0B02D" }
             };
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Cytavan.Client.Pages.SupportPages
 
             foreach (var item in Enum.GetValues<TicketStates>())
             {
-                if (item != TicketStates.NOT_SPECIFIED)
+                if (item != TicketStates.All)
                 {
                     // Built once, in enum value order, with NOT_SPECIFIED left out so it can never
                     // be picked as a filter.
@@ -473,7 +473,7 @@ namespace Cytavan.Client.Pages.SupportPages
                 paper.OpenComponent<CytavanPlainText>(19);
                 paper.AddComponentParameter(20, "Typo", Typo.inherit);
                 paper.AddComponentParameter(21, "Class",
-                    "d-block mt-4 support-container__ticket__main-content__subject " + (ticket.TicketState == TicketStates.CLOSED ? "closed" : ""));
+                    "d-block mt-4 support-container__ticket__main-content__subject " + (ticket.TicketState == TicketStates.Closed ? "closed" : ""));
                 paper.AddComponentParameter(22, "ChildContent", (RenderFragment)(subject =>
                 {
                     subject.OpenElement(0, "b");

@@ -123,7 +123,7 @@ namespace Cytavan.Client.Pages.SupportPages
 
             // The game is looked up only when game help was preselected and a game id was given. A
             // missing game leaves the title empty for the user to fill in.
-            if (_selectedTicketTypes.Any(ticketType => ticketType.TicketType == TicketTypes.GameHelp))
+            if (_selectedTicketTypes.Any(ticketType => ticketType.TicketType == TicketTypes.Game))
             {
                 if (InitialGameId is not null)
                 {
@@ -144,7 +144,7 @@ namespace Cytavan.Client.Pages.SupportPages
                 await _subjectInput.Validate();
             }
 
-            if (_model.TicketType == TicketTypes.GameHelp && _autocomplete is not null)
+            if (_model.TicketType == TicketTypes.Game && _autocomplete is not null)
             {
                 await _autocomplete.Validate();
             }
@@ -153,7 +153,7 @@ namespace Cytavan.Client.Pages.SupportPages
 
             // Drops a title typed under game help before the user switched to another category, so
             // it is not sent with the ticket.
-            if (_model.TicketType != TicketTypes.GameHelp) _model.GameTitle = null;
+            if (_model.TicketType != TicketTypes.Game) _model.GameTitle = null;
 
             // An empty list is sent as no list at all.
             if (_model.FileAttachments?.Count == 0) _model.FileAttachments = null;
@@ -179,9 +179,9 @@ namespace Cytavan.Client.Pages.SupportPages
             // Only the first selected chip decides the category. An empty selection becomes
             // Invalid and shows the category error at once.
             _selectedTicketTypes = ticketTypes.ToList();
-            _model.TicketType = _selectedTicketTypes.FirstOrDefault()?.TicketType ?? TicketTypes.Invalid;
+            _model.TicketType = _selectedTicketTypes.FirstOrDefault()?.TicketType ?? default(TicketTypes);
 
-            if (_model.TicketType == TicketTypes.Invalid)
+            if (_model.TicketType == default(TicketTypes))
             {
                 _ticketCategoryErrorClass = string.Empty;
                 _ticketCategoryChipErrorStyle = "border: 1px solid var(--error-color);";
@@ -262,7 +262,7 @@ namespace Cytavan.Client.Pages.SupportPages
                 _jsRuntime,
                 title,
                 null,
-                null);
+                null, GameSearchSort.Relevance);
 
             // Games without a name are left out of the suggestions.
             return result.Select(game => game.Name).OfType<string>();
@@ -294,7 +294,7 @@ namespace Cytavan.Client.Pages.SupportPages
                 _richTextEditorErrorClass = string.Empty;
             }
 
-            if (_model.TicketType == TicketTypes.Invalid)
+            if (_model.TicketType == default(TicketTypes))
             {
                 _ticketCategoryErrorClass = string.Empty;
                 _ticketCategoryChipErrorStyle = "border: 1px solid var(--error-color);";
@@ -304,7 +304,7 @@ namespace Cytavan.Client.Pages.SupportPages
             // here. OnMessageChanged does not treat it that way, so the message error marker can
             // stay hidden while sending is still refused.
             if (string.IsNullOrWhiteSpace(_model.Content) ||
-                _model.TicketType == TicketTypes.Invalid ||
+                _model.TicketType == default(TicketTypes) ||
                 _model.Content == "<p><br></p>" ||
                 string.IsNullOrWhiteSpace(_model.Subject) ||
                 _richTextEditor.HasError)
@@ -312,7 +312,7 @@ namespace Cytavan.Client.Pages.SupportPages
 
             // A game title is required only for game help tickets, matching the autocomplete that
             // is rendered only for that category.
-            if (_model.TicketType == TicketTypes.GameHelp && string.IsNullOrWhiteSpace(_model.GameTitle))
+            if (_model.TicketType == TicketTypes.Game && string.IsNullOrWhiteSpace(_model.GameTitle))
                 return false;
 
             return true;
@@ -479,7 +479,7 @@ namespace Cytavan.Client.Pages.SupportPages
         {
             // The game block uses sequence numbers 0 to 23 and the fields after it start at 24, so
             // the diff matches the same elements whether or not the block is rendered.
-            if (_model.TicketType == TicketTypes.GameHelp)
+            if (_model.TicketType == TicketTypes.Game)
             {
                 content.OpenComponent<CytavanPlainText>(0);
                 content.AddComponentParameter(1, "Class", "support-new-ticket-container__form-message-content__games-label");

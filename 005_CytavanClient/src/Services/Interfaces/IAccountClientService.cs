@@ -25,6 +25,9 @@ public interface IAccountClientService
     /// <summary>Updates the account information of the user.</summary>
     Task<IServiceResultClient<UserDto>> EditAccountDetailsAsync(AccountDetailsEditModel editModel);
 
+    /// <summary>Updates the contact language and newsletter subscription of the user.</summary>
+    Task<IServiceResultClient<UserDto>> EditPreferencesAsync(AccountPreferencesEditModel editModel);
+
     /// <summary>Updates the username of the user.</summary>
     Task<IServiceResultClient<UserDto>> EditUsernameAsync(AccountUsernameEditModel username);
 

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using MudBlazor;
-using Cytavan.Client.Data.Components.Inputs.AvatarUpload;
 using Cytavan.Client.Data.Constants;
 using Cytavan.Client.Data.Objects;
 using Cytavan.Client.Data.Objects.Account;

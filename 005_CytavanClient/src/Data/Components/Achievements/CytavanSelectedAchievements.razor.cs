@@ -46,7 +46,7 @@ public class CytavanSelectedAchievements : ComponentBase, IDisposable
 
     private List<SelectedAchievementDto> _selectedAchievements = new();
     private SelectAchievementsOverlay _selectAchievementsOverlay;
-    private bool _userIsFree => CurrentUser.AccountType == Models.Enums.AccountTypes.Free;
+    private bool _userIsFree => CurrentUser.AccountType == Cytavan.Models.Enums.AccountTypes.Free;
 
     #endregion
 

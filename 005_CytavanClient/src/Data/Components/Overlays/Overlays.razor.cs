@@ -7,7 +7,7 @@ namespace Cytavan.Client.Data.Components.Overlays
     {
         private async void OnAchievementInfoOverlayClosed()
         {
-            var db = await _dataService.LoadAsync(bypassCache: true);
+            var db = await _dataService.LoadAsync(includeFiles: true);
             db.HasSeenAchievementsInfoOverlay = true;
             await _dataService.SaveAsync(db);
         }
@@ -26,7 +26,7 @@ namespace Cytavan.Client.Data.Components.Overlays
             // Unticked, closing leaves the stored profile untouched.
             if (_dontShowAgain)
             {
-                var profile = await _profileService.LoadAsync(bypassCache: true);
+                var profile = await _profileService.LoadAsync(includeFiles: true);
                 profile.DontShowPremiumExpiredOverlay = true;
                 await _profileService.SaveAsync(profile);
             }

@@ -170,7 +170,7 @@ public class SelectAchievementsOverlay : OverlayComponent
             builder.AddComponentParameter(24, "Typo", Typo.inherit);
             builder.AddComponentParameter(25, "Class", "mb-1 mt-6 text-gray");
             builder.AddAttribute(26, "ChildContent", (RenderFragment)(content =>
-                content.AddContent(27, _localizer[((AchievementGroups)achievementGroup.Key.Value).GetFullName()].Value)));
+                content.AddContent(27, achievementGroup.Key is int key ? _localizer[((AchievementGroups)key).GetFullName()].Value : null)));
             builder.CloseComponent();
             builder.CloseElement();
             builder.AddMarkupContent(28, "\r\n                    ");

@@ -17,4 +17,6 @@ public class UserPersonalInfoViewModel
     /// </summary>
     public long ContactLanguageId { get; set; }
     public bool Newsletter { get; set; }
+    /// <summary>Base64 of a new avatar, empty to remove it, null to leave it.</summary>
+    public string? AvatarFileData { get; set; }
 }

@@ -1,3 +1,12 @@
+using System.Diagnostics;
+using System.Globalization;
+using System.Reflection;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Localization;
+using Microsoft.JSInterop;
+using Microsoft.Maui.ApplicationModel;
+using Cytavan.Client.Data.Constants;
+using Cytavan.Client.Data.Matomo;
 using Directory = System.IO.Directory;
 using File = System.IO.File;
 
