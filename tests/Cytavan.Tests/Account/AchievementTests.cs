@@ -30,7 +30,7 @@ public class AchievementTests : ClientTestContext
         page.WaitForAssertion(() => Assert.Contains("First words", page.Find(".achievement-container__unlocked").TextContent), TimeSpan.FromSeconds(5));
 
         page.Find(".achievement.selectable").Click();
-        page.Find(".select-achievemnet-overlay__content .achievement.unlocked").Click();
+        page.WaitForElement(".select-achievemnet-overlay__content .achievement.unlocked", TimeSpan.FromSeconds(5)).Click();
         page.WaitForAssertion(() => Assert.NotEqual(before, Selected()), TimeSpan.FromSeconds(5));
     }
 }
