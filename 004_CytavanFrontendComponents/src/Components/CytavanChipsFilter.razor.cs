@@ -77,6 +77,9 @@ namespace Cytavan.FrontendComponents.Components
             builder.AddComponentParameter(1, "SelectedValues", (ICollection<object>?)Selected?.Select(m => (object)m!).ToArray());
             builder.AddComponentParameter(2, "SelectedValuesChanged", EventCallback.Factory.Create<IReadOnlyCollection<object>>(this, new Func<IReadOnlyCollection<object>, Task>(OnSelectionChanged)));
             builder.AddComponentParameter(3, "SelectionMode", MultiSelection ? SelectionMode.MultiSelection : SelectionMode.ToggleSelection);
+            // MudBlazor 7 reports a single selection through SelectedValueChanged only.
+            if (!MultiSelection)
+                builder.AddComponentParameter(6, "SelectedValueChanged", EventCallback.Factory.Create<object>(this, value => OnSelectionChanged(value is null ? [] : [value])));
             builder.AddComponentParameter(4, "Class", Class);
             builder.AddAttribute(5, "ChildContent", (RenderFragment)(content =>
             {
