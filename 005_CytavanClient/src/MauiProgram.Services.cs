@@ -37,7 +37,7 @@ public static partial class MauiProgram
 
         // No resource files: a localizer returns the key it is asked for.
         services.AddLocalization();
-        services.AddSingleton<IStringLocalizer>(sp => sp.GetRequiredService<IStringLocalizerFactory>().Create(typeof(MauiProgram)));
+        services.AddSingleton<IStringLocalizer>(sp => new ResourcelessStringLocalizer(sp.GetRequiredService<IStringLocalizerFactory>().Create(typeof(MauiProgram))));
 
         services.AddAuthorizationCore();
         services.AddSingleton<CytavanClientAuthenticationStateProvider>();
@@ -98,5 +98,19 @@ public static partial class MauiProgram
         services.AddScoped<IStorageAccessorClient, CookieStorageAccessorClient>();
 
         return services;
+    }
+}
+
+/// <summary>The localizer of a build without resource files: keys come back as asked, and the list of all strings
+/// (the FAQ reads it) is empty where the resource manager finds no resources.</summary>
+internal sealed class ResourcelessStringLocalizer(IStringLocalizer inner) : IStringLocalizer
+{
+    public LocalizedString this[string name] => inner[name];
+    public LocalizedString this[string name, params object[] arguments] => inner[name, arguments];
+
+    public IEnumerable<LocalizedString> GetAllStrings(bool includeParentCultures)
+    {
+        try { return inner.GetAllStrings(includeParentCultures).ToList(); }
+        catch (System.Resources.MissingManifestResourceException) { return []; }
     }
 }
