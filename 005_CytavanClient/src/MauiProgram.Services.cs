@@ -37,7 +37,7 @@ public static partial class MauiProgram
 
         // No resource files: a localizer returns the key it is asked for.
         services.AddLocalization();
-        services.AddSingleton<IStringLocalizer>(sp => sp.GetRequiredService<IStringLocalizerFactory>().Create(typeof(MauiProgram)));
+        services.AddSingleton<IStringLocalizer>(sp => new ResourcelessStringLocalizer(sp.GetRequiredService<IStringLocalizerFactory>().Create(typeof(MauiProgram))));
 
         services.AddAuthorizationCore();
         services.AddSingleton<CytavanClientAuthenticationStateProvider>();
@@ -53,6 +53,8 @@ public static partial class MauiProgram
         services.AddSingleton<IValidator<AccountBillingInfoEditModel>, AccountBillingInfoEditModelValidator>();
         services.AddSingleton<IValidator<AchievementFrameEditModel>, AchievementFrameEditModelValidator>();
         services.AddSingleton<IValidator<PublicProfileEditModel>, PublicProfileEditModelValidator>();
+        services.AddSingleton<IValidator<AccountPreferencesEditModel>, AccountPreferencesEditModelValidator>();
+        services.AddSingleton<IValidator<PreferencesViewModel>, PreferencesViewModelValidator>();
         services.AddSingleton<IValidator<BillingInfoViewModel>, BillingInfoViewModelValidator>();
         services.AddSingleton<IValidator<VoucherRedemptionViewModel>, VoucherRedemptionViewModelValidator>();
         services.AddSingleton<IValidator<UserPersonalInfoViewModel>, UserPersonalInfoViewModelValidator>();
@@ -81,6 +83,7 @@ public static partial class MauiProgram
         services.AddSingleton<Cytavan.FrontendComponents.Helpers.EnumDisplayHelper>();
         services.AddSingleton<Cytavan.FrontendComponents.Helpers.DatePresentationHelper>();
         services.AddScoped<Cytavan.FrontendComponents.Services.QuillService>();
+        services.AddScoped<Cytavan.FrontendComponents.Services.FileService>();
         services.AddSingleton(_ => new Cytavan.FrontendComponents.Services.USEMSService(ClientHelpers.GetPooledHttpClient()));
         services.AddSingleton<IAccountBasicInfoClientService, AccountBasicInfoClientService>();
         services.AddSingleton<IAccountClientService, AccountClientService>();
@@ -100,5 +103,19 @@ public static partial class MauiProgram
         services.AddScoped<IStorageAccessorClient, CookieStorageAccessorClient>();
 
         return services;
+    }
+}
+
+/// <summary>The localizer of a build without resource files: keys come back as asked, and the list of all strings
+/// (the FAQ reads it) is empty where the resource manager finds no resources.</summary>
+internal sealed class ResourcelessStringLocalizer(IStringLocalizer inner) : IStringLocalizer
+{
+    public LocalizedString this[string name] => inner[name];
+    public LocalizedString this[string name, params object[] arguments] => inner[name, arguments];
+
+    public IEnumerable<LocalizedString> GetAllStrings(bool includeParentCultures)
+    {
+        try { return inner.GetAllStrings(includeParentCultures).ToList(); }
+        catch (System.Resources.MissingManifestResourceException) { return []; }
     }
 }
