@@ -242,9 +242,10 @@ public class SkinTab : SettingsEditTabComponent
         builder.OpenElement(6, "div");
         builder.AddAttribute(7, "class", "skin-tab-container__field-content");
 
-        // _userProfile is null until the first await in InitializeData completes. The preview and
-        // the skin list are skipped until then because both read the loaded skin data.
-        if (_userProfile is not null)
+        // _selectedSkin is null until InitializeData has loaded the skins (a render can come between
+        // its awaits). The preview and the skin list are skipped until then because both read the
+        // loaded skin data.
+        if (_selectedSkin is not null)
         {
             builder.OpenComponent<MudGrid>(8);
             builder.AddComponentParameter(9, "Spacing", 0);
@@ -307,7 +308,7 @@ public class SkinTab : SettingsEditTabComponent
         builder.OpenElement(44, "div");
         builder.AddAttribute(45, "class", "skin-tab-container__field-content");
 
-        if (_userProfile is not null)
+        if (_selectedSkin is not null)
         {
             builder.OpenElement(46, "div");
             builder.AddAttribute(47, "class", "skin-tab-scrollable");
