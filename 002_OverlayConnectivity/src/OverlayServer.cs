@@ -303,6 +303,8 @@ namespace OverlayConnectivity
                     // Raise event to handle UI stuff
                     OnOverlayConnected();
                 }
+                // Without a pipe the server loop would come straight back, spinning and raising a disconnect each turn
+                else await Task.Delay(1000, cancellationToken).ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
             }
             catch (Exception ex)
             {

@@ -1,13 +1,17 @@
 using System.Text;
 using System.Text.Json;
 using Bunit;
+using Cytavan.Client.Data;
 using Cytavan.Client.Data.Components;
 using Cytavan.Client.Data.Components.Overlays;
 using Cytavan.Client.Data.Enums;
 using Cytavan.Client.Services;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
+using Cytavan.Client.Shared;
+using Cytavan.Models.Ticket;
 using Cytavan.Models.Constants;
+using Cytavan.Models.Enums;
 using Cytavan.Tests.Client;
 using Cytavan.Tests.CompanionApp;
 using Microsoft.Extensions.DependencyInjection;
@@ -20,7 +24,7 @@ using Org.BouncyCastle.Security;
 
 namespace Cytavan.Tests.Live;
 
-/// <summary>The live parts with the real services against the API stand-in: survey, tour, update, companion app.</summary>
+/// <summary>The live parts with the real services against the API stand-in: notification, survey, tour, update, companion app.</summary>
 [Collection("AppServer")]
 public class LiveTests : ClientTestContext
 {
@@ -31,6 +35,26 @@ public class LiveTests : ClientTestContext
     {
         await Auth.LoginAsync("hw-live", name, "Cytavan#Demo1");
         return ApiServerFixture.Store.ByToken((await Auth.GetAuthenticationStateAsync()).User.FindFirst("token")!.Value)!;
+    }
+
+    [Fact]
+    public async Task A_ticket_answer_on_the_server_reaches_the_shell()
+    {
+        var account = await SignInAsync("demo");
+        ApiServerFixture.Store.RegisterTrialOffer(account.User.Id, 24);
+        var id = (await Services.GetRequiredService<CytavanApiTicketClient>().CreateTicketAsync(new TicketCreateDto { TicketType = TicketTypes.Client, Subject = "Hub test", Content = "<p>Hi</p>" })).Result;
+        try
+        {
+            var shell = Render<MainLayout>(p => p.Add(x => x.Body, b => b.AddMarkupContent(0, "<p>page</p>")));
+            shell.WaitForAssertion(() => Assert.Single(shell.Instance.GetNotifications(), n => n.Href!.Contains($"/ticket-details/{id}")), Timeout);
+            await Task.Delay(1000);
+            ApiServerFixture.Store.AnswerTicket(id, "<p>Fixed.</p>");
+            shell.WaitForAssertion(() => Assert.Equal(2, shell.Instance.GetNotifications().Count(n => n.Href!.Contains($"/ticket-details/{id}"))), Timeout);
+        }
+        finally
+        {
+            Services.GetRequiredService<AppServer>().Stop();
+        }
     }
 
     [Fact]
