@@ -33,14 +33,14 @@ public static class BillingEndpoints
         app.MapGet(ApiRoutes.PaymentPricing, (HttpContext ctx, ApiStore s) => Auth(ctx, s, a => Json(s.PricingOverview(a))));
         app.MapPost(ApiRoutes.PaymentPrepare, (HttpContext ctx, ApiStore s, PreparePaymentDto body) => Auth(ctx, s, a => Json(s.PreparePayment(a, body.MembershipId, body.VoucherCode))));
         app.MapPost(ApiRoutes.PaymentUpdate, (HttpContext ctx, ApiStore s) => WithBody<UpdatePaymentDto>(ctx, s, (a, dto) =>
-            s.SaveBilling(a, dto) is { } error ? new PaymentPrepareResponseDto { ErrorCode = error } : s.PreparePayment(a, dto.MembershipId, dto.VoucherCode)));
+            s.SaveBilling(a, dto.Firstname, dto.Lastname, dto.Zipcode, dto.CountryId, dto.CountryStateId) is { } error ? new PaymentPrepareResponseDto { ErrorCode = error } : s.PreparePayment(a, dto.MembershipId, dto.VoucherCode)));
         app.MapPost(ApiRoutes.PaymentSetup, (HttpContext ctx, ApiStore s, PaymentSetupDto body) => Auth(ctx, s, a => Json(s.SetupPayment(a, body))));
         app.MapPost(ApiRoutes.PaymentVerify, (HttpContext ctx, ApiStore s, VerifyPaymentDto body) => Auth(ctx, s, a => Json(s.VerifyPayment(a, body))));
 
         app.MapGet(ApiRoutes.SkinPricing, (HttpContext ctx, ApiStore s) => Auth(ctx, s, a => Json(s.SkinsPricing(a))));
         app.MapPost(ApiRoutes.SkinPaymentPrepare, (HttpContext ctx, ApiStore s, long id) => Auth(ctx, s, a => Json(s.PrepareSkinPayment(a, id))));
-        app.MapPost(ApiRoutes.SkinPaymentUpdate, (HttpContext ctx, ApiStore s) => WithBody<UpdatePaymentDto>(ctx, s, (a, dto) =>
-            s.SaveBilling(a, dto) is { } error ? new SkinPaymentPrepareResponseDto(dto.SkinId, 0, null, null, null, error) : s.PrepareSkinPayment(a, dto.SkinId)));
+        app.MapPost(ApiRoutes.SkinPaymentUpdate, (HttpContext ctx, ApiStore s) => WithBody<UpdateSkinPaymentDto>(ctx, s, (a, dto) =>
+            s.SaveBilling(a, dto.Firstname, dto.Lastname, dto.Zipcode, dto.CountryId, dto.CountryStateId) is { } error ? new SkinPaymentPrepareResponseDto { SkinId = dto.SkinId, ErrorCode = error } : s.PrepareSkinPayment(a, dto.SkinId)));
         app.MapPost(ApiRoutes.SkinPaymentSetup, (HttpContext ctx, ApiStore s) => WithBody<SkinPaymentSetupDto>(ctx, s, s.SetupSkinPayment));
     }
 }

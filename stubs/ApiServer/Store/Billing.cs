@@ -45,20 +45,6 @@ public class Purchase
     public bool Paid { get; set; }
 }
 
-// The billing pages' types that Cytavan.Models lacks; sent and read with snake_case names like its payment DTOs.
-public record MembershipPrice(long Id, string Name, decimal FullPrice, decimal MonthlyPrice, int RuntimeDays, bool IsRecurring);
-public record PricingOverviewDto(long CurrencyId, string CurrencySymbol, int GameCount, int FreeCheatCount, int PremiumCheatCount, List<MembershipPrice> Memberships,
-    string? TrustpilotImagePath, string? TrustpilotNumberOfRatings, string? TrustpilotOverallRatingNumber);
-public record SkinPriceDto(long Id, decimal Price);
-public record SkinsPricingOverviewDto(long CurrencyId, string CurrencySymbol, List<SkinPriceDto> SkinPrices);
-public record MultibancoDto(string Entity, string Reference, long AmountRemaining, string Currency, DateTime ExpirationDate, string? VoucherUrl);
-public record PaymentSetupResponseDto(string? PaymentIntent = null, string? PaypalUri = null, BankTransferDto? BankTransferDetails = null, MultibancoDto? MultibancoDetails = null, string? ErrorCode = null);
-public record SkinPurchasePricingDto(decimal CurrencyDivisor, int FullPrice, int ItemTotal, int TaxTotal, decimal TaxRate);
-public record SkinPaymentPrepareResponseDto(long SkinId, long CurrencyId, List<string>? PaymentMethods, SkinPurchasePricingDto? SkinPurchasePricing, UserBillingInfoDto? UserBillingInfo, string? ErrorCode = null);
-public record SkinPaymentSetupDto(long SkinId, string? PaymentMethod, bool? Newsletter);
-/// <summary>Billing info (and the voucher of a membership checkout) as the summary pages send it.</summary>
-public record UpdatePaymentDto(long MembershipId, long SkinId, string? VoucherCode, string? Firstname, string? Lastname, string? Zipcode, long CountryId, long? CountryStateId);
-
 public partial class Seed
 {
     public List<Membership> Memberships { get; set; } = [];
@@ -221,9 +207,13 @@ public partial class ApiStore
             var c = Currency(a);
             var latest = SyncData.Games.Where(g => g.IsActive).Select(g => g.Versions.MaxBy(v => v.TimeCreated)).Where(v => v != null).ToList();
             var trust = SyncData.TruspilotRating;
-            return new PricingOverviewDto(c.Id, c.Symbol, latest.Count, latest.Sum(v => v!.NoOfFreeCheats), latest.Sum(v => v!.NoOfCheats - v.NoOfFreeCheats),
-                _memberships.Select(m => new MembershipPrice(m.Id, m.Name, Money(m.Price, c), Money(m.Price * 30 / m.RuntimeDays, c), m.RuntimeDays, m.IsRecurring)).ToList(),
-                trust?.ImgPath, trust?.NumberOfRatings, trust?.OverallRatingNumber);
+            return new PricingOverviewDto
+            {
+                CurrencyId = c.Id, CurrencySymbol = c.Symbol, GameCount = latest.Count, FreeCheatCount = latest.Sum(v => v!.NoOfFreeCheats), PremiumCheatCount = latest.Sum(v => v!.NoOfCheats - v.NoOfFreeCheats),
+                Memberships = _memberships.Select(m => new MembershipDto
+                    { Id = m.Id, Name = m.Name, FullPrice = Money(m.Price, c), MonthlyPrice = Money(m.Price * 30 / m.RuntimeDays, c), RuntimeDays = m.RuntimeDays, IsRecurring = m.IsRecurring }).ToList(),
+                TrustpilotImagePath = trust?.ImgPath, TrustpilotNumberOfRatings = trust?.NumberOfRatings, TrustpilotOverallRatingNumber = trust?.OverallRatingNumber
+            };
         }
     }
 
@@ -250,14 +240,14 @@ public partial class ApiStore
     }
 
     /// <summary>Saves the billing info the summary pages send (unknown country refused).</summary>
-    public string? SaveBilling(Account a, UpdatePaymentDto dto)
+    public string? SaveBilling(Account a, string? firstname, string? lastname, string? zipcode, long countryId, long? countryStateId)
     {
         lock (_lock)
         {
-            var country = SyncData.Countries.FirstOrDefault(c => c.Id == dto.CountryId);
-            if (country == null || (dto.CountryStateId != null && country.States?.Any(s => s.Id == dto.CountryStateId) != true)) return "PaymentSystemError.InvalidBillingInformation";
+            var country = SyncData.Countries.FirstOrDefault(c => c.Id == countryId);
+            if (country == null || (countryStateId != null && country.States?.Any(s => s.Id == countryStateId) != true)) return "PaymentSystemError.InvalidBillingInformation";
             var u = a.User;
-            (u.Firstname, u.Lastname, u.Zipcode, u.CountryId, u.CountryStateId) = (dto.Firstname?.Trim(), dto.Lastname?.Trim(), dto.Zipcode?.Trim(), dto.CountryId, dto.CountryStateId);
+            (u.Firstname, u.Lastname, u.Zipcode, u.CountryId, u.CountryStateId) = (firstname?.Trim(), lastname?.Trim(), zipcode?.Trim(), countryId, countryStateId);
             return null;
         }
     }
@@ -265,18 +255,18 @@ public partial class ApiStore
     /// <summary>Opens an unpaid purchase and answers the action its method needs; nothing here ever pays it.</summary>
     private PaymentSetupResponseDto Setup(Account a, string? method, long? membershipId, long? skinId, int price)
     {
-        if (!PaymentMethods.Contains(method)) return new PaymentSetupResponseDto(ErrorCode: ErrorConstants.DefaultError);
-        if (!BillingComplete(a)) return new PaymentSetupResponseDto(ErrorCode: "PaymentSystemError.InvalidBillingInformation");
+        if (!PaymentMethods.Contains(method)) return new PaymentSetupResponseDto { ErrorCode = ErrorConstants.DefaultError };
+        if (!BillingComplete(a)) return new PaymentSetupResponseDto { ErrorCode = "PaymentSystemError.InvalidBillingInformation" };
         var c = Currency(a);
         var p = new Purchase { Id = "pi_" + NewToken()[..24], UserId = a.User.Id, MembershipId = membershipId, SkinId = skinId, Method = method!, Price = price, CurrencyId = c.Id };
         _purchases.Add(p);
         return method switch
         {
-            "paypal" => new PaymentSetupResponseDto(PaypalUri: $"/pricing/payment/pending?token={p.Id}"),
-            "prepayment" => new PaymentSetupResponseDto(BankTransferDetails: new BankTransferDto
-                { PaymentIntentId = p.Id, AccountHolderName = "Cytavan (billing stand-in)", IBAN = "XX00 0000 0000 0000 0000 00", BIC = "XXXXXXXXXXX", Reference = p.Id, AmountRemaining = price, Currency = c.Short }),
-            "multibanco" => new PaymentSetupResponseDto(MultibancoDetails: new MultibancoDto("00000", p.Id, price, c.Short, DateTime.UtcNow.AddDays(3), null)),
-            _ => new PaymentSetupResponseDto(PaymentIntent: p.Id)
+            "paypal" => new PaymentSetupResponseDto { PaypalUri = $"/pricing/payment/pending?token={p.Id}" },
+            "prepayment" => new PaymentSetupResponseDto { BankTransferDetails = new BankTransferDto
+                { PaymentIntentId = p.Id, AccountHolderName = "Cytavan (billing stand-in)", IBAN = "XX00 0000 0000 0000 0000 00", BIC = "XXXXXXXXXXX", Reference = p.Id, AmountRemaining = price, Currency = c.Short } },
+            "multibanco" => new PaymentSetupResponseDto { MultibancoDetails = new MultibancoDto { Entity = "00000", Reference = p.Id, AmountRemaining = price, Currency = c.Short, ExpirationDate = DateTime.UtcNow.AddDays(3) } },
+            _ => new PaymentSetupResponseDto { PaymentIntent = p.Id }
         };
     }
 
@@ -284,7 +274,7 @@ public partial class ApiStore
     {
         lock (_lock)
             return _memberships.FirstOrDefault(m => m.Id == dto.MembershipId) is { } m && string.IsNullOrWhiteSpace(dto.VoucherCode)
-                ? Setup(a, dto.PaymentMethod, m.Id, null, m.Price) : new PaymentSetupResponseDto(ErrorCode: ErrorConstants.DefaultError);
+                ? Setup(a, dto.PaymentMethod, m.Id, null, m.Price) : new PaymentSetupResponseDto { ErrorCode = ErrorConstants.DefaultError };
     }
 
     /// <summary>Paid only when a test marked it so; a transfer still waits (null); anything else did not pay (false).</summary>
@@ -303,7 +293,7 @@ public partial class ApiStore
         lock (_lock)
         {
             var c = Currency(a);
-            return new SkinsPricingOverviewDto(c.Id, c.Symbol, _skinPrices.Select(x => new SkinPriceDto(x.Key, Money(x.Value, c))).ToList());
+            return new SkinsPricingOverviewDto { CurrencyId = c.Id, CurrencySymbol = c.Symbol, SkinPrices = _skinPrices.Select(x => new SkinPriceDto { Id = x.Key, Price = Money(x.Value, c) }).ToList() };
         }
     }
 
@@ -312,17 +302,21 @@ public partial class ApiStore
         lock (_lock)
         {
             if (!_skinPrices.TryGetValue(skinId, out var price) || a.User.UnlockedSkins?.Contains(skinId) == true)
-                return new SkinPaymentPrepareResponseDto(skinId, 0, null, null, null, ErrorConstants.DefaultError);
+                return new SkinPaymentPrepareResponseDto { SkinId = skinId, ErrorCode = ErrorConstants.DefaultError };
             var c = Currency(a);
             var (net, tax, rate) = Taxed(a, price);
-            return new SkinPaymentPrepareResponseDto(skinId, c.Id, [.. PaymentMethods], new SkinPurchasePricingDto((decimal)Math.Pow(10, c.DecimalPoints), price, net, tax, rate), Billing(a));
+            return new SkinPaymentPrepareResponseDto
+            {
+                SkinId = skinId, CurrencyId = c.Id, PaymentMethods = [.. PaymentMethods], UserBillingInfo = Billing(a),
+                SkinPurchasePricing = new SkinPurchasePricingDto((decimal)Math.Pow(10, c.DecimalPoints)) { FullPrice = price, ItemTotal = net, TaxTotal = tax, TaxRate = rate }
+            };
         }
     }
 
     public PaymentSetupResponseDto SetupSkinPayment(Account a, SkinPaymentSetupDto dto)
     {
         lock (_lock)
-            return PrepareSkinPayment(a, dto.SkinId).ErrorCode is { } error ? new PaymentSetupResponseDto(ErrorCode: error)
+            return PrepareSkinPayment(a, dto.SkinId).ErrorCode is { } error ? new PaymentSetupResponseDto { ErrorCode = error }
                 : Setup(a, dto.PaymentMethod, null, dto.SkinId, _skinPrices[dto.SkinId]);
     }
 

@@ -86,7 +86,7 @@ public class CommunityTests
     private static readonly Lazy<bool> DemoPremium = new(() =>
     {
         var a = ApiServerFixture.Store.LogIn(new UserLoginDto { LoginName = "demo", Password = "Cytavan#Demo1" }).Account!;
-        ApiServerFixture.Store.SaveBilling(a, new Cytavan.ApiServer.UpdatePaymentDto(4, 0, null, "Demo", "User", "1000", a.User.CountryId, null));
+        ApiServerFixture.Store.SaveBilling(a, "Demo", "User", "1000", a.User.CountryId, null);
         ApiServerFixture.Store.MarkPurchasePaid(ApiServerFixture.Store.SetupPayment(a, new PaymentSetupDto { MembershipId = 4, PaymentMethod = "card" }).PaymentIntent!);
         return true;
     });

@@ -24,7 +24,7 @@ public class GameDetailsTests : ClientTestContext
     private static readonly Lazy<bool> VoterPremium = new(() =>
     {
         var a = ApiServerFixture.Store.Register(new UserRegisterDto { Username = "voter", Email = "voter@cytavan.test", Password = "Voter#Pass1", HardwareProfileId = "hw-games", CountryId = 1, ContactLanguageId = 1 }).Account!;
-        ApiServerFixture.Store.SaveBilling(a, new Cytavan.ApiServer.UpdatePaymentDto(4, 0, null, "Vo", "Ter", "1000", a.User.CountryId, null));
+        ApiServerFixture.Store.SaveBilling(a, "Vo", "Ter", "1000", a.User.CountryId, null);
         ApiServerFixture.Store.MarkPurchasePaid(ApiServerFixture.Store.SetupPayment(a, new PaymentSetupDto { MembershipId = 4, PaymentMethod = "card" }).PaymentIntent!);
         return true;
     });
