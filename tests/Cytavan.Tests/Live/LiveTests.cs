@@ -73,6 +73,22 @@ public class LiveTests : ClientTestContext
     }
 
     [Fact]
+    public async Task Rate_us_shows_a_week_after_the_first_sign_in_and_then_pauses()
+    {
+        await SignInAsync("demo");
+        var profiles = Services.GetRequiredService<UserProfileStorageService>();
+        var profile = await profiles.LoadAsync(true);
+        (profile.DontShowClientTour, profile.LastTimeTrustpilotOverlayShown, profile.FirstClientLogin) = (true, default, DateTime.UtcNow.AddDays(-6));
+        await profiles.SaveAsync(profile);
+        var overlay = Render<RateUsOnTrustpilotOverlay>();
+        Assert.False(await overlay.Instance.DisplayPreconditionAsync());
+        profile.FirstClientLogin = DateTime.UtcNow.AddDays(-7);
+        await profiles.SaveAsync(profile);
+        Assert.True(await overlay.Instance.DisplayPreconditionAsync());
+        Assert.False(await overlay.Instance.DisplayPreconditionAsync());
+    }
+
+    [Fact]
     public async Task The_client_tour_runs_from_its_start_to_its_end()
     {
         var tour = Services.GetRequiredService<ClientTourService>();
