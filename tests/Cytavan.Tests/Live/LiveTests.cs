@@ -1,5 +1,4 @@
 using System.Text;
-using System.Text.Json;
 using Bunit;
 using Cytavan.Client.Data;
 using Cytavan.Client.Data.Components;
@@ -156,11 +155,7 @@ public class LiveTests : ClientTestContext
             server.ConfirmConnection(true);
             var stream = phone.GetStream();
             Assert.Equal(1, AppServerTests.ReadTypeAfterKeepAlives(stream));
-            var length = new byte[4];
-            stream.ReadExactly(length);
-            var json = new byte[BitConverter.ToInt32(length)];
-            stream.ReadExactly(json);
-            var games = JsonSerializer.Deserialize<ClientGamesListDto>(Encoding.Unicode.GetString(json))!;
+            var games = AppServerTests.ReadData<ClientGamesListDto>(stream);
             Assert.Contains(games.ClientGames, g => g.GameId == 1002 && g.IsFavourite);
         }
         finally

@@ -51,6 +51,16 @@ public class AppServerTests : IDisposable
         return type;
     }
 
+    // The length-prefixed UTF-16 JSON that follows a packet's type.
+    internal static T ReadData<T>(NetworkStream stream)
+    {
+        var length = new byte[4];
+        stream.ReadExactly(length);
+        var json = new byte[BitConverter.ToInt32(length)];
+        stream.ReadExactly(json);
+        return JsonSerializer.Deserialize<T>(Encoding.Unicode.GetString(json))!;
+    }
+
     // As the phone does: UDP broadcast, 1001 reply with the TCP port, then 1002 with the verification code.
     internal static async Task<TcpClient> ConnectAsync(string deviceGuid)
     {
@@ -97,11 +107,7 @@ public class AppServerTests : IDisposable
         var stream = app.GetStream();
         _server.SendDataToMobileApp(new ClientGamesListDto { ClientGames = [new ClientGameDto { GameId = 7, IsFavourite = true }] });
         Assert.Equal(1, ReadTypeAfterKeepAlives(stream));
-        var length = new byte[4];
-        stream.ReadExactly(length);
-        var json = new byte[BitConverter.ToInt32(length)];
-        stream.ReadExactly(json);
-        var games = JsonSerializer.Deserialize<ClientGamesListDto>(Encoding.Unicode.GetString(json));
+        var games = ReadData<ClientGamesListDto>(stream);
         Assert.True(games.ClientGames.Single() is { GameId: 7, IsFavourite: true });
 
         // a bare flag carries no data, so the cheat status after it is still read whole
