@@ -135,13 +135,13 @@ public partial class MainLayout : LayoutComponentBase, IAsyncDisposable
         builder.AddComponentParameter(26, "Style", "overflow-y: clip;");
         builder.AddComponentParameter(27, "Anchor", Anchor.Left);
         builder.AddComponentParameter(28, "Elevation", 0);
-        // Open is always passed as true and DisableOverlay is set, so the menu stays visible and
+        // Open is always passed as true and Overlay is off, so the menu stays visible and
         // never dims the page behind it.
         builder.AddComponentParameter(29, "Open", true);
         builder.AddComponentParameter(30, "ClipMode", DrawerClipMode.Never);
         builder.AddComponentParameter(31, "Width", "64px");
         builder.AddComponentParameter(32, "Height", "100%");
-        builder.AddComponentParameter(33, "DisableOverlay", true);
+        builder.AddComponentParameter(33, "Overlay", false);
         builder.AddComponentParameter(34, "Variant", DrawerVariant.Responsive);
         builder.AddAttribute(35, "ChildContent", new RenderFragment(drawerContent =>
         {

@@ -57,6 +57,16 @@ public class SupportTests : ClientTestContext
     }
 
     [Fact]
+    public async Task A_game_ticket_searches_the_games_by_name()
+    {
+        var user = await SignIn("demo", "Cytavan#Demo1");
+        var page = Render<SupportNewTicket>(p => p.Add(x => x.CurrentUser, user));
+        page.FindAll(".mud-chip").Single(c => c.TextContent.Contains("SupportCategoryGame")).Click();
+        var search = page.FindComponent<MudBlazor.MudAutocomplete<string>>().Instance.SearchFunc;
+        Assert.Equal(["Neon Drift"], await search("Neon", CancellationToken.None));
+    }
+
+    [Fact]
     public async Task Ticket_details_show_the_conversation()
     {
         var user = await SignIn("demo", "Cytavan#Demo1");

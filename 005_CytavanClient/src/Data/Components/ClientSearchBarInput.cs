@@ -1,10 +1,15 @@
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 
 namespace Cytavan.Client.Data.Components;
 
 public class ClientSearchBarInput<T> : MudTextField<T>
 {
+	[Parameter]
+	public EventCallback<MouseEventArgs> OnSearchClick { get; set; }
+
 	protected override void OnParametersSet()
 	{
 		base.OnParametersSet();
@@ -30,7 +35,11 @@ public class ClientSearchBarInput<T> : MudTextField<T>
 		__builder.AddAttribute(1, "class", $"client-search-bar-input {Class}");
 		__builder.AddAttribute(2, "b-ru4d2oyhwz");
 		base.BuildRenderTree(__builder);
-		__builder.AddMarkupContent(3, "<div class=\"client-search-icon\" b-ru4d2oyhwz></div>");
+		__builder.OpenElement(3, "div");
+		__builder.AddAttribute(4, "class", "client-search-icon");
+		__builder.AddAttribute(5, "onclick", OnSearchClick);
+		__builder.AddAttribute(6, "b-ru4d2oyhwz");
+		__builder.CloseElement();
 		__builder.CloseElement();
 	}
 }

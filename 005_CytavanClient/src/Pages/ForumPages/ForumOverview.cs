@@ -106,9 +106,9 @@ public class ForumOverview : ComponentBase
         builder.OpenElement(9, "div");
         builder.AddAttribute(10, "class", "forum-container__search");
         builder.OpenComponent<ClientSearchBarInput<string>>(11);
-        builder.AddComponentParameter(12, "Hint", (string)_localizer["forum_search_text"]);
-        builder.AddComponentParameter(13, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, OnSearchClick));
-        builder.AddComponentParameter(14, "MaxValue", ForumConstants.ForumSearchMaxValue);
+        builder.AddComponentParameter(12, "Placeholder", (string)_localizer["forum_search_text"]);
+        builder.AddComponentParameter(13, "OnSearchClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnSearchClick));
+        builder.AddComponentParameter(14, "MaxLength", ForumConstants.ForumSearchMaxValue);
         builder.AddComponentParameter(15, "OnKeyUp", EventCallback.Factory.Create<KeyboardEventArgs>(this, SearchKeyUp));
         builder.AddComponentParameter(16, "Value", _searchValue);
         builder.AddComponentParameter(17, "ValueChanged", EventCallback.Factory.Create<string>(this, value =>

@@ -1755,8 +1755,8 @@ public class PricingSummary : ComponentBase, IDisposable
         builder.AddComponentParameter(427, "Style", "color: var(--pricing-voucher-redemption-text-color); background-color: transparent;");
         builder.AddComponentParameter(428, "Text", _localizer["shop_have_vip_code_text"].Value);
         builder.AddComponentParameter(429, "Icon", "expansion-panel-expand-icon");
-        builder.AddComponentParameter(430, "IsExpanded", _voucherInputVisible);
-        builder.AddComponentParameter(431, "IsExpandedChanged", EventCallback.Factory.Create<bool>(this, value => _voucherInputVisible = value));
+        builder.AddComponentParameter(430, "Expanded", _voucherInputVisible);
+        builder.AddComponentParameter(431, "ExpandedChanged", EventCallback.Factory.Create<bool>(this, value => _voucherInputVisible = value));
         builder.AddAttribute(432, "ChildContent", (RenderFragment)(panel =>
         {
             if (!_voucherInputVisible)

@@ -490,7 +490,7 @@ namespace Cytavan.Client.Pages.SupportPages
                 content.AddAttribute(4, "class", "search-bar-wrapper");
                 content.OpenComponent<MudAutocomplete<string>>(5);
                 content.AddComponentParameter(6, "Placeholder", (string)_localizer["supportnewticket_enter_game_text"]);
-                content.AddComponentParameter(7, "SearchFunc", new Func<string, Task<IEnumerable<string>>>(SearchGameAsync));
+                content.AddComponentParameter(7, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<string>>>((value, _) => SearchGameAsync(value)));
                 content.AddComponentParameter(8, "IconSize", Size.Large);
                 content.AddComponentParameter(9, "Adornment", Adornment.Start);
                 content.AddComponentParameter(10, "AdornmentIcon", "client");

@@ -774,7 +774,7 @@ public class HomeComponent : ComponentBase, IDisposable
             builder.AddComponentParameter(217, "Anchor", Anchor.Right);
             builder.AddComponentParameter(218, "Fixed", false);
             builder.AddComponentParameter(219, "Breakpoint", Breakpoint.Xxl);
-            builder.AddComponentParameter(220, "DisableOverlay", true);
+            builder.AddComponentParameter(220, "Overlay", false);
             // The drawer is 344px wide when open and 72px in mini mode.
             builder.AddComponentParameter(221, "Style", "--mud-drawer-width-right: 344px; --mud-drawer-width-mini-right: 72px; --mud-palette-drawer-background: transparent; z-index: 1;");
             builder.AddComponentParameter(222, "Open", _drawerOpen);
