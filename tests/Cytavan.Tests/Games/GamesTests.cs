@@ -58,6 +58,14 @@ public class GamesTests : ComponentTestContext
     }
 
     [Fact]
+    public async Task Favourites_page_renders_before_its_list_is_loaded()
+    {
+        await SignedInAsync();
+        var page = Render<Favorites>();
+        page.WaitForAssertion(() => Assert.Matches("client_favorites_(none_header|clearall)", page.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
     public async Task A_marked_favourite_is_listed_under_favourites()
     {
         var games = await SignedInAsync();

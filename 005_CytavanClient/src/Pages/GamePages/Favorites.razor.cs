@@ -59,7 +59,7 @@ public partial class Favorites : ComponentBase
     private List<GamePlatformDto> _gamePlatforms { get; set; }
     private List<long> _pIds;
     private List<long> _gIds;
-    private List<GameExploreSearchResultDto> _gameExploreSearchDisplayList { get; set; }
+    private List<GameExploreSearchResultDto> _gameExploreSearchDisplayList { get; set; } = [];
     private int _pageCount { get; set; }
     private int _currentPage { get; set; }
     private GameSearchSort _sort;
