@@ -30,6 +30,7 @@ class GuideClientService
     private          Task                    _guideFetchingTask;
     
     private GuideDetailsDto _guideDetailsDto;
+    private long _guideDetailsId;
 
     public event EventHandler<GuideDetailsDto>? OnGuideUpdated;
     
@@ -45,13 +46,13 @@ class GuideClientService
     }
     
     /// <summary>
-    /// Returns the cached guide only when its LanguageId equals the argument. Otherwise it waits
+    /// Returns the cached guide only when it is the guide asked for in that language. Otherwise it waits
     /// for any running fetch and still returns null, so a fetched guide reaches callers only
     /// through OnGuideUpdated.
     /// </summary>
-    public async Task<GuideDetailsDto?> GetGuideDetailsAsync(long languageId)
+    public async Task<GuideDetailsDto?> GetGuideDetailsAsync(long guideId, long languageId)
     {
-        if (_guideDetailsDto is not null && _guideDetailsDto.LanguageId == languageId)
+        if (_guideDetailsDto is not null && _guideDetailsId == guideId && _guideDetailsDto.LanguageId == languageId)
         {
             return _guideDetailsDto;
         }
@@ -133,6 +134,7 @@ class GuideClientService
             if (res.StatusCode == 200)
             {
                 _guideDetailsDto = res.Result;
+                _guideDetailsId = guideId;
                 OnGuideUpdated?.Invoke(this, _guideDetailsDto);
             }
             else if (res.StatusCode == 204)

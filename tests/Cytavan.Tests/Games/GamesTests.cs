@@ -5,6 +5,7 @@ using Cytavan.Client.Data.Objects.Comparers;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Pages.GamePages;
 using Cytavan.Client.Pages.LatestUpdatesPages;
+using Cytavan.Client.Services;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.Models.Enums;
@@ -63,6 +64,17 @@ public class GamesTests : ComponentTestContext
         await SignedInAsync();
         var page = Render<Favorites>();
         page.WaitForAssertion(() => Assert.Matches("client_favorites_(none_header|clearall)", page.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task Guide_cache_answers_only_for_the_guide_it_holds()
+    {
+        await SignedInAsync();
+        var guides = Services.GetRequiredService<GuideClientService>();
+        await guides.StartFetchingGuideDetails(1);
+        await guides.GetGuideDetailsAsync(1, 1);
+        Assert.Equal("Getting started with Starfall Odyssey", (await guides.GetGuideDetailsAsync(1, 1))?.Title);
+        Assert.Null(await guides.GetGuideDetailsAsync(2, 1));
     }
 
     [Fact]

@@ -94,7 +94,7 @@ public class GuideDetails : ComponentBase, IDisposable
         // data.
         var languageId = ClientHelpers.MapLanguageCode(CultureInfo.CurrentUICulture.Name);
 
-        _guide = await _guideClientService.GetGuideDetailsAsync(languageId);
+        _guide = await _guideClientService.GetGuideDetailsAsync(GuideId, languageId);
         
         var db = await _dataService.LoadAsync(true);
         // The game id always comes from synced data, even when the online fetch succeeded. A guide
