@@ -8,11 +8,5 @@ public enum GameSearchSort
 {
     Alphabetical,
     TopGames,
-    LatestGames,
-    Name = Alphabetical,
-    FeaturedGames = TopGames,
-    LatestUpdate = LatestGames,
-    MostRelevant = TopGames,
-    Relevance = TopGames,
-    GameNameAsc = Alphabetical
+    LatestGames
 }

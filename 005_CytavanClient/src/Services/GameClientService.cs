@@ -237,16 +237,16 @@ public class GameClientService(
             games = games.Where(g => categoryFilters.All(c => g.CategoryIds is not null && g.CategoryIds.Contains(c))).ToList();
         }
 
-        // Name is not handled here because the shown name depends on the UI language. Name sorting
-        // is done after projection, and any other sort value keeps the synced order.
+        // Alphabetical is not handled here because the shown name depends on the UI language. Name
+        // sorting is done after projection, and any other sort value keeps the synced order.
         switch (sort)
         {
-            case GameSearchSort.FeaturedGames:
+            case GameSearchSort.TopGames:
                 games = games.OrderByDescending(g => g.IsFeatured)
                                 .ThenByDescending(g => g.TopGameUserCount)
                                 .ToList();
                 break;
-            case GameSearchSort.LatestUpdate:
+            case GameSearchSort.LatestGames:
                 games = games.OrderByDescending(g => g.ActiveDate).ToList();
                 break;
         }
@@ -293,7 +293,7 @@ public class GameClientService(
 
         // Alphabetise when sorted by name
         
-        if (sort == GameSearchSort.Name)
+        if (sort == GameSearchSort.Alphabetical)
         {
             result = result.OrderBy(g => g.Name).ToList();
         }
@@ -398,7 +398,7 @@ public class GameClientService(
     public async Task<List<GameExploreSearchResultDto>> GetFavoriteGamesAsync(string? searchString = null,
             List<long>? platformFilters = null,
             List<long>? categoryFilters = null,
-            GameSearchSort sort = GameSearchSort.Name)
+            GameSearchSort sort = GameSearchSort.Alphabetical)
     {
         var uiCulture = System.Globalization.CultureInfo.CurrentUICulture.Name;
         var languageId = ClientHelpers.MapLanguageCode(uiCulture);
@@ -432,12 +432,12 @@ public class GameClientService(
         
         switch (sort)
         {
-            case GameSearchSort.FeaturedGames:
+            case GameSearchSort.TopGames:
                 games = games.OrderByDescending(g => g.IsFeatured)
                                 .ThenByDescending(g => g.TopGameUserCount)
                                 .ToList();
                 break;
-            case GameSearchSort.LatestUpdate:
+            case GameSearchSort.LatestGames:
                 games = games.OrderByDescending(g => g.ActiveDate).ToList();
                 break;
         }
@@ -462,7 +462,7 @@ public class GameClientService(
         
         // Alphabetise when sorted by name
         
-        if (sort == GameSearchSort.Name)
+        if (sort == GameSearchSort.Alphabetical)
         {
             result = result.OrderBy(g => g.Name).ToList();
         }
@@ -495,7 +495,7 @@ public class GameClientService(
     public async Task<List<GameExploreSearchResultDto>> GetInstalledGamesAsync(string? searchString = null,
             List<long>? platformFilters = null,
             List<long>? categoryFilters = null,
-            GameSearchSort sort = GameSearchSort.Name)
+            GameSearchSort sort = GameSearchSort.Alphabetical)
     {
         var uiCulture = System.Globalization.CultureInfo.CurrentUICulture.Name;
         var languageId = ClientHelpers.MapLanguageCode(uiCulture);
@@ -527,12 +527,12 @@ public class GameClientService(
 
         switch (sort)
         {
-            case GameSearchSort.FeaturedGames:
+            case GameSearchSort.TopGames:
                 games = games.OrderByDescending(g => g.IsFeatured)
                                 .ThenByDescending(g => g.TopGameUserCount)
                                 .ToList();
                 break;
-            case GameSearchSort.LatestUpdate:
+            case GameSearchSort.LatestGames:
                 games = games.OrderByDescending(g => g.ActiveDate).ToList();
                 break;
         }
@@ -557,7 +557,7 @@ public class GameClientService(
         
         // Alphabetise when sorted by name
         
-        if (sort == GameSearchSort.Name)
+        if (sort == GameSearchSort.Alphabetical)
         {
             result = result.OrderBy(g => g.Name).ToList();
         }

@@ -34,13 +34,13 @@ public class GamesTests : ComponentTestContext
         var games = await SignedInAsync();
         var js = Services.GetRequiredService<IJSRuntime>();
 
-        var steam = await games.GameSearchAsync(js, null, [1], null, GameSearchSort.Name);
+        var steam = await games.GameSearchAsync(js, null, [1], null, GameSearchSort.Alphabetical);
         Assert.NotEmpty(steam);
         Assert.All(steam, g => Assert.Contains(1L, g.PlatformIds));
         Assert.Equal(steam.Select(g => g.Name).Order(), steam.Select(g => g.Name));
         Assert.DoesNotContain(steam, g => g.Name == "Tidebound");
 
-        var action = await games.GameSearchAsync(js, "keep", null, [1], GameSearchSort.Name);
+        var action = await games.GameSearchAsync(js, "keep", null, [1], GameSearchSort.Alphabetical);
         Assert.Equal("Hollow Keep", Assert.Single(action).Name);
     }
 

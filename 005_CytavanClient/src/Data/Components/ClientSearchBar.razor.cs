@@ -92,7 +92,7 @@ public class ClientSearchBar : ComponentBase, IDisposable
             States = Enum.GetValues<GameRequestStates>().Where(s => s != GameRequestStates.Inactive)
         };
 
-        var gamesFromApi = await _gameService.GameSearchAsync(_jsRuntime, title, null, null, GameSearchSort.Relevance);
+        var gamesFromApi = await _gameService.GameSearchAsync(_jsRuntime, title, null, null, GameSearchSort.TopGames);
         var games = gamesFromApi.Adapt<IEnumerable<GameTileDto>>();
 
         // Replaced on every keystroke search. Only requests that are not Inactive are included.

@@ -147,7 +147,7 @@ public partial class Favorites : ComponentBase
 
         // The default name-ascending sort gets no chip. Only other sorts are listed among the
         // selected items.
-        if (_sortsSelected != null && _sortsSelected.First() != GameSearchSort.GameNameAsc)
+        if (_sortsSelected != null && _sortsSelected.First() != GameSearchSort.Alphabetical)
         {
             _selectedItems.Add(_sortsSelected.First().ToString());
         }
@@ -165,7 +165,7 @@ public partial class Favorites : ComponentBase
         _platformSelected = Array.Empty<GamePlatformDto>();
         _genreSelected = Array.Empty<GameCategoryDto>();
         // Resets the sort to the default, which GetGames leaves out of the chip list.
-        _sortsSelected = new GameSearchSort[] { GameSearchSort.GameNameAsc };
+        _sortsSelected = new GameSearchSort[] { GameSearchSort.Alphabetical };
         _selectedItems.Clear();
         _platformIds = new List<string>();
         _genreIds = new List<string>();

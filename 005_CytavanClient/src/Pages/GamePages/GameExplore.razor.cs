@@ -35,7 +35,7 @@ public class GameExplore : ComponentBase
 
     private ICollection<GamePlatformDto>? _platformSelected = Array.Empty<GamePlatformDto>();
     private ICollection<GameCategoryDto>? _genreSelected = Array.Empty<GameCategoryDto>();
-    private ICollection<GameSearchSort>? _sortsSelected = [GameSearchSort.MostRelevant];
+    private ICollection<GameSearchSort>? _sortsSelected = [GameSearchSort.TopGames];
     private CytavanFilter _filter = null!;
     private List<string>? _genreIds;
     private List<string>? _platformIds;
@@ -126,7 +126,7 @@ public class GameExplore : ComponentBase
         _platformSelected = Array.Empty<GamePlatformDto>();
         _genreSelected = Array.Empty<GameCategoryDto>();
         // The sort tab is mandatory, so clearing falls back to one sort value instead of none.
-        _sortsSelected = [GameSearchSort.MostRelevant];
+        _sortsSelected = [GameSearchSort.TopGames];
     }
     /// <summary>
     /// The sort's chip text is added only when the sort isn't the default. _selectedItems is
@@ -151,7 +151,7 @@ public class GameExplore : ComponentBase
             _platformIds = _platformSelected.Select(p => p.Id.ToString()).ToList();
         }
         // Only the first selected sort is used, in both the chip list and the URL.
-        if (_sortsSelected is not null && _sortsSelected.First()!=GameSearchSort.MostRelevant)
+        if (_sortsSelected is not null && _sortsSelected.First()!=GameSearchSort.TopGames)
         {
             _selectedItems.Add(_sortsSelected.First().ToString());
         }

@@ -262,7 +262,7 @@ namespace Cytavan.Client.Pages.SupportPages
                 _jsRuntime,
                 title,
                 null,
-                null, GameSearchSort.Relevance);
+                null, GameSearchSort.TopGames);
 
             // Games without a name are left out of the suggestions.
             return result.Select(game => game.Name).OfType<string>();

@@ -17,9 +17,9 @@ public interface IGameClientService
     Task<GameExploreFilterModel> GameExploreFilterAsync();
     Task<GameExploreDefaultOverviewDto> GameExploreOverviewAsync();
     Task SetIsFavorite(IJSRuntime jSRuntime, long gameId, bool isFavorite);
-    Task<List<GameExploreSearchResultDto>> GetFavoriteGamesAsync(string? searchString = null, List<long>? platformFilters = null, List<long>? categoryFilters = null, GameSearchSort sort = GameSearchSort.Name);
+    Task<List<GameExploreSearchResultDto>> GetFavoriteGamesAsync(string? searchString = null, List<long>? platformFilters = null, List<long>? categoryFilters = null, GameSearchSort sort = GameSearchSort.Alphabetical);
     Task ClearAllFavorites();
-    Task<List<GameExploreSearchResultDto>> GetInstalledGamesAsync(string? searchString = null, List<long>? platformFilters = null, List<long>? categoryFilters = null, GameSearchSort sort = GameSearchSort.Name);
+    Task<List<GameExploreSearchResultDto>> GetInstalledGamesAsync(string? searchString = null, List<long>? platformFilters = null, List<long>? categoryFilters = null, GameSearchSort sort = GameSearchSort.Alphabetical);
     Task<List<GameExploreSearchResultDto>> GetLatestUpdatesAsync(LatestUpdatesLists latestUpdatesList);
     Task<List<GameTileClientDto>> GetHomeGamesAsync(int count);
     Task<List<(string, long)>> GetFreeCheatsGamesAsync();
