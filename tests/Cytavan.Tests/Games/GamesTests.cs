@@ -59,6 +59,21 @@ public class GamesTests : ComponentTestContext
     }
 
     [Fact]
+    public async Task Explore_filter_lists_each_sort_once_and_applies_the_clicked_one()
+    {
+        await SignedInAsync();
+        Render<MudBlazor.MudPopoverProvider>();
+        var page = Render<GameExplore>();
+        page.Find(".filter-panel-header").Click();
+        var sorts = page.Find(".mud-expand-panel").QuerySelectorAll(".filter-list-item");
+        Assert.Equal(3, sorts.Length);
+        sorts.Single(s => s.TextContent.Contains("Alphabetical")).Click();
+        page.WaitForAssertion(() => Assert.Contains("Alphabetical", page.Find(".filter-selected-items").TextContent), TimeSpan.FromSeconds(5));
+        page.FindAll("button").Single(b => b.TextContent.Contains("cytavan_filter_apply_amount_btn")).Click();
+        Assert.EndsWith("&sr=Alphabetical", Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
     public async Task Favourites_page_renders_before_its_list_is_loaded()
     {
         await SignedInAsync();

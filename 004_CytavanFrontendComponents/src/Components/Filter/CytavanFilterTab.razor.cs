@@ -77,6 +77,12 @@ public partial class CytavanFilterTab<T> : ComponentBase
         await SelectedValuesChanged.InvokeAsync(SelectedValues);
     }
 
+    /// <summary>
+    /// MudBlazor 7 reports a single or toggled selection through SelectedValueChanged only.
+    /// </summary>
+    private Task SelectedValueChangedAsync(object? value)
+        => SelectedValuesChangedAsync(value is null ? [] : [value]);
+
     private void PanelKeyPressed(KeyboardEventArgs args)
     {
         // Matches on the physical key code, so both the main Enter key and the numpad Enter key
