@@ -113,6 +113,18 @@ public class GameDetailsTests : ClientTestContext
     }
 
     [Fact]
+    public async Task The_survey_waits_until_the_important_hint_is_closed()
+    {
+        ApiServerFixture.Store.Register(new UserRegisterDto { Username = "hinted", Email = "hinted@cytavan.test", Password = "Hinted#Pass1", HardwareProfileId = "hw-games", CountryId = 1, ContactLanguageId = 1 })
+            .Account!.User.RegisterDate = DateTime.UtcNow.AddYears(-1);
+        var page = await OpenAsync("hinted", "Hinted#Pass1");
+        page.WaitForAssertion(() => Assert.Contains("Start the game before switching cheats on.", page.Markup));
+        Assert.Throws<Bunit.Extensions.WaitForHelpers.WaitForFailedException>(() => page.WaitForElement(".survey-overlay", TimeSpan.FromSeconds(2)));
+        page.Find(".default-overlay button").Click();
+        page.WaitForElement(".survey-overlay");
+    }
+
+    [Fact]
     public async Task The_mini_tutorial_shows_on_a_first_visit_and_is_not_shown_again_once_closed()
     {
         var page = await OpenAsync(tutorial: true);

@@ -235,6 +235,7 @@ public partial class GameDetails : ComponentBase, IDisposable
         }
         else if (!string.IsNullOrEmpty(_game?.Hint) && !localDb.RedHintsSeen.Contains(_game.Id) && !_clientTourService.IsUserOnTour && _hasSeenMiniTutorial && _importantHintOverlay != null)
         {
+            _isImportantHintOverlayOpen = true;
             await _importantHintOverlay.OpenAsync();
         }
 
