@@ -49,6 +49,14 @@ public static class ExceptionHelpers
         {
             return (ErrorConstants.GameRequestErrorsHeader, GameRequestErrors.AlreadyVotedOnRequest.GetFullName());
         }
+        if (exception.Contains(GameRequestErrors.GameAlreadyExists.GetFullName()))
+        {
+            return (ErrorConstants.GameRequestErrorsHeader, GameRequestErrors.GameAlreadyExists.GetFullName());
+        }
+        if (exception.Contains(GameRequestErrors.PendingRequestAlreadyExists.GetFullName()))
+        {
+            return (ErrorConstants.GameRequestErrorsHeader, GameRequestErrors.PendingRequestAlreadyExists.GetFullName());
+        }
         return (ErrorConstants.DefaultErrorHeader, ErrorConstants.DefaultError);
     }
 }

@@ -71,6 +71,10 @@ public class ForumService : IForumService
                 return new ServiceResult<ForumThreadDto>(AuthorizationErrors.NotAuthorized.GetFullName());
             if (errorResult.Detail == AuthorizationErrors.AccessDenied.GetFullName())
                 return new ServiceResult<ForumThreadDto>(AuthorizationErrors.AccessDenied.GetFullName());
+            if (errorResult.Detail == GameRequestErrors.GameAlreadyExists.GetFullName())
+                return new ServiceResult<ForumThreadDto>(GameRequestErrors.GameAlreadyExists.GetFullName());
+            if (errorResult.Detail == GameRequestErrors.PendingRequestAlreadyExists.GetFullName())
+                return new ServiceResult<ForumThreadDto>(GameRequestErrors.PendingRequestAlreadyExists.GetFullName());
 
             return new ServiceResult<ForumThreadDto>(ErrorConstants.DefaultError);
         }

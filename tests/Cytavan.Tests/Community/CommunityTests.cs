@@ -124,11 +124,15 @@ public class CommunityTests
     }
 
     [Fact]
-    public async Task GameRequests_NewRequestOpensAThreadInTheRequestCategory()
+    public async Task GameRequests_NewRequestOpensAThreadInTheRequestCategoryOrNamesWhyNot()
     {
         await SignInPremium();
-        var result = await Forum.CreateThreadAsync(new ForumThreadAddDto { UserId = 1, CategoryId = ApiStore.GameRequestCategoryId, Subject = "Quiet Meadow", Content = "Store: Steam" });
+        static ForumThreadAddDto Request(string game) => new() { UserId = 1, CategoryId = ApiStore.GameRequestCategoryId, Subject = game, Content = "Store: Steam" };
+        var result = await Forum.CreateThreadAsync(Request("Quiet Meadow"));
         Assert.Contains(await Forum.GetCategoryAsync(ApiStore.GameRequestCategoryId), t => t.Id == result.Value!.Id);
+        async Task<string> Refusal(string game) => ExceptionHelpers.MapExeptionMessageToFieldname((await Forum.CreateThreadAsync(Request(game))).ErrorCode!).Item2;
+        Assert.Equal(GameRequestErrors.GameAlreadyExists.GetFullName(), await Refusal("Neon Drift"));
+        Assert.Equal(GameRequestErrors.PendingRequestAlreadyExists.GetFullName(), await Refusal("Quiet Meadow"));
     }
 
     [Fact]
