@@ -71,6 +71,8 @@ public class ForumService : IForumService
                 return new ServiceResult<ForumThreadDto>(AuthorizationErrors.NotAuthorized.GetFullName());
             if (errorResult.Detail == AuthorizationErrors.AccessDenied.GetFullName())
                 return new ServiceResult<ForumThreadDto>(AuthorizationErrors.AccessDenied.GetFullName());
+            if (errorResult.Detail == AuthorizationErrors.IsBanned.GetFullName())
+                return new ServiceResult<ForumThreadDto>(AuthorizationErrors.IsBanned.GetFullName());
             if (errorResult.Detail == GameRequestErrors.GameAlreadyExists.GetFullName())
                 return new ServiceResult<ForumThreadDto>(GameRequestErrors.GameAlreadyExists.GetFullName());
             if (errorResult.Detail == GameRequestErrors.PendingRequestAlreadyExists.GetFullName())
@@ -105,10 +107,12 @@ public class ForumService : IForumService
         catch (Data.ApiException<Data.ProblemDetails> ex)
         {
             var errorResult = ex.Result;
-            // Only NotAuthorized is passed through for posts. Access denied and every other Detail
-            // become DefaultError.
+            // Only NotAuthorized and IsBanned are passed through for posts. Access denied and every
+            // other Detail become DefaultError.
             if (errorResult.Detail == AuthorizationErrors.NotAuthorized.GetFullName())
                 return new ServiceResult<ForumPostDto>(AuthorizationErrors.NotAuthorized.GetFullName());
+            if (errorResult.Detail == AuthorizationErrors.IsBanned.GetFullName())
+                return new ServiceResult<ForumPostDto>(AuthorizationErrors.IsBanned.GetFullName());
 
             return new ServiceResult<ForumPostDto>(ErrorConstants.DefaultError);
         }

@@ -122,7 +122,7 @@ public partial class ApiStore
 
     private void CheckWriter(Account a, long claimedUserId)
     {
-        if (a.ForumBanned) throw new Refusal(403, NotAuthorized, "AuthorizationErrors.IsBanned");
+        if (a.ForumBanned) throw new Refusal(403, "AuthorizationErrors.BannedFromForum");
         if (claimedUserId != 0 && claimedUserId != a.User.Id) throw new Refusal(403, AccessDenied);
     }
 

@@ -63,11 +63,12 @@ public class CommunityTests
     }
 
     [Fact]
-    public async Task Forum_BannedUserIsRefused()
+    public async Task Forum_BannedUserIsRefusedWithTheBannedOverlaysCode()
     {
         await SignIn("muted", "Cytavan#Muted4");
-        var result = await Forum.CreatePostAsync(2, new ForumPostAddDto { UserId = 4, ThreadId = 2, Content = "Hello?" });
-        Assert.Equal(AuthorizationErrors.NotAuthorized.GetFullName(), result.ErrorCode);
+        var post = await Forum.CreatePostAsync(2, new ForumPostAddDto { UserId = 4, ThreadId = 2, Content = "Hello?" });
+        var thread = await Forum.CreateThreadAsync(new ForumThreadAddDto { UserId = 4, CategoryId = 2, Subject = "Hi", Content = "Hello?" });
+        Assert.All([post.ErrorCode, thread.ErrorCode], code => Assert.Equal(ErrorConstants.BannedFromForumErrorHeader, ExceptionHelpers.MapExeptionMessageToFieldname(code!).Item1));
         Assert.False(await Forum.VoteOnPostAsync(3, true));
     }
 
