@@ -175,9 +175,9 @@ public partial class PersonalInfoTab : SettingsEditTabComponent, IDisposable
 
         if (IsBillingModified() && allSucceeded) allSucceeded = await SaveBillingInfoAsync();
 
-        // This runs whether or not saving succeeded, so rejected edits are reset from CurrentUser.
-        // Errors is not cleared here, so the messages from the failed save stay visible.
-        DiscardChanges();
+        // Only a save that succeeded resets the form from the updated CurrentUser; after a failed
+        // one the edits stay, next to the messages of the failed save in Errors.
+        if (allSucceeded) DiscardChanges();
 
         return allSucceeded;
     }
