@@ -52,11 +52,12 @@ namespace Cropper.Blazor.Components
             return $"data:{file.ContentType};base64,{Convert.ToBase64String(ms.ToArray())}";
         }
 
-        /// <summary>The centred crop box of the aspect ratio (largest that fits), scaled down to the max size.</summary>
+        /// <summary>The centred crop box of the aspect ratio (largest that fits), scaled down to the max size; cropped from the
+        /// image it loaded (Src), which it keeps when the page no longer shows it.</summary>
         public async Task<string> GetCroppedCanvasDataURLAsync(GetCroppedCanvasOptions options, string type = "image/png", float number = 1)
         {
             _module ??= await JsRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/Cropper.Blazor/cropper.js");
-            return await _module.InvokeAsync<string>("crop", _id, (double?)Options?.AspectRatio, (double?)options.MaxWidth,
+            return await _module.InvokeAsync<string>("crop", Src, (double?)Options?.AspectRatio, (double?)options.MaxWidth,
                 (double?)options.MaxHeight, options.ImageSmoothingEnabled ?? true, options.ImageSmoothingQuality ?? "low", type);
         }
 

@@ -1,7 +1,8 @@
 // Stand-in for Cropper.Blazor's script: crops the centred box of the ratio from the image and scales it down.
-export function crop(id, ratio, maxWidth, maxHeight, smoothing, quality, type) {
-    const img = document.getElementById(id);
-    if (!img || !img.naturalWidth) return "";
+export async function crop(src, ratio, maxWidth, maxHeight, smoothing, quality, type) {
+    const img = new Image();
+    img.src = src;
+    try { await img.decode(); } catch { return ""; }
     let w = img.naturalWidth, h = img.naturalHeight;
     if (ratio) { if (w / h > ratio) w = h * ratio; else h = w / ratio; }
     const scale = Math.min(1, (maxWidth || w) / w, (maxHeight || h) / h);
