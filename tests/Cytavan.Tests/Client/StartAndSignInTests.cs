@@ -4,6 +4,8 @@ using Cytavan.Client.Data.Enums;
 using Cytavan.Client.Pages.LoginPages;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Shared;
+using Cytavan.FrontendComponents.Components.Dropdown;
+using Cytavan.Models.Country;
 using Cytavan.Models.User;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
@@ -62,6 +64,24 @@ public class StartAndSignInTests : ClientTestContext
         var free = new UserRegisterDto { Username = "newplayer", Email = "newplayer@cytavan.test", Password = "Fresh#Pass1", HardwareProfileId = Hardware, CountryId = 1, ContactLanguageId = 1 };
         Assert.Equal(200, (await users.RegisterAsync(free)).StatusCode);
         Assert.Equal(LoginResults.Success, await Auth.LoginAsync(Hardware, "newplayer", "Fresh#Pass1"));
+    }
+
+    [Fact]
+    public async Task Register_username_step_shows_its_own_plain_empty_field()
+    {
+        await Auth.LogoutAsync();
+        Render<MudPopoverProvider>();
+        var page = Render<Register>();
+        void Next() => page.FindAll("button").Single(b => b.TextContent.Contains("privacy_policy_update_overlay_btn_acknowlegde")).Click();
+        page.WaitForState(() => page.FindComponents<CytavanDropdown<CountryDto>>().Count == 1, TimeSpan.FromSeconds(10));
+        await page.InvokeAsync(() => page.FindComponent<CytavanDropdown<CountryDto>>().Instance.ValueChanged.InvokeAsync(new CountryDto { Id = 1 }));
+        page.Find("input").Input("steps@cytavan.test");
+        Next();
+        page.WaitForAssertion(() => Assert.Equal("password", page.Find("input").GetAttribute("type")), TimeSpan.FromSeconds(10));
+        page.Find("input").Input("Fresh#Pass12");
+        Next();
+        page.WaitForAssertion(() => Assert.Contains("client_register_choose_username_text", page.Markup), TimeSpan.FromSeconds(10));
+        Assert.Equal(("text", ""), (page.Find("input").GetAttribute("type"), page.Find("input").GetAttribute("value") ?? ""));
     }
 
     [Fact]

@@ -755,6 +755,8 @@ public class Register : ComponentBase
         builder.AddAttribute(1, "class", "register-container__inputs gap-2");
 
         builder.OpenComponent<CytavanInput<string>>(2);
+        // Keyed, so this is not the password step's input (same place in the tree) reused.
+        builder.SetKey(nameof(RenderUsernameInputs));
         builder.AddComponentParameter(3, "OnKeyDown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDown));
         builder.AddComponentParameter(4, "AutoFocus", true);
         builder.AddComponentParameter(5, "Immediate", true);
