@@ -63,11 +63,12 @@ public class CommunityTests
     }
 
     [Fact]
-    public async Task Forum_BannedUserIsRefused()
+    public async Task Forum_BannedUserIsRefusedWithTheBannedOverlaysCode()
     {
         await SignIn("muted", "Cytavan#Muted4");
-        var result = await Forum.CreatePostAsync(2, new ForumPostAddDto { UserId = 4, ThreadId = 2, Content = "Hello?" });
-        Assert.Equal(AuthorizationErrors.NotAuthorized.GetFullName(), result.ErrorCode);
+        var post = await Forum.CreatePostAsync(2, new ForumPostAddDto { UserId = 4, ThreadId = 2, Content = "Hello?" });
+        var thread = await Forum.CreateThreadAsync(new ForumThreadAddDto { UserId = 4, CategoryId = 2, Subject = "Hi", Content = "Hello?" });
+        Assert.All([post.ErrorCode, thread.ErrorCode], code => Assert.Equal(ErrorConstants.BannedFromForumErrorHeader, ExceptionHelpers.MapExeptionMessageToFieldname(code!).Item1));
         Assert.False(await Forum.VoteOnPostAsync(3, true));
     }
 
@@ -124,11 +125,15 @@ public class CommunityTests
     }
 
     [Fact]
-    public async Task GameRequests_NewRequestOpensAThreadInTheRequestCategory()
+    public async Task GameRequests_NewRequestOpensAThreadInTheRequestCategoryOrNamesWhyNot()
     {
         await SignInPremium();
-        var result = await Forum.CreateThreadAsync(new ForumThreadAddDto { UserId = 1, CategoryId = ApiStore.GameRequestCategoryId, Subject = "Quiet Meadow", Content = "Store: Steam" });
+        static ForumThreadAddDto Request(string game) => new() { UserId = 1, CategoryId = ApiStore.GameRequestCategoryId, Subject = game, Content = "Store: Steam" };
+        var result = await Forum.CreateThreadAsync(Request("Quiet Meadow"));
         Assert.Contains(await Forum.GetCategoryAsync(ApiStore.GameRequestCategoryId), t => t.Id == result.Value!.Id);
+        async Task<string> Refusal(string game) => ExceptionHelpers.MapExeptionMessageToFieldname((await Forum.CreateThreadAsync(Request(game))).ErrorCode!).Item2;
+        Assert.Equal(GameRequestErrors.GameAlreadyExists.GetFullName(), await Refusal("Neon Drift"));
+        Assert.Equal(GameRequestErrors.PendingRequestAlreadyExists.GetFullName(), await Refusal("Quiet Meadow"));
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using Cytavan.Client.Data.Objects.Comparers;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Pages.GamePages;
 using Cytavan.Client.Pages.LatestUpdatesPages;
+using Cytavan.Client.Services;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.Models.Enums;
@@ -33,13 +34,13 @@ public class GamesTests : ComponentTestContext
         var games = await SignedInAsync();
         var js = Services.GetRequiredService<IJSRuntime>();
 
-        var steam = await games.GameSearchAsync(js, null, [1], null, GameSearchSort.Name);
+        var steam = await games.GameSearchAsync(js, null, [1], null, GameSearchSort.Alphabetical);
         Assert.NotEmpty(steam);
         Assert.All(steam, g => Assert.Contains(1L, g.PlatformIds));
         Assert.Equal(steam.Select(g => g.Name).Order(), steam.Select(g => g.Name));
         Assert.DoesNotContain(steam, g => g.Name == "Tidebound");
 
-        var action = await games.GameSearchAsync(js, "keep", null, [1], GameSearchSort.Name);
+        var action = await games.GameSearchAsync(js, "keep", null, [1], GameSearchSort.Alphabetical);
         Assert.Equal("Hollow Keep", Assert.Single(action).Name);
     }
 
@@ -55,6 +56,40 @@ public class GamesTests : ComponentTestContext
         page.WaitForAssertion(() => Assert.Contains("Tidebound", page.Markup), TimeSpan.FromSeconds(10));
         Assert.Contains("Iron Frontier", page.Markup);
         Assert.DoesNotContain("Starfall Odyssey", page.Markup);
+    }
+
+    [Fact]
+    public async Task Explore_filter_lists_each_sort_once_and_applies_the_clicked_one()
+    {
+        await SignedInAsync();
+        Render<MudBlazor.MudPopoverProvider>();
+        var page = Render<GameExplore>();
+        page.Find(".filter-panel-header").Click();
+        var sorts = page.Find(".mud-expand-panel").QuerySelectorAll(".filter-list-item");
+        Assert.Equal(3, sorts.Length);
+        sorts.Single(s => s.TextContent.Contains("Alphabetical")).Click();
+        page.WaitForAssertion(() => Assert.Contains("Alphabetical", page.Find(".filter-selected-items").TextContent), TimeSpan.FromSeconds(5));
+        page.FindAll("button").Single(b => b.TextContent.Contains("cytavan_filter_apply_amount_btn")).Click();
+        Assert.EndsWith("&sr=Alphabetical", Services.GetRequiredService<NavigationManager>().Uri);
+    }
+
+    [Fact]
+    public async Task Favourites_page_renders_before_its_list_is_loaded()
+    {
+        await SignedInAsync();
+        var page = Render<Favorites>();
+        page.WaitForAssertion(() => Assert.Matches("client_favorites_(none_header|clearall)", page.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task Guide_cache_answers_only_for_the_guide_it_holds()
+    {
+        await SignedInAsync();
+        var guides = Services.GetRequiredService<GuideClientService>();
+        await guides.StartFetchingGuideDetails(1);
+        await guides.GetGuideDetailsAsync(1, 1);
+        Assert.Equal("Getting started with Starfall Odyssey", (await guides.GetGuideDetailsAsync(1, 1))?.Title);
+        Assert.Null(await guides.GetGuideDetailsAsync(2, 1));
     }
 
     [Fact]
