@@ -505,11 +505,11 @@ public partial class PersonalInfoTab : SettingsEditTabComponent, IDisposable
         return [];
     }
 
-    public void Dispose()
+    protected override void Dispose(bool disposing)
     {
         _authProvider.OnUserUpdated -= AuthProviderOnUserUpdated;
 
-        GC.SuppressFinalize(this);
+        base.Dispose(disposing);
     }
 
     #endregion

@@ -136,12 +136,12 @@ namespace Cytavan.Client.Data.Components.Settings.Profile
             }
         }
 
-        public void Dispose()
+        protected override void Dispose(bool disposing)
         {
             // Unsubscribing releases the provider's reference to this component. Without it, user
             // updates would keep calling UpdateData on a discarded tab.
             _authenticationStateProvider.OnUserUpdated -= AuthenticationStateProviderOnOnUserUpdated;
-            GC.SuppressFinalize(this);
+            base.Dispose(disposing);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)

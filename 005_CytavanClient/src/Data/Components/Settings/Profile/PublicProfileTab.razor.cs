@@ -251,11 +251,11 @@ public class PublicProfileTab : SettingsEditTabComponent, IDisposable
         StateHasChanged();
     }
 
-    public void Dispose()
+    protected override void Dispose(bool disposing)
     {
         _authProvider.OnUserUpdated -= AuthProviderOnUserUpdated;
 
-        GC.SuppressFinalize(this);
+        base.Dispose(disposing);
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
