@@ -61,10 +61,12 @@ namespace Cytavan.ApiServer
             var log = app.Logger;
             var hub = app.Services.GetRequiredService<IHubContext<NotificationHub>>();
             app.Services.GetRequiredService<ApiStore>().Pushed += (userId, method) => _ = hub.Clients.Group(NotificationHub.Group(userId)).SendAsync(method);
-            // A new appcast (the updater's feed, under wwwroot) is a release: every connected client is told, as the backend does.
+            // A new appcast (the updater's feed, under wwwroot) is a release: every connected client is told once, as the backend
+            // does; one write raises several events, so they are told half a second after the last.
             var appcast = new FileSystemWatcher(Path.Combine(AppContext.BaseDirectory, "wwwroot", "auto-updater"), "appcast.xml") { EnableRaisingEvents = true };
-            appcast.Changed += (_, _) => _ = hub.Clients.All.SendAsync("ClientUpdateAvailable");
-            appcast.Created += (_, _) => _ = hub.Clients.All.SendAsync("ClientUpdateAvailable");
+            var release = new Timer(_ => hub.Clients.All.SendAsync("ClientUpdateAvailable"));
+            appcast.Changed += (_, _) => release.Change(500, Timeout.Infinite);
+            appcast.Created += (_, _) => release.Change(500, Timeout.Infinite);
             app.Lifetime.ApplicationStopping.Register(appcast.Dispose);
             app.UseStaticFiles();
             app.Use(async (ctx, next) =>

@@ -44,8 +44,9 @@ namespace NetSparkleUpdater.Events
 
 namespace NetSparkleUpdater.SignatureVerifiers
 {
-    /// <summary>Checks a base64 Ed25519 signature of a file against a base64 public key (given, or read from
-    /// publicKeyFile in the working or application folder). Strict: without a valid key or signature nothing verifies.</summary>
+    /// <summary>Checks a base64 Ed25519 signature of a file against a base64 public key (given, or read from the file that
+    /// the setting CYTAVAN_UPDATER_KEY names, else from publicKeyFile in the working or application folder). Strict:
+    /// without a valid key or signature nothing verifies.</summary>
     public class Ed25519Checker : ISignatureVerifier
     {
         private readonly Ed25519PublicKeyParameters? _key;
@@ -54,7 +55,8 @@ namespace NetSparkleUpdater.SignatureVerifiers
         {
             if (publicKey is null && publicKeyFile is not null)
             {
-                var path = File.Exists(publicKeyFile) ? publicKeyFile : Path.Combine(AppContext.BaseDirectory, publicKeyFile);
+                var path = Environment.GetEnvironmentVariable("CYTAVAN_UPDATER_KEY")
+                    ?? (File.Exists(publicKeyFile) ? publicKeyFile : Path.Combine(AppContext.BaseDirectory, publicKeyFile));
                 publicKey = File.Exists(path) ? File.ReadAllText(path).Trim() : null;
             }
             try
