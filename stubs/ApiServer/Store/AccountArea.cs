@@ -129,7 +129,7 @@ public partial class ApiStore
             Id = x.Id, IconUri = x.IconUri, Title = x.Title, Description = x.Description, IsPremium = x.IsPremium, IsHidden = x.IsHidden, IsMultilevel = x.IsMultilevel,
             AchievementGroup = x.AchievementGroup, AchievementLevel = x.AchievementLevel, FrameUri = x.FrameUri, IsUnlocked = state != null,
             IsSelected = state?.Selected != null, UnlockedDate = state?.Unlocked, HasBeenNotified = state?.Notified ?? false,
-            AchievementProgress = x.Threshold == null ? null : Math.Min(x.Threshold.Value, _posts.Count(p => p.UserId == a.User.Id))
+            AchievementProgress = x.Threshold == null ? null : Math.Min(x.Threshold.Value, _posts.Count(p => p.UserId == a.User.Id)) * 100 / x.Threshold.Value
         };
     }
 
