@@ -72,7 +72,7 @@ public class StartAndSignInTests : ClientTestContext
         await Auth.LogoutAsync();
         Render<MudPopoverProvider>();
         var page = Render<Register>();
-        void Next() => page.FindAll("button").Single(b => b.TextContent.Contains("privacy_policy_update_overlay_btn_acknowlegde")).Click();
+        void Next() => page.WaitForAssertion(() => page.FindAll("button").Single(b => b.TextContent.Contains("privacy_policy_update_overlay_btn_acknowlegde")).Click(), TimeSpan.FromSeconds(10));
         page.WaitForState(() => page.FindComponents<CytavanDropdown<CountryDto>>().Count == 1, TimeSpan.FromSeconds(10));
         await page.InvokeAsync(() => page.FindComponent<CytavanDropdown<CountryDto>>().Instance.ValueChanged.InvokeAsync(new CountryDto { Id = 1 }));
         page.Find("input").Input("steps@cytavan.test");

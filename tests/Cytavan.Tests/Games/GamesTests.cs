@@ -70,7 +70,7 @@ public class GamesTests : ComponentTestContext
         sorts.Single(s => s.TextContent.Contains("Alphabetical")).Click();
         page.WaitForAssertion(() => Assert.Contains("Alphabetical", page.Find(".filter-selected-items").TextContent), TimeSpan.FromSeconds(5));
         page.FindAll("button").Single(b => b.TextContent.Contains("cytavan_filter_apply_amount_btn")).Click();
-        Assert.EndsWith("&sr=Alphabetical", Services.GetRequiredService<NavigationManager>().Uri);
+        page.WaitForAssertion(() => Assert.EndsWith("&sr=Alphabetical", Services.GetRequiredService<NavigationManager>().Uri), TimeSpan.FromSeconds(5));
     }
 
     [Fact]
