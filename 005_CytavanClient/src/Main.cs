@@ -51,6 +51,9 @@ public class Main : ComponentBase
             __builder2.AddComponentParameter(18, "SiteId", global::Cytavan.Client.Data.GlobalConfigs.MatomoSiteId);
             __builder2.AddComponentParameter(19, "SecondarySiteId", global::Cytavan.Client.Data.GlobalConfigs.MatomoHardwareSiteId);
             __builder2.CloseComponent();
+            // The toasts that components raise through IToastService show here, on every route.
+            __builder2.OpenComponent<Blazored.Toast.BlazoredToasts>(20);
+            __builder2.CloseComponent();
         }));
         __builder.CloseComponent();
     }
