@@ -63,14 +63,19 @@ public class GamesTests : ComponentTestContext
     {
         await SignedInAsync();
         Render<MudBlazor.MudPopoverProvider>();
-        var page = Render<GameExplore>();
+        var nav = Services.GetRequiredService<NavigationManager>();
+        nav.NavigateTo("/game-explore/search?sr=Alphabetical");
+        var page = Render<CascadingValue<UserDto>>(p => p.Add(c => c.Name, "CurrentUser")
+            .Add(c => c.Value, CytavanClientAuthenticationStateProvider.CurrentUser!)
+            .AddChildContent<GameExploreSearch>());
+        page.WaitForAssertion(() => Assert.Contains("Tidebound", page.Markup), TimeSpan.FromSeconds(10));
         page.Find(".filter-panel-header").Click();
         var sorts = page.Find(".mud-expand-panel").QuerySelectorAll(".filter-list-item");
         Assert.Equal(3, sorts.Length);
-        sorts.Single(s => s.TextContent.Contains("Alphabetical")).Click();
-        page.WaitForAssertion(() => Assert.Contains("Alphabetical", page.Find(".filter-selected-items").TextContent), TimeSpan.FromSeconds(5));
+        sorts.Single(s => s.TextContent.Contains("TopGames")).Click();
+        page.WaitForAssertion(() => Assert.Contains("TopGames", page.Find(".filter-selected-items").TextContent), TimeSpan.FromSeconds(5));
         page.FindAll("button").Single(b => b.TextContent.Contains("cytavan_filter_apply_amount_btn")).Click();
-        page.WaitForAssertion(() => Assert.EndsWith("&sr=Alphabetical", Services.GetRequiredService<NavigationManager>().Uri), TimeSpan.FromSeconds(5));
+        page.WaitForAssertion(() => Assert.EndsWith("&sr=TopGames", nav.Uri), TimeSpan.FromSeconds(5));
     }
 
     [Fact]
