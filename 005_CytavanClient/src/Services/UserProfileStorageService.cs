@@ -131,7 +131,7 @@ public class UserProfileStorageService :
             }
             // File.Create truncates any existing local profile, so a failed copy can leave a
             // partial file.
-            using var fs = File.Create(_filePath);
+            using (var fs = File.Create(_filePath))
             using (var httpStream = await response.Content.ReadAsStreamAsync())
                 await httpStream.CopyToAsync(fs);
 

@@ -2,6 +2,7 @@ using Bunit;
 using Cytavan.Client.Data;
 using Cytavan.Client.Data.Enums;
 using Cytavan.Client.Pages.LoginPages;
+using Cytavan.Client.Services;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Shared;
 using Cytavan.FrontendComponents.Components.Dropdown;
@@ -51,6 +52,28 @@ public class StartAndSignInTests : ClientTestContext
         await WaitFor(() => nav.Uri.EndsWith("/login"));
         Assert.Null(CytavanClientAuthenticationStateProvider.CurrentUser);
         Assert.Equal(LoginResults.InvalidPassword, await new CytavanClientAuthenticationStateProvider().TryAutoLoginAsync(Hardware));
+    }
+
+    [Fact]
+    public async Task A_setting_saved_before_sign_out_holds_after_signing_in_again()
+    {
+        var (account, _) = ApiServerFixture.Store.Register(new UserRegisterDto { Username = "tuner", Email = "tuner@cytavan.test", Password = "Tuner#Pass1", HardwareProfileId = Hardware, CountryId = 1, ContactLanguageId = 1 });
+        Assert.Equal(LoginResults.Success, await Auth.LoginAsync(Hardware, "tuner", "Tuner#Pass1"));
+        var profiles = Services.GetRequiredService<UserProfileStorageService>();
+        var profile = await profiles.LoadAsync();
+        profile.AppSettings.Volume = 40;
+        await profiles.SaveAsync(profile);
+        await WaitFor(() => account!.Profile != null);
+
+        Render<Logout>();
+        var nav = Services.GetRequiredService<NavigationManager>();
+        await WaitFor(() => nav.Uri.EndsWith("/login"));
+        var login = Render<Login>();
+        login.FindAll("input")[0].Input("tuner");
+        login.FindAll("input")[1].Input("Tuner#Pass1");
+        login.FindAll("button").Single(b => b.TextContent.Contains("login_btn")).Click();
+        await WaitFor(() => nav.Uri.EndsWith("/home"));
+        Assert.Equal(40, (await profiles.LoadAsync()).AppSettings.Volume);
     }
 
     [Fact]
