@@ -262,7 +262,7 @@ public partial class ApiStore
         _purchases.Add(p);
         return method switch
         {
-            "paypal" => new PaymentSetupResponseDto { PaypalUri = $"/pricing/payment/pending?token={p.Id}" },
+            "paypal" => new PaymentSetupResponseDto { PaypalUri = $"/pricing/{(skinId == null ? "payment" : "skins")}/pending?token={p.Id}" },
             "prepayment" => new PaymentSetupResponseDto { BankTransferDetails = new BankTransferDto
                 { PaymentIntentId = p.Id, AccountHolderName = "Cytavan (billing stand-in)", IBAN = "XX00 0000 0000 0000 0000 00", BIC = "XXXXXXXXXXX", Reference = p.Id, AmountRemaining = price, Currency = c.Short } },
             "multibanco" => new PaymentSetupResponseDto { MultibancoDetails = new MultibancoDto { Entity = "00000", Reference = p.Id, AmountRemaining = price, Currency = c.Short, ExpirationDate = DateTime.UtcNow.AddDays(3) } },
