@@ -44,16 +44,23 @@ public class GamesTests : ComponentTestContext
         Assert.Equal("Hollow Keep", Assert.Single(action).Name);
     }
 
-    [Fact]
-    public async Task Explore_search_page_lists_only_the_games_of_the_chosen_platform()
+    /// <summary>The search page at the given address, signed in, once its list has loaded.</summary>
+    private async Task<IRenderedComponent<CascadingValue<UserDto>>> ExploreSearchAsync(string uri)
     {
         await SignedInAsync();
         Render<MudBlazor.MudPopoverProvider>();
-        Services.GetRequiredService<NavigationManager>().NavigateTo("/game-explore/search?p=2");
+        Services.GetRequiredService<NavigationManager>().NavigateTo(uri);
         var page = Render<CascadingValue<UserDto>>(p => p.Add(c => c.Name, "CurrentUser")
             .Add(c => c.Value, CytavanClientAuthenticationStateProvider.CurrentUser!)
             .AddChildContent<GameExploreSearch>());
         page.WaitForAssertion(() => Assert.Contains("Tidebound", page.Markup), TimeSpan.FromSeconds(10));
+        return page;
+    }
+
+    [Fact]
+    public async Task Explore_search_page_lists_only_the_games_of_the_chosen_platform()
+    {
+        var page = await ExploreSearchAsync("/game-explore/search?p=2");
         Assert.Contains("Iron Frontier", page.Markup);
         Assert.DoesNotContain("Starfall Odyssey", page.Markup);
     }
@@ -61,14 +68,8 @@ public class GamesTests : ComponentTestContext
     [Fact]
     public async Task Explore_filter_lists_each_sort_once_and_applies_the_clicked_one()
     {
-        await SignedInAsync();
-        Render<MudBlazor.MudPopoverProvider>();
+        var page = await ExploreSearchAsync("/game-explore/search?sr=Alphabetical");
         var nav = Services.GetRequiredService<NavigationManager>();
-        nav.NavigateTo("/game-explore/search?sr=Alphabetical");
-        var page = Render<CascadingValue<UserDto>>(p => p.Add(c => c.Name, "CurrentUser")
-            .Add(c => c.Value, CytavanClientAuthenticationStateProvider.CurrentUser!)
-            .AddChildContent<GameExploreSearch>());
-        page.WaitForAssertion(() => Assert.Contains("Tidebound", page.Markup), TimeSpan.FromSeconds(10));
         page.Find(".filter-panel-header").Click();
         var sorts = page.Find(".mud-expand-panel").QuerySelectorAll(".filter-list-item");
         Assert.Equal(3, sorts.Length);
