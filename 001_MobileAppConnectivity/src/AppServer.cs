@@ -437,6 +437,11 @@ namespace MobileAppConnectivity
                                             }
                                             bytesCurrentlyToBeReceived -= totalBytesReceivedA;
                                         }
+                                        else
+                                        {
+                                            tcpClient.Close();
+                                            return;
+                                        }
                                     } while (bytesCurrentlyToBeReceived > 0);
                                     var messageAsText = Encoding.Unicode.GetString(messageBytes);
                                     verificationMessage = JsonSerializer.Deserialize<VerificationMessageDto>(messageAsText);
