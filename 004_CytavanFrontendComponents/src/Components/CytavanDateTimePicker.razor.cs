@@ -71,6 +71,12 @@ public partial class CytavanDateTimePicker : ComponentBase
     /// </summary>
     private void SetUpDate(int year, int month, int day)
     {
+        var date = new DateTime(year, month, day > DateTime.DaysInMonth(year, month) ? 1 : day);
+        if (_value == date && Value != null)
+        {
+            ValueChanged.InvokeAsync(Value);
+        }
+
         if (day > DateTime.DaysInMonth(year, month))
         {
             Value = new DateTime(year, month, 1);
@@ -95,7 +101,7 @@ public partial class CytavanDateTimePicker : ComponentBase
 
     private void SetDate(DateTime? date)
     {
-        if (date == null)
+        if (date == null && Value != null)
         {
             _value = default;
             SetDisplayedData(null);
