@@ -37,11 +37,10 @@ public class CytavanHint : ComponentBase
             __builder2.AddAttribute(7, "tabindex", "0");
             __builder2.AddAttribute(8, "class", "ml-2 icon-outline");
             __builder2.AddAttribute(9, "b-dqmbzujv9s");
-            __builder2.OpenElement(10, "div");
-            // Icon is used as the class value of this element.
-            __builder2.AddAttribute(11, "class", Icon);
-            __builder2.AddAttribute(12, "b-dqmbzujv9s");
-            __builder2.CloseElement();
+            // Icon is rendered by MudIcon, which accepts SVG markup or a CSS class value.
+            __builder2.OpenComponent<MudIcon>(21);
+            __builder2.AddComponentParameter(22, "Icon", Icon);
+            __builder2.CloseComponent();
             __builder2.CloseElement();
         }
         ));
