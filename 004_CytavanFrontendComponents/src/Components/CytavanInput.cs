@@ -118,7 +118,10 @@ public class CytavanInput<T> : MudTextField<T>
             if (Hint != null)
             {
                 __builder2.OpenComponent<CytavanHint>(13);
-                __builder2.AddComponentParameter(14, "Icon", RuntimeHelpers.TypeCheck<System.String>(HintIcon));
+                if (HintIcon != null)
+                {
+                    __builder2.AddComponentParameter(14, "Icon", RuntimeHelpers.TypeCheck<System.String>(HintIcon));
+                }
                 __builder2.AddComponentParameter(15, "Hint", RuntimeHelpers.TypeCheck<System.String>(Hint));
                 __builder2.CloseComponent();
             }
