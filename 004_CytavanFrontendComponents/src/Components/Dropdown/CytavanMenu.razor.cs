@@ -6,7 +6,7 @@ namespace Cytavan.FrontendComponents.Components.Dropdown;
 public partial class CytavanMenu : MudMenu
 {
     private const string MenuClass
-        = "cytavan-menu";
+        = " cytavan-menu";
 
     protected override void OnParametersSet()
     {
