@@ -6,7 +6,7 @@ namespace Cytavan.FrontendComponents.Components.Dropdown;
 public partial class CytavanMenuItem : MudMenuItem
 {
     private const string MenuItemClass
-        = "list-item-dark cytavan-dropdown-item cytavan-dropdown-item-underline";
+        = " list-item-dark cytavan-dropdown-item cytavan-dropdown-item-underline";
 
     protected override void OnParametersSet()
     {
