@@ -49,7 +49,13 @@ public class ReCaptchaService(IJSRuntime jsRuntime) : IAsyncDisposable
     {
         if (_captchaJsRef.IsValueCreated)
         {
-            await _captchaJsRef.Value.DisposeAsync();
+            try
+            {
+                await _captchaJsRef.Value.DisposeAsync();
+            }
+            catch (JSDisconnectedException)
+            {
+            }
         }
 
         GC.SuppressFinalize(this);
