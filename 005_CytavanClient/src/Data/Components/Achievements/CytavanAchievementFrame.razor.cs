@@ -206,6 +206,7 @@ namespace Cytavan.Client.Data.Components.Achievements
 
             if (!_mainAchievementFrame.IsSelected)
             {
+                AchievementFrames.ForEach(x => x.IsSelected = false);
                 _mainAchievementFrame.IsSelected = true;
             }
 
