@@ -29,9 +29,8 @@ public class CytavanVersionSelectionDropdownGroup<T> : ComponentBase
     private MudExpansionPanel _version_ex;
     
     /// <summary>
-    /// Mirrors the expansion state the panel reports. It starts false and changes only through
-    /// ExpandList, so the chips keep the versionListHidden class until the panel reports that it is
-    /// open.
+    /// Mirrors the expansion state the panel reports. It starts from IsExpanded and then changes only
+    /// through ExpandList, so the chips keep the versionListHidden class while the panel is closed.
     /// </summary>
     private bool _isExpandedList;
 
@@ -51,6 +50,11 @@ public class CytavanVersionSelectionDropdownGroup<T> : ComponentBase
     private void ExpandList(bool state)
     {
         _isExpandedList = state;
+    }
+
+    protected override void OnInitialized()
+    {
+        _isExpandedList = IsExpanded;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
