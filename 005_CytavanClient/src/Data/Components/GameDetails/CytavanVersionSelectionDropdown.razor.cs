@@ -26,7 +26,7 @@ public partial class CytavanVersionSelectionDropdown : ComponentBase
     /// </summary>
     private (Guid GroupId, Action<bool> SetExpanded)? _expandedGroup;
 
-    protected override void OnInitialized()
+    protected override void OnParametersSet()
     {
         _displayText = SelectedVersionText ?? GamePlatformDisplay.GetName(Game, CurrentPlatform, _localizer);
     }
