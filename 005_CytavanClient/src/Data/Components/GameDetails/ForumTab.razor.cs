@@ -77,7 +77,13 @@ public class ForumTab : ComponentBase
         // A zero or negative category leaves the list empty. The caller still marks the context
         // initialized, so the empty block shows.
         if (CategoryId <= 0)
+        {
+            _threads = [];
+            _threadsDisplayList = [];
+            _pageCount = 0;
+            _currentPage = 1;
             return;
+        }
 
         _threads = await _forumService.GetCategoryAsync(CategoryId);
 
