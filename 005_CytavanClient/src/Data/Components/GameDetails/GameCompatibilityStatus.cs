@@ -51,14 +51,14 @@ public class GameCompatibilityStatus : ComponentBase, IDisposable
     private string _anchorName => $"--game-compatibility-status-trigger-{_instanceId}";
     private string _popoverId => $"game-compatibility-status-{Platform.Id}-{_instanceId}";
 
-    protected override async Task OnInitializedAsync()
+    protected override async Task OnParametersSetAsync()
     {
         // A platform with no entry in PlatformUpdates is treated as Green (up to date).
         CurrentState = GameCompatibilityStates.GetState(Game.PlatformUpdates.GetValueOrDefault((GamePlatforms)Platform.Id, PatchUpdateStatus.Green));
         CurrentLabel = _localizer[CurrentState.LabelKey];
         CurrentDescription = _localizer[CurrentState.DescriptionKey];
 
-        await base.OnInitializedAsync();
+        await base.OnParametersSetAsync();
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
