@@ -74,6 +74,7 @@ namespace Cytavan.Client.Data.Components.Overlays
             // thank-you view.
             _closed = false;
             _isSubscriptionCanceled = false;
+            _surveyStatus = default;
         }
     }
 }
