@@ -94,6 +94,7 @@ public class ChangeUsernameOverlay : OverlayComponent
         await OnUsernameChanged.InvokeAsync(result.Value);
 
         _newUsername = string.Empty;
+        _isInputValid = false;
         _isProcessing = false;
     }
 
@@ -101,6 +102,7 @@ public class ChangeUsernameOverlay : OverlayComponent
     {
         // Clear inputs
         _newUsername = string.Empty;
+        _isInputValid = false;
         _errorMessage = string.Empty;
 
         StateHasChanged();
