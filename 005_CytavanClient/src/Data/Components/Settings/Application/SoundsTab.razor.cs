@@ -227,7 +227,10 @@ namespace Cytavan.Client.Data.Components.Settings.Application
                         item.AddAttribute(99, "ChildContent", (RenderFragment)(text =>
                             text.AddContent(100, (string)_localizer[soundPackage.GetFullName() ?? ""])));
                         item.CloseComponent();
-                        item.AddMarkupContent(101, "\r\n                                    <div class=\"soundpack-locked-icon\" b-g6nbtxe4u2></div>");
+                        if (isLocked)
+                        {
+                            item.AddMarkupContent(101, "\r\n                                    <div class=\"soundpack-locked-icon\" b-g6nbtxe4u2></div>");
+                        }
                         item.CloseElement();
                     }));
                     items.CloseComponent();
