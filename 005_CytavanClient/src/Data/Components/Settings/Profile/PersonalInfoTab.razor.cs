@@ -287,7 +287,7 @@ public partial class PersonalInfoTab : SettingsEditTabComponent, IDisposable
 
             _mainForm.Billing = new BillingInfoViewModel
             {
-                Country = _countries!.First(c => c.Id == CurrentUser.CountryId),
+                Country = _countries?.FirstOrDefault(c => c.Id == CurrentUser.CountryId)!,
                 CountryState = _countryStates?.FirstOrDefault(s => s.Id == CurrentUser.CountryStateId),
                 FirstName = CurrentUser.Firstname,
                 LastName = CurrentUser.Lastname,
