@@ -180,7 +180,7 @@ internal static partial class ClientHelpers
             return null;
         }
 
-        string result = input
+        string result = System.Net.WebUtility.HtmlEncode(input)
             .Replace("[br]", "<br>")
             .Replace("[b]", "<strong>")
             .Replace("[/b]", "</strong>")
