@@ -38,6 +38,7 @@ namespace Cytavan.Client.Pages.ForumPages
         private int _pageCount = 1;
         private int _currentPage = 1;
         private List<BreadcrumbItem> _threadsBreadcrumbItems = new();
+        private long _loadedCategoryId;
         #endregion
 
         #region Route Parameters
@@ -59,10 +60,11 @@ namespace Cytavan.Client.Pages.ForumPages
         {
             await base.OnParametersSetAsync();
 
-            // Data loads once per component instance. Later parameter sets, including a new pg
+            // Data loads once per category. Later parameter sets for the same category, including a new pg
             // query value, leave the loaded list, breadcrumbs and current page as they are.
-            if (_isContextInitialized) return;
+            if (_isContextInitialized && _loadedCategoryId == CategoryId) return;
 
+            _loadedCategoryId = CategoryId;
             await InitializeContext();
         }
 
