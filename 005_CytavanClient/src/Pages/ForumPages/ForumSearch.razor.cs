@@ -50,7 +50,7 @@ public class ForumSearch : ComponentBase
         // breadcrumbs and the analytics event for this pass.
         if (!CheckIfTabExists())
         {
-            _navManager.NavigateTo($"/forum/search?s={EscapedSearchValue}&tab=categories", false, false);
+            _navManager.NavigateTo($"/forum/search?s={EscapedSearchValue}&tab=categories", true, false);
             return;
         }
 
@@ -90,7 +90,7 @@ public class ForumSearch : ComponentBase
         SearchValue = _currentSearchValue;
         // forceLoad reloads the page. This runs OnInitializedAsync again, so the new query is
         // checked and tracked again and the init-only Tab is rebound.
-        _navManager.NavigateTo($"/forum/search?s={EscapedSearchValue}&tab={Tab}", true);
+        _navManager.NavigateTo($"/forum/search?s={EscapedSearchValue}&tab={Tab ?? "all"}", true);
     }
 
     private void SearchKeyUp(KeyboardEventArgs args)
