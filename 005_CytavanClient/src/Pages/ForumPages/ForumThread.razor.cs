@@ -74,7 +74,7 @@ namespace Cytavan.Client.Pages.ForumPages
 
             _currentPage = CurrentPage ?? 1;
 
-            if (_isContextInitialized)
+            if (_isContextInitialized && _forumThread?.Id == ThreadId)
                 return;
 
             await InitializeContext();
