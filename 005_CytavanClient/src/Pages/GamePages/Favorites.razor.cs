@@ -51,9 +51,9 @@ public partial class Favorites : ComponentBase
     private ICollection<GamePlatformDto> _platformSelected;
     private ICollection<GameCategoryDto> _genreSelected;
     private ICollection<GameSearchSort> _sortsSelected;
-    private List<string> _platformIds;
-    private List<string> _genreIds;
-    private List<string> _selectedItems;
+    private List<string> _platformIds = new();
+    private List<string> _genreIds = new();
+    private List<string> _selectedItems = new();
     private List<GameExploreSearchResultDto> _gameExploreSearchResultDtos { get; set; }
     private List<GameCategoryDto> _gameCategories { get; set; }
     private List<GamePlatformDto> _gamePlatforms { get; set; }
@@ -258,11 +258,14 @@ public partial class Favorites : ComponentBase
     private void Close(string item)
     {
         // Chips are matched by display name, so every platform or genre with that name is removed.
-        if (_platformSelected.Any(p => p.Name == item))
+        if (_platformSelected?.Any(p => p.Name == item) == true)
             _platformSelected = _platformSelected.Where(p => p.Name != item).ToArray();
 
-        if (_genreSelected.Any(p => p.Name == item))
+        if (_genreSelected?.Any(p => p.Name == item) == true)
             _genreSelected = _genreSelected.Where(p => p.Name != item).ToArray();
+
+        if (_sortsSelected != null && _sortsSelected.Any(s => s.ToString() == item))
+            _sortsSelected = new GameSearchSort[] { GameSearchSort.Alphabetical };
 
         _selectedItems.Remove(item);
 
