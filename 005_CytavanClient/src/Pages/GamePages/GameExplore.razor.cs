@@ -101,6 +101,7 @@ public class GameExplore : ComponentBase
         // query change, and the header shows 0 until they arrive.
         await base.SetParametersAsync(parameters);
         (_gameCount, _cheatCount) = await _gameClientService.GetGamesAndCheatsCountAsync();
+        StateHasChanged();
     }
     protected override Task OnAfterRenderAsync(bool firstRender)
     {
