@@ -113,6 +113,8 @@ public partial class NewGameRequest
             _isCreateRequestProcessing = false;
             await _gameRequestFailedOverlay.OpenAsync();
         }
+        else
+            _isCreateRequestProcessing = false;
     }
 
     /// <summary>
