@@ -187,6 +187,7 @@ namespace Cytavan.Client.Pages.LoginPages
                             // Arriving with an external token signs in straight away, with no user
                             // action.
                             await OnLoginBtnClick();
+                            StateHasChanged();
                         }
 
                         break;
@@ -199,6 +200,7 @@ namespace Cytavan.Client.Pages.LoginPages
             // This is set before the first await, so the render that follows shows the loading
             // text and disables both buttons.
             _isProcessing = true;
+            StateHasChanged();
             LoginResults result;
             // ExternalToken wins over the form fields. Scheme and ExternalId from the link-account
             // data are only sent on the name and password path.
@@ -254,7 +256,8 @@ namespace Cytavan.Client.Pages.LoginPages
                             // ToTitleCase uppercases each word's first letter. "abc" becomes
                             // "Abc", while an all-uppercase word such as "ABC" is left unchanged
                             // as an acronym.
-                            _model.Scheme = textInfo.ToTitleCase(_model.Scheme);
+                            if (_model.Scheme != null)
+                                _model.Scheme = textInfo.ToTitleCase(_model.Scheme);
                             _errorMessage = _localizer[ErrorConstants.DefaultError];
                             break;
                         default:
