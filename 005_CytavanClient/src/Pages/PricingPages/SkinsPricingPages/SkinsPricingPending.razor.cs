@@ -13,7 +13,7 @@ namespace Cytavan.Client.Pages.PricingPages.SkinsPricingPages;
 
 [Authorize]
 [Route("/pricing/skins/pending")]
-public class SkinsPricingPending : ComponentBase
+public class SkinsPricingPending : ComponentBase, IDisposable
 {
     /// <summary>
     /// This is the scoped-CSS attribute. It is added by hand to styled elements, so changing it
@@ -44,6 +44,13 @@ public class SkinsPricingPending : ComponentBase
     private List<(BreadcrumbItem, bool)> _breadcrumbs = new();
 
     private int _maxRetries = 60;
+
+    private bool _disposed;
+
+    public void Dispose()
+    {
+        _disposed = true;
+    }
 
     protected override async Task OnParametersSetAsync()
     {
@@ -85,6 +92,11 @@ public class SkinsPricingPending : ComponentBase
 
         VerifyPaymentResponseDto result = await _paymentService!.VerifySkinPaymentAsync(verifyPaymentDto);
 
+        if (_disposed)
+        {
+            return;
+        }
+
         if (!string.IsNullOrEmpty(result.ErrorCode))
         {
             string url = ClientConstants.GetApplicationSettingsUrl("skin-tab", result.ErrorCode);
@@ -119,6 +131,11 @@ public class SkinsPricingPending : ComponentBase
         }
 
         await Task.Delay(1000);
+
+        if (_disposed)
+        {
+            return;
+        }
 
         // This call is not awaited either, so each pass starts the next one and returns.
         VerifyPaymentAsync(firstRequest: false);
