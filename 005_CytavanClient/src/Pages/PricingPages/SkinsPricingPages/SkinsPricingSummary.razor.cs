@@ -247,7 +247,7 @@ public partial class SkinsPricingSummary : ComponentBase
         {
             _isProcessing = false;
             var bankTransferJson = JsonSerializer.Serialize(setupResponse.BankTransferDetails);
-            _navigationManager.NavigateTo("/pricing/skins/prepayment/" + bankTransferJson);
+            _navigationManager.NavigateTo("/pricing/skins/prepayment/" + Uri.EscapeDataString(bankTransferJson));
             return;
         }
 
