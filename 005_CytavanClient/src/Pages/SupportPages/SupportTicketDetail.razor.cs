@@ -331,7 +331,7 @@ namespace Cytavan.Client.Pages.SupportPages
                 // The first comment is the ticket opener. It is drawn with the signed-in user's
                 // avatar, frame, name and account type. With no comments, it shows empty content
                 // and DateTime.MinValue.
-                var firstComment = _ticket.TicketComments != null ? _ticket.TicketComments[0] : null;
+                var firstComment = _ticket.TicketComments?.FirstOrDefault();
                 var commentModel = new TicketCommentViewClientModel(
                     "support-ticket-container__ticket",
                     CurrentUser?.AvatarUri ?? "",
