@@ -368,13 +368,13 @@ public sealed partial class CytavanTitleBar : Grid, INotifyPropertyChanged
             }
             else
             {
-                target = $"/game-requests?search_value={selectedEntry.Title}";
+                target = $"/game-requests?search_value={Uri.EscapeDataString(selectedEntry.Title ?? string.Empty)}";
             }
         }
         else if (!string.IsNullOrEmpty(args.QueryText))
         {
             // Free text with no chosen suggestion opens the general search results.
-            target = $"/game-explore/search?s={args.QueryText}";
+            target = $"/game-explore/search?s={Uri.EscapeDataString(args.QueryText)}";
         }
 
         if (target != null)
