@@ -126,7 +126,7 @@ public class GameClientService(HttpClient httpClient, CytavanDbContext cytavanDb
             char? firstInGameIdsMark = (pIds is not null || gIds is not null) ? '&' : null;
             // The comma is only emitted for a second or later id in a list, so with at most one id
             // per list it is never used.
-            char? inGameIdsListMark = (pIds!.Count > 1 || gIds!.Count > 1) ? ',' : null;
+            char? inGameIdsListMark = (pIds?.Count > 1 || gIds?.Count > 1) ? ',' : null;
             char? firstInSortByMark = '&';
 
             string pIdsString = string.Empty;
