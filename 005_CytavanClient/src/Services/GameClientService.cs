@@ -51,8 +51,8 @@ public class GameClientService(
 
         var userProfile = await _profileService.LoadAsync();
 
-        // Passes true so the GameExploreConstants.YourGameId entry can still be opened. First
-        // throws when no game, including prerelease games for team users, has this id.
+        // Passes true so the GameExploreConstants.YourGameId entry can still be opened. The result
+        // is null when no game, including prerelease games for team users, has this id.
         var gameDetails = GetGames(localDb, true)
             .Where(g => g.Id == gameId)
             .Select(g => new GameDetailsModel
@@ -99,7 +99,12 @@ public class GameClientService(
                 AffiliateLinkUrl = GetAffiliateLinkUrl(g, languageId),
                 AffiliateButtonText = GetAffiliateButtonText(g, languageId)
             })
-            .First();
+            .FirstOrDefault();
+
+        if (gameDetails is null)
+        {
+            return null;
+        }
 
         // && binds tighter than ||, so this is three windows: start within the next 14 days and
         // end still ahead, no start and end still ahead, or start within the next 14 days and no
