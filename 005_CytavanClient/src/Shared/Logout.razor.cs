@@ -26,8 +26,14 @@ public class Logout : ComponentBase
 
     protected override async Task OnInitializedAsync()
     {
-        // Awaited first, so if the JS call throws, none of the sign-out steps below run.
-        await MatomoProviderJs.TrackEvent(_jsRuntime, MatomoEventConstants.EventCategoryGeneral, MatomoEventConstants.EventActionUserLogout, null, null);
+        // Tracking is best-effort, so a failing JS call does not stop the sign-out steps below.
+        try
+        {
+            await MatomoProviderJs.TrackEvent(_jsRuntime, MatomoEventConstants.EventCategoryGeneral, MatomoEventConstants.EventActionUserLogout, null, null);
+        }
+        catch (JSException)
+        {
+        }
 
         await _authenticationStateProvider.LogoutAsync();
 
