@@ -597,12 +597,11 @@ public class PricingSummary : ComponentBase, IDisposable
         }
 
         // The first matching kind of response wins. Bank transfer and Multibanco details travel as
-        // JSON in the route, and the Multibanco JSON is URL-encoded so it fits into one path
-        // segment.
+        // JSON in the route, URL-encoded so each fits into one path segment.
         if (paymentAction.BankTransferDetails is not null)
         {
             string transferDetailsDto = JsonSerializer.Serialize(paymentAction.BankTransferDetails);
-            _navigationManager.NavigateTo($"/pricing/prepayment/{transferDetailsDto}");
+            _navigationManager.NavigateTo($"/pricing/prepayment/{Uri.EscapeDataString(transferDetailsDto)}");
             return;
         }
         if (paymentAction.MultibancoDetails is not null)
