@@ -20,7 +20,7 @@ namespace Cytavan.Client.Pages.PricingPages
     /// </summary>
     [Authorize]
     [Route("/pricing/payment/pending")]
-    public class PricingPaymentPending : ComponentBase
+    public class PricingPaymentPending : ComponentBase, IDisposable
     {
         const string ScopeId = "b-s9mi8f10ct";
 
@@ -42,6 +42,13 @@ namespace Cytavan.Client.Pages.PricingPages
         public string? PaymentIntent { get; init; }
 
         int _maxRetries = 60;
+
+        bool _disposed;
+
+        public void Dispose()
+        {
+            _disposed = true;
+        }
 
         protected override async Task OnParametersSetAsync()
         {
@@ -68,6 +75,11 @@ namespace Cytavan.Client.Pages.PricingPages
             };
 
             VerifyPaymentResponseDto response = await _paymentService.VerifyPaymentAsync(dto);
+
+            if (_disposed)
+            {
+                return;
+            }
 
             // Checked first, so an error code wins over any outcome in the same response. The plan
             // list receives it as the ErrorCodeString query value.
@@ -101,6 +113,12 @@ namespace Cytavan.Client.Pages.PricingPages
             }
 
             await Task.Delay(1000);
+
+            if (_disposed)
+            {
+                return;
+            }
+
             VerifyPaymentAsync(false);
         }
 
