@@ -183,7 +183,7 @@ namespace Cytavan.Client.Pages.ForumPages
             StateHasChanged();
         }
 
-        private void OnSearchClick() => _navigationManager.NavigateTo("/forum/search?s=" + _searchValue + "&tab=posts", false);
+        private void OnSearchClick() => _navigationManager.NavigateTo("/forum/search?s=" + Uri.EscapeDataString(_searchValue ?? string.Empty) + "&tab=posts", false);
 
         private void SearchKeyUp(KeyboardEventArgs args)
         {
