@@ -106,7 +106,7 @@ public partial class NewGameRequest
                     redirectUrl = $"/game-details/{game.Id}";
             }
             else if (ErrorCode == EnumExtensions.GetFullName(GameRequestErrors.PendingRequestAlreadyExists))
-                redirectUrl = "/game-requests?search_value=" + _model.GameName.Trim();
+                redirectUrl = "/game-requests?search_value=" + Uri.EscapeDataString(_model.GameName.Trim());
 
             _gameRequestFailedOverlay.SetContents(ErrorMessage, ErrorCode, redirectUrl);
             // Cleared before the overlay opens so the buttons work again behind it.
