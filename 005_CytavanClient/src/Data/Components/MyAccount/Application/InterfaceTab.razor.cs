@@ -504,19 +504,23 @@ public class InterfaceTab : MyAccountEditTabComponent
             foreach (var soundPackage in Enum.GetValues<SoundPackages>())
             {
                 var soundPackageName = soundPackage.GetFullName();
+                var isLocked = _skinsWithSoundpack!.ContainsKey(soundPackageName!) && !_skinsWithSoundpack[soundPackageName!];
 
                 items.OpenComponent<CytavanDropdownItem<SoundPackages>>(0);
                 items.AddComponentParameter(1, "Class", "dropdown-item-divider-blue");
                 items.AddComponentParameter(2, "Value", soundPackage);
                 // A sound pack is disabled only when some skin contains it and that skin is
                 // locked. Packs not tied to any skin stay selectable.
-                items.AddComponentParameter(3, "Disabled", _skinsWithSoundpack!.ContainsKey(soundPackageName!) && !_skinsWithSoundpack[soundPackageName!]);
+                items.AddComponentParameter(3, "Disabled", isLocked);
                 items.AddComponentParameter(4, "ChildContent", (RenderFragment)(item =>
                 {
                     OpenScopedElement(item, 0, "div", "d-flex flex-row align-center");
                     AddPlainText(item, 3, Typo.inherit, null, (string)_localizer[soundPackageName ?? ""]);
-                    OpenScopedElement(item, 10, "div", "soundpack-locked-icon");
-                    item.CloseElement();
+                    if (isLocked)
+                    {
+                        OpenScopedElement(item, 10, "div", "soundpack-locked-icon");
+                        item.CloseElement();
+                    }
                     item.CloseElement();
                 }));
                 items.CloseComponent();
