@@ -6,6 +6,8 @@ using Cytavan.Models.Forum;
 using Cytavan.Models.Game;
 using Cytavan.Models.Guides;
 using Cytavan.Models.User;
+using System.Net;
+using System.Text.RegularExpressions;
 
 namespace Cytavan.ApiServer;
 
@@ -237,11 +239,25 @@ public partial class ApiStore
             var now = DateTime.UtcNow;
             var t = new ForumThread { Id = NextId(_threads, x => x.Id), CategoryId = dto.CategoryId, UserId = a.User.Id, Subject = title, Created = now };
             _threads.Add(t);
-            AddPost(a, new ForumPost { ThreadId = t.Id, Content = dto.Content });
+            AddPost(a, new ForumPost { ThreadId = t.Id, Content = ToBBCode(dto.Content) });
             if (dto.CategoryId == GameRequestCategoryId)
                 _requests.Add(new GameRequest { Id = NextId(_requests, r => r.Id), GameTitle = title, VotingStartDate = now, ChangeDate = now, Weight = 1, ThreadId = t.Id, CreatorId = a.User.Id });
             return ThreadView(t);
         }
+    }
+
+    /// <summary>
+    /// The editor's HTML as the forum stores it: the marks that the client decodes as BBCode, paragraphs as [br], literal
+    /// brackets escaped, everything else as plain text.
+    /// </summary>
+    private static string ToBBCode(string html)
+    {
+        var text = html.Replace("[", "\\[").Replace("]", "\\]").Replace("<p><br></p>", "<p></p>");
+        text = Regex.Replace(text, @"</p>\s*<p[^>]*>|<br\s*/?>", "[br]");
+        text = Regex.Replace(text, "<a\\s[^>]*href=\"([^\"]*)\"[^>]*>", "[url=$1]").Replace("</a>", "[/url]");
+        foreach (var (tag, code) in new[] { ("strong", "b"), ("b", "b"), ("em", "i"), ("i", "i"), ("u", "u"), ("s", "s"), ("del", "s") })
+            text = Regex.Replace(text, $"<(/?){tag}(\\s[^>]*)?>", $"[$1{code}]");
+        return WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]*>", ""));
     }
 
     private ForumPost AddPost(Account a, ForumPost p)
@@ -263,7 +279,7 @@ public partial class ApiStore
             if ((dto.ThreadId != 0 && dto.ThreadId != threadId) || string.IsNullOrWhiteSpace(dto.Content)
                 || (dto.QuoteId != null && !_posts.Any(p => p.Id == dto.QuoteId && p.ThreadId == threadId)))
                 throw new Refusal(400, ErrorConstants.DefaultError);
-            return PostView(AddPost(a, new ForumPost { ThreadId = threadId, QuoteId = dto.QuoteId, Content = dto.Content }), a.User.Id);
+            return PostView(AddPost(a, new ForumPost { ThreadId = threadId, QuoteId = dto.QuoteId, Content = ToBBCode(dto.Content) }), a.User.Id);
         }
     }
 
@@ -277,7 +293,7 @@ public partial class ApiStore
             if (p.UserId != a.User.Id) throw new Refusal(403, NotAuthorized);
             if (_threads.First(t => t.Id == p.ThreadId).IsClosed) throw new Refusal(403, AccessDenied);
             if (string.IsNullOrWhiteSpace(dto.Content)) throw new Refusal(400, ErrorConstants.DefaultError);
-            p.Content = dto.Content;
+            p.Content = ToBBCode(dto.Content);
             return PostView(p, a.User.Id);
         }
     }
