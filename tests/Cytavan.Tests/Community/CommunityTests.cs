@@ -37,6 +37,8 @@ public class CommunityTests
         Assert.Equal(thread.Posts.Count + 1, (await Forum.GetThreadAsync(2)).Posts.Count);
         var edited = await Forum.EditPostAsync(post.Value.Id, new ForumPostEditDto { UserId = 3, Content = "Edited." });
         Assert.Equal("Edited.", edited.Value!.Content);
+        var marked = await Forum.EditPostAsync(post.Value.Id, new ForumPostEditDto { UserId = 3, Content = "<p>1 &lt; 2 <strong>bold</strong></p>" });
+        Assert.Equal("1 &lt; 2 <strong>bold</strong>", ClientHelpers.DecodeHTMLFromBBCode(marked.Value!.Content));
         var created = await Forum.CreateThreadAsync(new ForumThreadAddDto { UserId = 3, CategoryId = 2, Subject = "Compact mode", Content = "Please." });
         Assert.Contains(await Forum.GetCategoryAsync(2), t => t.Id == created.Value!.Id);
         Assert.Contains(await Forum.SearchForumAsync("Compact", ForumSearchTabsConstants.Threads), r => r.Thread.Id == created.Value!.Id);
