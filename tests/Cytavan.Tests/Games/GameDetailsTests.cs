@@ -64,6 +64,7 @@ public class GameDetailsTests : ClientTestContext
         page.Render(p => p.Add(d => d.VersionId, EpicVersion));
         page.WaitForAssertion(() => Assert.Equal(EpicVersion, Services.GetRequiredService<IActiveGameService>().SelectedVersion.Id));
         page.WaitForAssertion(() => Assert.Contains("Epic", page.Find(".version-dropdown-group__selection.is-selected").TextContent));
+        Assert.Contains("Epic", page.Find(".selected-version-text").TextContent);
     }
 
     [Fact]
