@@ -14,7 +14,7 @@ public class AccountEditTests
     public async Task Password_change_needs_the_current_password()
     {
         var sp = new ServiceCollection().AddLogging().AddCytavanClientServices().BuildServiceProvider();
-        await sp.GetRequiredService<CytavanClientAuthenticationStateProvider>().LoginAsync("hw-issue7", "demo", "Cytavan#Demo1");
+        await sp.GetRequiredService<CytavanClientAuthenticationStateProvider>().LoginAsync("hw-account", "demo", "Cytavan#Demo1");
         var account = sp.GetRequiredService<IAccountClientService>();
 
         var ex = await Assert.ThrowsAsync<ApiException<ICollection<string>>>(() => account.EditAccountPasswordAsync(new("Other#Pass42", "Wrong#Pass1")));
