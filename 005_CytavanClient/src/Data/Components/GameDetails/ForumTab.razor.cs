@@ -79,9 +79,7 @@ public class ForumTab : ComponentBase
         if (CategoryId <= 0)
         {
             _threads = [];
-            _threadsDisplayList = [];
-            _pageCount = 0;
-            _currentPage = 1;
+            await ChangePage();
             return;
         }
 
