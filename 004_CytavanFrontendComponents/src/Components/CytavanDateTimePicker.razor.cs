@@ -77,13 +77,7 @@ public partial class CytavanDateTimePicker : ComponentBase
             ValueChanged.InvokeAsync(Value);
         }
 
-        if (day > DateTime.DaysInMonth(year, month))
-        {
-            Value = new DateTime(year, month, 1);
-            return;
-        }
-
-        Value = new DateTime(year, month, day);
+        Value = date;
     }
 
     /// <summary>
