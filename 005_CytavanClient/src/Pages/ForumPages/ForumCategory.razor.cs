@@ -60,8 +60,8 @@ namespace Cytavan.Client.Pages.ForumPages
         {
             await base.OnParametersSetAsync();
 
-            // Data loads once per category. Later parameter sets for the same category, including a new pg
-            // query value, leave the loaded list, breadcrumbs and current page as they are.
+            // Data loads once per category. Later parameter sets for the same category, including a
+            // new pg query value, leave the loaded list, breadcrumbs and current page as they are.
             if (_isContextInitialized && _loadedCategoryId == CategoryId) return;
 
             _loadedCategoryId = CategoryId;
