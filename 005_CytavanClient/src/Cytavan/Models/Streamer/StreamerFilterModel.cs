@@ -30,6 +30,6 @@ namespace Cytavan.Models.Streamer
         public long[]? GamePlatformIds { get; set; } = null!;
 
         [CompareProperty(19)]
-        public long[]? LoginNames { get; set; } = null;
+        public string[]? LoginNames { get; set; } = null;
     }
 }
