@@ -56,5 +56,13 @@ public class ApplicationSettingsTests : ComponentTestContext
         var page = Render<ProfileSettings>();
         Assert.Equal(4, page.FindAll(".profile-title").Count);
         Assert.False(page.Instance.ProfileSettingsTabs.IsContextModified);
+
+        // A removed avatar that is discarded shows the stored one again.
+        var tab = Render<CascadingValue<UserDto>>(p => p.Add(c => c.Name, "CurrentUser")
+            .Add(c => c.Value, new UserDto { Username = "demo", AvatarUri = "https://cdn.test/avatars/mine.webp" }).AddChildContent<PublicProfileTab>()).FindComponent<PublicProfileTab>();
+        tab.Find(".avatar-remove").Click();
+        Assert.True(tab.Instance.IsContextModified);
+        tab.InvokeAsync(tab.Instance.DiscardChanges);
+        Assert.Contains("avatars/mine.webp", tab.Find(".avatar-image").GetAttribute("style"));
     }
 }

@@ -130,11 +130,13 @@ public class PublicProfileTab : SettingsEditTabComponent, IDisposable
                 return false;
             }
 
-            // The user is updated before the model is reset, so the tab re-renders with the saved
-            // avatar.
+            // The user is updated before the model is reset. The saved image stays on show until
+            // the reload, because the parent's next render hands the tab the user it started with.
             await _authProvider.UpdateCurrentUser(result.Value);
 
+            var savedAvatar = _newAvatar;
             DiscardChanges();
+            _newAvatar = savedAvatar;
 
             return true;
         }
@@ -154,6 +156,7 @@ public class PublicProfileTab : SettingsEditTabComponent, IDisposable
             {
                 AvatarFileData = null
             };
+            _newAvatar = null;
         }
 
         StateHasChanged();
