@@ -42,7 +42,7 @@ public class GameClientService(HttpClient httpClient, CytavanDbContext cytavanDb
                 return Array.Empty<GameCategoryDto>().AsQueryable();
             }
 
-            _cytavanDbContext.GameCategories.AddRange(gc.Result);
+            _cytavanDbContext.GameCategories.AddRange(gc.Result.Where(c => _cytavanDbContext.GameCategories.Find(c.Id) is null));
             _cytavanDbContext.SaveChanges();
 
             return gameCategories;
@@ -57,7 +57,7 @@ public class GameClientService(HttpClient httpClient, CytavanDbContext cytavanDb
                 return Array.Empty<GamePlatformDto>().AsQueryable();
             }
 
-            _cytavanDbContext.GamePlatforms.AddRange(gp.Result);
+            _cytavanDbContext.GamePlatforms.AddRange(gp.Result.Where(p => _cytavanDbContext.GamePlatforms.Find(p.Id) is null));
             _cytavanDbContext.SaveChanges();
 
             return gamePlatforms;
@@ -72,7 +72,7 @@ public class GameClientService(HttpClient httpClient, CytavanDbContext cytavanDb
                 return Enumerable.Empty<StreamerTopPickDto>().AsQueryable();
             }
 
-            _cytavanDbContext.StreamerTopPicks.AddRange(stp.Result);
+            _cytavanDbContext.StreamerTopPicks.AddRange(stp.Result.Where(t => _cytavanDbContext.StreamerTopPicks.Find(t.Id) is null));
             _cytavanDbContext.SaveChanges();
 
             return topPicks;
