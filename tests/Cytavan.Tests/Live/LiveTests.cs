@@ -61,7 +61,10 @@ public class LiveTests : ClientTestContext
     {
         var account = await SignInAsync("demo");
         JSInterop.SetupModule("/js/surveyjs-interop.js").SetupVoid("initSurvey", _ => true);
-        var overlay = Render<SurveyOverlay>();
+        var closes = 0;
+        IRenderedComponent<SurveyOverlay> overlay = null!;
+        // The close handler re-renders the overlay, as a handler on the holding page does.
+        overlay = Render<SurveyOverlay>(p => p.Add(x => x.OnOverlayClose, _ => { if (++closes == 1) overlay.Render(); }));
         overlay.Instance.SurveyId = SurveyConstants.NPSSurveyId;
         await overlay.InvokeAsync(overlay.Instance.OpenAsync);
         var survey = overlay.WaitForComponent<SurveyContent>(Timeout);
@@ -69,6 +72,11 @@ public class LiveTests : ClientTestContext
         await overlay.InvokeAsync(() => survey.Instance.OnSurveyCompleted("""{"rating":5}"""));
         Assert.Equal("""{"rating":5}""", ApiServerFixture.Store.SurveyAnswer(account.User.Id, SurveyConstants.NPSSurveyId));
         overlay.WaitForAssertion(() => Assert.Contains("survey_overlay_submitted", overlay.Markup), Timeout);
+
+        // A survey without a thank-you view closes once on Submitted.
+        overlay.Instance.SurveyStatus = SurveyStatus.Submitted;
+        overlay.Render();
+        Assert.Equal(1, closes);
     }
 
     [Fact]

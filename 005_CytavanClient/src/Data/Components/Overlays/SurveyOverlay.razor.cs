@@ -25,9 +25,10 @@ public partial class SurveyOverlay: ComponentBase, ICytavanOverlay, IAsyncDispos
     public VoucherDto Voucher { get; set; } = new();
 
     /// <summary>
-    /// Closes the overlay once the bound status reaches Submitted. The _overlayClosed flag matters
-    /// because StateHasChanged below causes another render and another pass here. Without the flag,
-    /// the overlay would close and the callback would fire on every later render.
+    /// Closes the overlay once the bound status reaches Submitted. The _overlayClosed flag is set
+    /// first because the close callback's re-render of the parent and StateHasChanged below cause
+    /// more renders and more passes here. Without the flag, the overlay would close and the
+    /// callback would fire on every later render.
     /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
@@ -35,11 +36,11 @@ public partial class SurveyOverlay: ComponentBase, ICytavanOverlay, IAsyncDispos
 
         if (SurveyStatus == SurveyStatus.Submitted && !_overlayClosed)
         {
+            _overlayClosed = true;
             await _overlay.CloseAsync();
             // The voucher is handed back only when it carries a code. Otherwise the caller
             // receives null, as with a manual close.
             await OnOverlayClose.InvokeAsync(Voucher.Code == null ? null : Voucher);
-            _overlayClosed = true;
             StateHasChanged();
         }
     }
