@@ -2,6 +2,7 @@ using Cytavan.Client;
 using Cytavan.Client.Data.Enums;
 using Cytavan.Client.Helpers;
 using Cytavan.Client.Pages.PricingPages;
+using Cytavan.Client.Pages.PricingPages.SkinsPricingPages;
 using Cytavan.Client.Services.Authentication;
 using Cytavan.Client.Services.Interfaces;
 using Cytavan.Models.Enums;
@@ -60,6 +61,30 @@ public class PurchaseTests : ClientTestContext
         var transfer = await Payments.SetupSkinPaymentAsync(new SkinPaymentSetupDto { SkinId = 3, PaymentMethod = "prepayment" });
         Assert.Null((await Payments.VerifySkinPaymentAsync(new VerifyPaymentDto { PaymentIntent = transfer.BankTransferDetails!.PaymentIntentId })).PaymentSuccessful);
         Assert.Null((await _services.GetRequiredService<IAccountClientService>().GetPremiumOverviewAsync())!.ActiveMembership);
+    }
+
+    [Theory]
+    [InlineData(typeof(PricingPaymentPending), "pricing/payment")]
+    [InlineData(typeof(SkinsPricingPending), "pricing/skins")]
+    public async Task PendingPageFollowsOnlyTheLatestReturn(Type page, string route)
+    {
+        await SignInNewUserAsync();
+        await Payments.UpdatePaymentSummaryAsync(new UpdatePaymentDto { MembershipId = 4, Firstname = "Ann", Lastname = "Buyer", Zipcode = "1000", CountryId = 1 });
+        async Task<PaymentSetupResponseDto> Setup(string method) => page == typeof(SkinsPricingPending)
+            ? await Payments.SetupSkinPaymentAsync(new SkinPaymentSetupDto { SkinId = 3, PaymentMethod = method })
+            : await Payments.SetupPaymentAsync(new PaymentSetupDto { MembershipId = 4, PaymentMethod = method });
+        var transfer = (await Setup("prepayment")).BankTransferDetails!.PaymentIntentId;
+        var card = (await Setup("card")).PaymentIntent;
+        var nav = Services.GetRequiredService<NavigationManager>();
+        nav.NavigateTo($"{route}/pending?payment_intent={transfer}");
+        Render(b => { b.OpenComponent(0, page); b.CloseComponent(); });
+        await Task.Delay(300);
+
+        // A second return while the first is undecided: the first loop stops instead of checking once more.
+        nav.NavigateTo($"{route}/pending?payment_intent={card}");
+        await Task.Run(() => SpinWait.SpinUntil(() => nav.Uri.EndsWith($"{route}/failed"), 5000));
+        await Task.Delay(1500);
+        Assert.EndsWith($"{route}/failed", nav.Uri);
     }
 
     [Fact]

@@ -45,6 +45,9 @@ namespace Cytavan.Client.Pages.PricingPages
 
         bool _disposed;
 
+        // Numbers the polling loops; only the newest one goes on.
+        int _polling;
+
         public void Dispose()
         {
             _disposed = true;
@@ -59,10 +62,10 @@ namespace Cytavan.Client.Pages.PricingPages
             // Leaving the page sets its query parameters once more, from the next address; only
             // this page's own address is verified.
             if (new Uri(_navigationManager.Uri).AbsolutePath.EndsWith("/pricing/payment/pending"))
-                VerifyPaymentAsync(true);
+                VerifyPaymentAsync(true, ++_polling);
         }
 
-        async Task VerifyPaymentAsync(bool firstRequest)
+        async Task VerifyPaymentAsync(bool firstRequest, int polling)
         {
             // FirstRequest is true only for the call from OnParametersSetAsync, and every retry
             // sends false.
@@ -76,7 +79,7 @@ namespace Cytavan.Client.Pages.PricingPages
 
             VerifyPaymentResponseDto response = await _paymentService.VerifyPaymentAsync(dto);
 
-            if (_disposed)
+            if (_disposed || polling != _polling)
             {
                 return;
             }
@@ -114,12 +117,12 @@ namespace Cytavan.Client.Pages.PricingPages
 
             await Task.Delay(1000);
 
-            if (_disposed)
+            if (_disposed || polling != _polling)
             {
                 return;
             }
 
-            VerifyPaymentAsync(false);
+            VerifyPaymentAsync(false, polling);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -47,6 +47,9 @@ public class SkinsPricingPending : ComponentBase, IDisposable
 
     private bool _disposed;
 
+    // Numbers the polling loops; only the newest one goes on.
+    private int _polling;
+
     public void Dispose()
     {
         _disposed = true;
@@ -70,7 +73,7 @@ public class SkinsPricingPending : ComponentBase, IDisposable
         // polling continues in the background. Leaving the page sets its query parameters once
         // more, from the next address; only this page's own address is verified.
         if (new Uri(_navigationManager!.Uri).AbsolutePath.EndsWith("/pricing/skins/pending"))
-            VerifyPaymentAsync(firstRequest: true);
+            VerifyPaymentAsync(firstRequest: true, ++_polling);
     }
 
     /// <summary>
@@ -78,7 +81,7 @@ public class SkinsPricingPending : ComponentBase, IDisposable
     /// the settings. A false result opens the failure page and true opens the success page. A null
     /// result counts as still pending and schedules another call.
     /// </summary>
-    private async Task VerifyPaymentAsync(bool firstRequest)
+    private async Task VerifyPaymentAsync(bool firstRequest, int polling)
     {
         // FirstRequest is true only for the call started from OnParametersSetAsync. BaToken is
         // always null here, so only the query values are sent.
@@ -92,7 +95,7 @@ public class SkinsPricingPending : ComponentBase, IDisposable
 
         VerifyPaymentResponseDto result = await _paymentService!.VerifySkinPaymentAsync(verifyPaymentDto);
 
-        if (_disposed)
+        if (_disposed || polling != _polling)
         {
             return;
         }
@@ -132,13 +135,13 @@ public class SkinsPricingPending : ComponentBase, IDisposable
 
         await Task.Delay(1000);
 
-        if (_disposed)
+        if (_disposed || polling != _polling)
         {
             return;
         }
 
         // This call is not awaited either, so each pass starts the next one and returns.
-        VerifyPaymentAsync(firstRequest: false);
+        VerifyPaymentAsync(firstRequest: false, polling);
     }
 
     /// <summary>
