@@ -1,6 +1,7 @@
 using Cytavan.Client;
 using Cytavan.Client.Data.Enums;
 using Cytavan.Client.Helpers;
+using Cytavan.Client.Data;
 using Cytavan.Client.Pages.PricingPages;
 using Cytavan.Client.Pages.PricingPages.SkinsPricingPages;
 using Cytavan.Client.Services.Authentication;
@@ -66,7 +67,7 @@ public class PurchaseTests : ClientTestContext
     [Theory]
     [InlineData(typeof(PricingPaymentPending), "pricing/payment")]
     [InlineData(typeof(SkinsPricingPending), "pricing/skins")]
-    public async Task PendingPageFollowsOnlyTheLatestReturn(Type page, string route)
+    public async Task PendingPageFollowsOnlyTheLatestReturnAndShowsAFailedCheck(Type page, string route)
     {
         await SignInNewUserAsync();
         await Payments.UpdatePaymentSummaryAsync(new UpdatePaymentDto { MembershipId = 4, Firstname = "Ann", Lastname = "Buyer", Zipcode = "1000", CountryId = 1 });
@@ -85,6 +86,11 @@ public class PurchaseTests : ClientTestContext
         await Task.Run(() => SpinWait.SpinUntil(() => nav.Uri.EndsWith($"{route}/failed"), 5000));
         await Task.Delay(1500);
         Assert.EndsWith($"{route}/failed", nav.Uri);
+
+        // A check that fails (here: signed out) reaches the renderer instead of leaving the spinner running.
+        await Services.GetRequiredService<CytavanClientAuthenticationStateProvider>().LogoutAsync();
+        nav.NavigateTo($"{route}/pending?payment_intent={transfer}");
+        Assert.IsAssignableFrom<ApiException>(await Renderer.UnhandledException.WaitAsync(TimeSpan.FromSeconds(10)));
     }
 
     [Fact]

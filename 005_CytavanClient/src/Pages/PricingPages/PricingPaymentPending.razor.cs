@@ -62,7 +62,7 @@ namespace Cytavan.Client.Pages.PricingPages
             // Leaving the page sets its query parameters once more, from the next address; only
             // this page's own address is verified.
             if (new Uri(_navigationManager.Uri).AbsolutePath.EndsWith("/pricing/payment/pending"))
-                VerifyPaymentAsync(true, ++_polling);
+                await VerifyPaymentAsync(true, ++_polling);
         }
 
         async Task VerifyPaymentAsync(bool firstRequest, int polling)
@@ -122,7 +122,7 @@ namespace Cytavan.Client.Pages.PricingPages
                 return;
             }
 
-            VerifyPaymentAsync(false, polling);
+            await VerifyPaymentAsync(false, polling);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -69,11 +69,11 @@ public class SkinsPricingPending : ComponentBase, IDisposable
             (new BreadcrumbItem(_localizer!["purchase_success_bredcrumb4"], null, disabled: true), true)
         };
 
-        // The returned task is not awaited, so this method completes and the page renders while
-        // polling continues in the background. Leaving the page sets its query parameters once
-        // more, from the next address; only this page's own address is verified.
+        // The page renders before polling ends, and a failed call reaches the renderer. Leaving
+        // the page sets its query parameters once more, from the next address; only this page's
+        // own address is verified.
         if (new Uri(_navigationManager!.Uri).AbsolutePath.EndsWith("/pricing/skins/pending"))
-            VerifyPaymentAsync(firstRequest: true, ++_polling);
+            await VerifyPaymentAsync(firstRequest: true, ++_polling);
     }
 
     /// <summary>
@@ -140,8 +140,7 @@ public class SkinsPricingPending : ComponentBase, IDisposable
             return;
         }
 
-        // This call is not awaited either, so each pass starts the next one and returns.
-        VerifyPaymentAsync(firstRequest: false, polling);
+        await VerifyPaymentAsync(firstRequest: false, polling);
     }
 
     /// <summary>
