@@ -50,7 +50,7 @@ public class ApplicationSettingsTests : ComponentTestContext
     }
 
     [Fact]
-    public void Profile_page_shows_its_tabs_unmodified()
+    public async Task Profile_page_shows_its_tabs_unmodified()
     {
         Render<MudBlazor.MudPopoverProvider>();
         var page = Render<ProfileSettings>();
@@ -60,9 +60,9 @@ public class ApplicationSettingsTests : ComponentTestContext
         // A removed avatar that is discarded shows the stored one again.
         var tab = Render<CascadingValue<UserDto>>(p => p.Add(c => c.Name, "CurrentUser")
             .Add(c => c.Value, new UserDto { Username = "demo", AvatarUri = "https://cdn.test/avatars/mine.webp" }).AddChildContent<PublicProfileTab>()).FindComponent<PublicProfileTab>();
-        tab.Find(".avatar-remove").Click();
+        await tab.Find(".avatar-remove").ClickAsync(new());
         Assert.True(tab.Instance.IsContextModified);
-        tab.InvokeAsync(tab.Instance.DiscardChanges);
+        await tab.InvokeAsync(tab.Instance.DiscardChanges);
         Assert.Contains("avatars/mine.webp", tab.Find(".avatar-image").GetAttribute("style"));
     }
 }
